@@ -1117,63 +1117,63 @@ public class BxTableManager : BxBehaviour
 				// Hide other windows
 				try {
 					PlayerOptions p = GameObject.Find("TABLE").GetComponent<PlayerOptions>();
-					if (p.m_window.m_state != BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state != BxWindow.State.Hidden) {
 						p.m_window.Hide();
 					}
 				}	catch{
 				}
 				try {
 					CameraEditor p = GameObject.Find("Camera").GetComponent<CameraEditor>();
-					if (p.m_window.m_state != BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state != BxWindow.State.Hidden) {
 						p.m_window.Hide();
 					}
 				}	catch{
 				}
 				try {
 					TableOptions p = GameObject.Find("TABLE").GetComponent<TableOptions>();
-					if (p.m_window.m_state != BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state != BxWindow.State.Hidden) {
 						p.m_window.Hide();
 					}
 				}	catch{
 				}
 				try {
 					TableExplorer p = GameObject.Find("EDITOR").GetComponent<TableExplorer>();
-					if (p.m_window.m_state != BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state != BxWindow.State.Hidden) {
 						p.ToggleVisibility();
 					}
 				}	catch{
 				}
 				try {
 					CurveEditor p = GameObject.Find("EDITOR").GetComponent<CurveEditor>();
-					if (p.m_window.m_state != BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state != BxWindow.State.Hidden) {
 						p.m_window.Hide();
 					}
 				}	catch{
 				}
 				try {
 					DetectLeaks p = GameObject.Find("EDITOR").GetComponent<DetectLeaks>();
-					if (p.m_window.m_state != BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state != BxWindow.State.Hidden) {
 						p.m_window.Hide();
 					}
 				}	catch{
 				}
 				try {
 					PhysicsTuner p = GameObject.Find("EDITOR").GetComponent<PhysicsTuner>();
-					if (p.m_window.m_state != BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state != BxWindow.State.Hidden) {
 						p.m_window.Hide();
 					}
 				}	catch{
 				}
 				try {
 					SlotExplorer p = GameObject.Find("EDITOR").GetComponent<SlotExplorer>();
-					if (p.m_window.m_state != BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state != BxWindow.State.Hidden) {
 						p.m_window.Hide();
 					}
 				}	catch{
 				}
 				try {
 					InstructionsViewer p = GameObject.Find("TABLE").GetComponent<InstructionsViewer>();
-					if (p.m_window.m_state != BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state != BxWindow.State.Hidden) {
 						p.m_window.Hide();
 					}
 				}	catch{
@@ -1181,7 +1181,7 @@ public class BxTableManager : BxBehaviour
 				try {
 					// The main menu is toggled after every other window has been hidden.
 					MainMenu p = GameObject.Find("TABLE").GetComponent<MainMenu>();
-					if (p.m_window.m_state == BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state == BxWindow.State.Hidden) {
 						p.m_window.Show();
 					} else {
 						p.m_window.Hide();
@@ -1194,7 +1194,7 @@ public class BxTableManager : BxBehaviour
 			if (state) {
 				try	{
 					PlayerOptions p = GameObject.Find("TABLE").GetComponent<PlayerOptions>();
-					if (p.m_window.m_state == BxGUIWindow.WINDOW_STATE.HIDDEN) {
+					if (p.m_window.m_state == BxWindow.State.Hidden) {
 						p.m_window.Show();
 					} else {
 						p.m_window.Hide();

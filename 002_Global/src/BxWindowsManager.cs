@@ -34,7 +34,7 @@ public class BxWindowsManager : MonoBehaviour
 	{
 		return s_singleton;
 	}
-	public static BxWindow CreateWindow(string title,BxWindow.DrawWindowContent callback,int flags = BxWindow.WF_BORDERS|BxWindow.WF_MARGINS|BxWindow.WF_PADDING|BxWindow.WF_TITLE)
+	public static BxWindow CreateWindow(string title,BxWindow.DrawWindowContent callback,int flags = (int)BxWindow.Flags.Background|(int)BxWindow.Flags.Margins|(int)BxWindow.Flags.Paddings|(int)BxWindow.Flags.DrawTitle)
 	{
 		// Empty or null titles become "New Window". Needs an awake singleton, because
 		// GetSingleton() returns null before Awake. IDs come from the static counter, so each call
@@ -200,7 +200,7 @@ public class BxWindowsManager : MonoBehaviour
 			p.Key.m_area = new Rect(r0.x,r0.y,r0.width,height);
 			r0.yMin += height;
 			// WF_MARGINS adds a 10 px gap between this window and the rest.
-			if((p.Key.m_flags & BxWindow.WF_MARGINS) > 0)
+			if((p.Key.m_flags & (int)BxWindow.Flags.Margins) > 0)
 				r0.yMin += margins.bottom;
 			DrawWindow(p.Key);
 		}
@@ -212,7 +212,7 @@ public class BxWindowsManager : MonoBehaviour
 			float height = (p.Value >= 0)?p.Value:(m_fullArea.height * (-p.Value)/100);
 			p.Key.m_area = new Rect(r0.x,r0.yMax - height,r0.width,height);
 			r0.yMax -= height;
-			if((p.Key.m_flags & BxWindow.WF_MARGINS) > 0)
+			if((p.Key.m_flags & (int)BxWindow.Flags.Margins) > 0)
 				r0.yMax -= margins.top;
 			DrawWindow(p.Key);
 		}
@@ -224,7 +224,7 @@ public class BxWindowsManager : MonoBehaviour
 			float width = (p.Value >= 0)?p.Value:(m_fullArea.width * (-p.Value)/100);
 			p.Key.m_area = new Rect(r0.x,r0.y,width,r0.height);
 			r0.xMin += width;
-			if((p.Key.m_flags & BxWindow.WF_MARGINS) > 0)
+			if((p.Key.m_flags & (int)BxWindow.Flags.Margins) > 0)
 				r0.xMin += margins.right;
 			DrawWindow(p.Key);
 		}
@@ -236,7 +236,7 @@ public class BxWindowsManager : MonoBehaviour
 			float width = (p.Value >= 0)?p.Value:(m_fullArea.width * (-p.Value)/100);
 			p.Key.m_area = new Rect(r0.xMax - width,r0.y,width,r0.height);
 			r0.xMax -= width;
-			if((p.Key.m_flags & BxWindow.WF_MARGINS) > 0)
+			if((p.Key.m_flags & (int)BxWindow.Flags.Margins) > 0)
 				r0.xMax -= margins.left;
 			DrawWindow(p.Key);
 		}
@@ -273,15 +273,15 @@ public class BxWindowsManager : MonoBehaviour
 	{
 		if(w.m_area.Contains(Event.current.mousePosition))
 			s_interacting = true;
-		if((w.m_flags & BxWindow.WF_BORDERS) > 0)
+		if((w.m_flags & (int)BxWindow.Flags.Background) > 0)
 		{
-			if((w.m_flags & BxWindow.WF_TITLE) > 0)
+			if((w.m_flags & (int)BxWindow.Flags.DrawTitle) > 0)
 				GUI.Box(w.m_area,w.m_title,GUI.skin.window);
 			else
 				GUI.Box(w.m_area,string.Empty);
 		}
 		Rect r = w.m_area;
-		if((w.m_flags & BxWindow.WF_PADDING) > 0)
+		if((w.m_flags & (int)BxWindow.Flags.Paddings) > 0)
 		{
 			r.x += GUI.skin.window.padding.left;
 			r.y += GUI.skin.window.padding.top;

@@ -134,6 +134,16 @@ public static class Globals
 
 	public static float g_Scale = 1f;
 
+	/// <summary>
+	/// Values of g_EditorMode: DEV (the /editor flag) shows every editor panel, GFX only the physics tuner.
+	/// </summary>
+	public enum EditorMode
+	{
+		E_EDITOR_MODE_OFF = 0,
+		E_EDITOR_MODE_DEV = 1,
+		E_EDITOR_MODE_GFX = 2
+	}
+
 	public static int g_EditorMode = 0;
 	
 	private static GUISkin s_dotSkin = null;

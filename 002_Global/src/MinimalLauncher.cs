@@ -378,7 +378,7 @@ public class MinimalLauncher : MonoBehaviour
         GUISkin old = GUI.skin;
         GUI.skin = Globals.DotSkin;
 
-        if (m_fbWindow.m_state == BxWindow.State.STATE_CLOSED)
+        if (m_fbWindow.m_state == BxWindow.State.Hidden)
         {
             DrawCaptures();
         }

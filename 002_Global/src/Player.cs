@@ -4,6 +4,7 @@ using System.Collections;
 using System.Diagnostics;
 using System.Text;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Bootstraps the player. It reads the options and command line, then loads a .upt bundle, hands an

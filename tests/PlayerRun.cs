@@ -1,0 +1,72 @@
+// Runs Player.exe under Mono in a fresh copy of the app folder, feeds it host commands and returns what it printed.
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace Tests
+{
+	public sealed class PlayerRun : IDisposable
+	{
+		static readonly string s_app = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../app"));
+
+		public readonly string App;
+
+		public PlayerRun()
+		{
+			App = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
+			Copy(s_app, App);
+		}
+
+		static void Copy(string from, string to)
+		{
+			Directory.CreateDirectory(to);
+			foreach (string f in Directory.GetFiles(from))
+				File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+			foreach (string d in Directory.GetDirectories(from))
+				Copy(d, Path.Combine(to, Path.GetFileName(d)));
+		}
+
+		public string Path2(string relative) => Path.Combine(App, relative);
+
+		public void Write(string relative, string text)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(Path2(relative)));
+			File.WriteAllText(Path2(relative), text);
+		}
+
+		/// <summary>
+		/// Starts Player.exe with the arguments, writes the commands to its stdin and returns its output once it ends.
+		/// </summary>
+		public string Run(string args, params string[] commands)
+		{
+			var psi = new ProcessStartInfo("mono", "\"" + Path2("Player.exe") + "\" " + args)
+			{
+				UseShellExecute = false,
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				WorkingDirectory = App,
+			};
+			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+			using (Process p = Process.Start(psi))
+			{
+				var err = p.StandardError.ReadToEndAsync();
+				var output = p.StandardOutput.ReadToEndAsync();
+				foreach (string c in commands)
+					p.StandardInput.WriteLine(c);
+				p.StandardInput.Close();
+				if (!p.WaitForExit(120000))
+				{
+					p.Kill();
+					throw new TimeoutException("Player.exe did not end:\n" + output.Result + err.Result);
+				}
+				return output.Result + err.Result;
+			}
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(App, true); } catch (IOException) { }
+		}
+	}
+}
