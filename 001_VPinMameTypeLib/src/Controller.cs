@@ -7,7 +7,6 @@ namespace VPinMameTypeLib;
 /// </summary>
 [CoClass(typeof(ControllerClass))]
 [Guid("F389C8B7-144F-4C63-A2E3-246D168F9D39")]
-[ComSourceInterfaces("VPinMameTypeLib._IControllerEvents\0\0")]
 [ComConversionLoss]
 public interface Controller : IController, _IControllerEvents_Event
 {

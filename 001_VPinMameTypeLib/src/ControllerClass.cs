@@ -51,6 +51,38 @@ public class ControllerClass : IController, Controller, _IControllerEvents_Event
     public virtual extern void set_Switch([In] int nSwitchNo, [In] bool pVal);
 
     /// <summary>
+    /// Name of the ROM set to run. It must be set before Run.
+    /// </summary>
+    [DispId(17)]
+    public virtual extern string GameName
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        get;
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        [param: In, MarshalAs(UnmanagedType.BStr)]
+        set;
+    }
+
+    [DispId(19)]
+    public virtual extern bool HandleKeyboard
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        set;
+    }
+
+    [DispId(21)]
+    public virtual extern bool ShowTitle
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        set;
+    }
+
+    /// <summary>
     /// The result arrives as a VARIANT, so callers cast it to the expected type.
     /// </summary>
     [DispId(23)]
@@ -62,9 +94,30 @@ public class ControllerClass : IController, Controller, _IControllerEvents_Event
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
     public virtual extern bool CheckROMS([In] int nShowOptions = 0, [In] int hParentWnd = 0);
 
+    /// <summary>
+    /// Mask of the mechanics the emulator simulates itself; 0 leaves them all to the host.
+    /// </summary>
+    [DispId(26)]
+    public virtual extern int HandleMechanics
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        set;
+    }
+
     [DispId(27)]
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
     public virtual extern int get_GIString(int nString);
+
+    [DispId(29)]
+    public virtual extern bool ShowDMDOnly
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        set;
+    }
 
     [DispId(32)]
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -80,6 +133,24 @@ public class ControllerClass : IController, Controller, _IControllerEvents_Event
     [DispId(34)]
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
     public virtual extern int get_GetMech([In] int mechNo);
+
+    [DispId(35)]
+    public virtual extern bool ShowFrame
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        set;
+    }
+
+    [DispId(41)]
+    public virtual extern bool DoubleSize
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        set;
+    }
 
     [DispId(42)]
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -100,6 +171,17 @@ public class ControllerClass : IController, Controller, _IControllerEvents_Event
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
     public virtual extern void ShowPathesDialog([In] int hParentWnd = 0);
 
+    /// <summary>
+    /// Read-only. The BStr result is converted to a managed string by the marshaller.
+    /// </summary>
+    [DispId(48)]
+    public virtual extern string Version
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        [return: MarshalAs(UnmanagedType.BStr)]
+        get;
+    }
+
     [DispId(49)]
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
     public virtual extern void set_Mech([In] int param, [In] int p1);
@@ -116,6 +198,15 @@ public class ControllerClass : IController, Controller, _IControllerEvents_Event
         [In] int nnHigh = 0,
         [In] int nnLow = 0);
 
+    [DispId(54)]
+    public virtual extern bool Hidden
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        set;
+    }
+
     /// <summary>
     /// The rectangle comes back as a VARIANT, so callers unpack it themselves.
     /// </summary>
@@ -128,6 +219,24 @@ public class ControllerClass : IController, Controller, _IControllerEvents_Event
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
     [return: MarshalAs(UnmanagedType.Struct)]
     public virtual extern object GetClientRect([In] int hWnd = 0);
+
+    /// <summary>
+    /// Read-only size of the running game's dot matrix, the width and height to pass to
+    /// get_updateDmdPixels.
+    /// </summary>
+    [DispId(59)]
+    public virtual extern int DmdWidth
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+    }
+
+    [DispId(60)]
+    public virtual extern int DmdHeight
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+    }
 
     [DispId(61)]
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
@@ -164,6 +273,26 @@ public class ControllerClass : IController, Controller, _IControllerEvents_Event
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
     public virtual extern int get_ChangedGIsState([In] nint buf);
 
+    [DispId(68)]
+    public virtual extern int MasterVolume
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        set;
+    }
+
+    /// <summary>
+    /// Read-only. Enumerates the audio devices again and returns their count, the range of num
+    /// below.
+    /// </summary>
+    [DispId(69)]
+    public virtual extern int EnumAudioDevices
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+    }
+
     /// <summary>
     /// The BStr result is converted to a managed string by the marshaller.
     /// </summary>
@@ -176,4 +305,29 @@ public class ControllerClass : IController, Controller, _IControllerEvents_Event
     [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
     [return: MarshalAs(UnmanagedType.BStr)]
     public virtual extern string get_AudioDeviceModule([In] int num);
+
+    [DispId(73)]
+    public virtual extern int CurrentAudioDevice
+    {
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        get;
+        [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+        set;
+    }
+
+    /// <summary>
+    /// Add and remove halves of the two events of _IControllerEvents_Event; each handler added gets
+    /// its own sink on the server's connection point (see _IControllerEvents_EventProvider).
+    /// </summary>
+    [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+    public virtual extern void add_OnSolenoid(_IControllerEvents_OnSolenoidEventHandler A_1);
+
+    [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+    public virtual extern void remove_OnSolenoid(_IControllerEvents_OnSolenoidEventHandler A_1);
+
+    [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+    public virtual extern void add_OnStateChange(_IControllerEvents_OnStateChangeEventHandler A_1);
+
+    [MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)]
+    public virtual extern void remove_OnStateChange(_IControllerEvents_OnStateChangeEventHandler A_1);
 }
