@@ -148,7 +148,7 @@ public class Bumper : pos_element
 				
 		mf.mesh.name = modl_str;
 		mr.enabled = true;	
-		this.Global.Materials.AffectMaterial(mr, this.base_color, base.name,
+		Global.Materials.AffectMaterial(mr, this.base_color, base.name,
 		                                     1f, false, "", "", 2, 0f, 0.8F, -1);	
 		
 		this.modl.layer = Utils.assign_layer(surface, true, false, reflected);
@@ -197,14 +197,14 @@ public class Bumper : pos_element
 			// so the colours handed to FP_Bumper carry that alpha.
 			this.lit.a = 0.9f;
 			this.unlit.a = 0.9f;
-			this.mat = this.Global.Materials.AffectMaterial(mrcap, this.unlit, this.name,
+			this.mat = Global.Materials.AffectMaterial(mrcap, this.unlit, this.name,
 		                                      	0.9f, false, cap_tex, "", 2, 0f, 0.8F, -1);												
 		}
 		else		
 		{	
 			this.lit.a = 1f;
 			this.unlit.a = 1f;
-			this.mat = this.Global.Materials.AffectMaterial(mrcap, this.unlit, this.name,
+			this.mat = Global.Materials.AffectMaterial(mrcap, this.unlit, this.name,
 														1f, false, cap_tex, "", 2, 0f, 0.8F, -1);			
 		}
 		
@@ -228,14 +228,14 @@ public class Bumper : pos_element
 		GameObject target = GameObject.Find("TABLE/Bumpers/"+ name+"/ring/ring_animated");
 
 		SkinnedMeshRenderer ms_mr = (SkinnedMeshRenderer)target.GetComponent("SkinnedMeshRenderer");
-		this.Global.Materials.AffectMaterial(ms_mr, Color.white, go.name,
+		Global.Materials.AffectMaterial(ms_mr, Color.white, go.name,
                                          1f, true, "", "libraries/fpSphereMaps.fpl.grab/[Chrome-Silver]", 1, 0f, 0f, -1);
 		
 		MeshFilter mfg = (MeshFilter)go.AddComponent("MeshFilter");
 		mfg.mesh = ms.mesh;
 		
 		go.AddComponent("MeshRenderer");				
-		this.Global.Materials.AffectMaterial(go.renderer, Color.white, go.name,
+		Global.Materials.AffectMaterial(go.renderer, Color.white, go.name,
                                  1f, true, "", "libraries/fpSphereMaps.fpl.grab/[Chrome-Silver]", 1, 0f, 0f, -1);		
 		
 		// Lifts the ring by 17 units along its own local axes after it is parented.
@@ -260,7 +260,7 @@ public class Bumper : pos_element
 		mfg.sharedMesh = ms.mesh;
 		
 		MeshRenderer mrs = go.AddComponent<MeshRenderer>();	
-		this.Global.Materials.AffectMaterial(mrs, this.skirt_color, "",
+		Global.Materials.AffectMaterial(mrs, this.skirt_color, "",
                                  1f, false, "", "", 2, surftop, 0.8F, -1);		
 		UnityEngine.GameObject.Destroy(ms);					
 		

@@ -2,6 +2,9 @@ using UnityEngine;
 
 public class BxBasicFlip : BxSolenoid
 {
+	// Values of m_type: a left flipper swings counterclockwise seen from above, so its imported swing is negative (type 0).
+	public enum FlipType { Left, Right }
+
 	public FP_Flipper fpImport;
 
     public Transform	m_flip; /* = null */

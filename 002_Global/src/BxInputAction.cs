@@ -3,6 +3,11 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
+/// Receives an action name and its new on/off state.
+/// </summary>
+public delegate void BxInputActionStateChangedCB(string actionName, bool state);
+
+/// <summary>
 /// A custom action that allows the user to map any button or axis, from keyboard, mouse or joystick
 /// </summary>
 public class BxInputAction {

@@ -176,7 +176,7 @@ public class BxInputActivator {
 					jnum--;		// Should start at 0 instead of 1
 					// Set real descriptive name
 					string jname = DirectJoyWrapper.GetJoyIDW(jnum);
-					if (!jname.IsNullOrEmpty()) {
+					if (!string.IsNullOrEmpty(jname)) {
 						m_Descriptive_Name = jname;
 					}				
 				}

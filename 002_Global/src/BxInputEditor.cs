@@ -198,7 +198,7 @@ public class BxInputEditor : MonoBehaviour
         string text = string.Empty;
         if (a != null)
         {
-            if ((a.m_Type == BxInputActivator.InputType.JoystickAxis || a.m_Type == BxInputActivator.InputType.JoystickPOV || a.m_Type == BxInputActivator.InputType.JoystickButton) && a.m_joyFound == false)
+            if ((a.m_Type == BxInputActivator.InputType.JoystickAxis || a.m_Type == BxInputActivator.InputType.JoystickPOV || a.m_Type == BxInputActivator.InputType.KeyMouseButton) && a.m_joyFound == false)
             {
                 text = "Joystick not found";
             }

@@ -392,7 +392,7 @@ public class BxInputManager : MonoBehaviour
 						}
 						// These run after all fields are read because they depend on name and
 						// description.
-						if (ai.m_Type == BxInputActivator.InputType.JoystickButton) {
+						if (ai.m_Type == BxInputActivator.InputType.KeyMouseButton) {
 							ai.CheckJoystickButtonRemapping ();
 						}
 

@@ -342,7 +342,7 @@ public class BxTableManager : BxBehaviour
 	public void RegisterFlipperBehaviour(BxBasicFlip f)
 	{
 		// Any type other than Left is treated as right.
-		if (f.m_type == BxBasicFlip.FlipType.Left) {
+		if (f.m_type == (int)BxBasicFlip.FlipType.Left) {
 			m_lfb.Add(f);
 		} else {
 			m_rfb.Add(f);

@@ -28,7 +28,7 @@ public class CameraTuner : BxGenericTuner
 	public float targetposZ;
 	FieldInfo selecting;
 	// Use this for initialization
-	public virtual void Start ()
+	public override void Start ()
 	{
 		base.Start ();
 		m_man = GameObject.Find("CAMERAS/UserCams/Camera").GetComponent<CameraManager>();

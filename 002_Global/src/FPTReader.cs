@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text; 
 using UnityEngine;
+using Table_Outliner_3D;
 
 /// <summary>
 /// Importer component: reads the exported table files from the tmp folder, builds every element

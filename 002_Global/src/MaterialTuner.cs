@@ -20,7 +20,7 @@ class MaterialTuner : BxGenericTuner
 
   private string m_current = string.Empty;
   
-  public virtual void Start()
+  public override void Start()
   {
     base.Start();
 

@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using Table_Outliner_3D;
 
 /// <summary>
 /// Builds a flat textured plane either on the playfield or on the translite (backglass), with

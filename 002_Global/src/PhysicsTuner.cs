@@ -10,7 +10,7 @@ class PhysicsTuner : BxGenericTuner
 {
     Vector2 m_scroll = Vector2.zero;
 
-    public virtual void Start()
+    public override void Start()
     {
         // Set before base.Start so the base setup sees that properties are to be tuned.
         m_tuneProperties = true;

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using Table_Outliner_3D;
 
 public class Ramp : MonoBehaviour 
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using Table_Outliner_3D;
 
 /// <summary>
 /// Builds a rubber ring from a table description: extrudes a small circle along the spline through
@@ -237,7 +238,7 @@ public class SRubber : MonoBehaviour
             polygon.Add(vector2_2);
         }
 
-        this.circ = Utils.CreateMesh2Extrude(polygon.ToArray(), false, false, (MonoBehaviour)null);
+        this.circ = Utils.CreateMesh2Extrude(polygon.ToArray(), false, false, null);
         Utils.doUVtex2(this.circ);
 
         Mesh mesh = new Mesh();

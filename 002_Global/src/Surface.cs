@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 using System.Collections.Generic;
+using Table_Outliner_3D;
 
 /// <summary>
 /// Builds a raised surface from an outline: a top face, extruded sides and a bottom, then either

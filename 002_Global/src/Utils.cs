@@ -7,6 +7,7 @@ using System.Xml;
 using System.Linq;
 
 using Poly2Tri;
+using Table_Outliner_3D;
 
 public static class Utils
 {
@@ -17,6 +18,15 @@ public static class Utils
         Log,
         Warning,
         Error
+    }
+
+    /// <summary>
+    /// The part of the player a message comes from; it is written in front of the message.
+    /// </summary>
+    public enum DebugModuleType
+    {
+        General,
+        SinglePlayer
     }
 
     /// <summary>
@@ -1661,7 +1671,7 @@ public static class Utils
     /// Playfield. The child goes under a group named child_elem_type + "s", which is created at the
     /// origin the first time it is needed.
     /// </summary>
-    public static void attach_to(string parent, GameObject child, string child_elem_type, bool ontranslite)
+    public static void attach_to(string parent, GameObject child, string child_elem_type, bool ontranslite = false)
     {
         int is_surf = is_surf_or_wall(parent);
         if (!ontranslite)
@@ -1885,7 +1895,9 @@ public static class Utils
         OccludeeStatic = 1 << 2,
         BatchingStatic = 1 << 3,
         NavigationStatic = 1 << 4,
-        OffMeshLinkGeneration = 1 << 5
+        OffMeshLinkGeneration = 1 << 5,
+        Batching = BatchingStatic,
+        All = 63
     }
 
     /// <summary>
@@ -2015,7 +2027,7 @@ public static class Utils
     /// A message is shown only when its verbosity is at or below Globals.s_verbosity, so a smaller
     /// number means it is shown more often.
     /// </summary>
-    public static void U3DP_Debug(DebugType type, string message, int verbosity)
+    public static void U3DP_Debug(DebugType type, string message, int verbosity = 1)
     {
         switch (type)
         {
@@ -2043,6 +2055,14 @@ public static class Utils
             default:
                 break;
         }
+    }
+
+    /// <summary>
+    /// Same as the verbosity form at the default verbosity, with the module named in front.
+    /// </summary>
+    public static void U3DP_Debug(DebugType type, string message, DebugModuleType module)
+    {
+        U3DP_Debug(type, "[" + module + "] " + message);
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Table_Outliner_3D;
 
 /// <summary>
 /// Builds a wire guide from one text record: header lines up to "chunklist shape_point", then point

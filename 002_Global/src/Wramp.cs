@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using Table_Outliner_3D;
 
 /// <summary>
 /// Builds one wire ramp from its block in the exported table text. Rods, guide rails and rings

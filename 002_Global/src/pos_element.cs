@@ -1,4 +1,5 @@
 using UnityEngine;
+using Table_Outliner_3D;
 
 /// <summary>
 /// Places an imported element on the table, lifting it by the top of the surface or wall it stands

@@ -1,4 +1,0 @@
-/// <summary>
-/// Receives an action name and its new on/off state.
-/// </summary>
-public delegate void BxInputActionStateChangedCB(string actionName, bool state);
