@@ -10,7 +10,8 @@ namespace Start
 {
 	static class Program
 	{
-		[DllImport("user32.dll")]
+		// The same library that the scripts' DllImport("user32.dll") loads, beside their assembly.
+		[DllImport("Player_Data/Managed/libuser32.so")]
 		static extern void SetKeyState(int virtKey, int down);
 
 		static int Main(string[] args)
@@ -65,10 +66,10 @@ namespace Start
 					Console.WriteLine(HostContact.Touch(rest));
 					break;
 				case "screen":
-					Console.WriteLine("--- screen\n" + HostGUI.Screen() + "---");
+					Console.WriteLine("--- screen\n" + HostGUI.Screen().TrimEnd('\n') + "\n---");
 					break;
 				case "tree":
-					Console.WriteLine("--- tree\n" + Host.Tree(rest.Length > 0 ? rest : null) + "---");
+					Console.WriteLine("--- tree\n" + Host.Tree(rest.Length > 0 ? rest : null).TrimEnd('\n') + "\n---");
 					break;
 				case "quit":
 					return false;
