@@ -7,7 +7,7 @@ namespace Tests
 {
 	public sealed class PlayerRun : IDisposable
 	{
-		static readonly string s_app = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../app"));
+		static readonly string s_app = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../app"));
 
 		public readonly string App;
 
