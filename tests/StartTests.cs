@@ -9,17 +9,24 @@ namespace Tests
 	public class StartTests
 	{
 		[Fact]
-		public void NoTableRunsTheExtractorAndOpensTheSelectedFpt()
+		public void NoTableRunsTheExtractorAndOpensTheSelectedTable()
 		{
 			using (var run = new PlayerRun())
 			{
 				run.Write("tables/t/t.fpt", "");
 				run.Write("tmp/selected.txt", run.Path2("tables/t/t.fpt") + "\n");
-				string output = run.Run("", "wait 5", "tree", "quit");
+				string output = run.Run("/verbose 10", "wait 5", "tree", "quit");
 				Assert.Contains("extractor stand-in: -select", output);
-				Assert.Contains("SelectedFile:", output);
-				Assert.Contains("WindowsManager", output);
-				Assert.Contains("BxWindowsManager", output);
+				Assert.Contains("SelectedFile:  " + run.Path2("tables/t/t.fpt"), output);
+				Assert.Contains("WindowsManager [BxWindowsManager]", output);
+				Assert.Contains("\nTABLE [", output);
+			}
+			using (var run = new PlayerRun())
+			{
+				run.Write("tables/u/u.upt", "");
+				run.Write("tmp/selected.txt", run.Path2("tables/u/u.upt") + "\n");
+				string output = run.Run("/verbose 10", "wait 5", "quit");
+				Assert.Contains("Loading error:", output);
 			}
 		}
 
@@ -28,9 +35,44 @@ namespace Tests
 		{
 			using (var run = new PlayerRun())
 			{
-				string output = run.Run("", "wait 20");
+				string output = run.Run("/verbose 10", "wait 20");
 				Assert.Contains("extractor stand-in: -select", output);
 				Assert.Contains("Extractor exception:", output);
+			}
+		}
+
+		[Fact]
+		public void BadPathRunsTheExtractorWithBadfileAndQuits()
+		{
+			using (var run = new PlayerRun())
+			{
+				run.Write("tables/notes.txt", "");
+				run.Write("tables/t/t.fpt", "");
+				// Arguments before the first existing table set badfile: the extractor gets -badfile, then the player quits.
+				string output = run.Run(run.Path2("tables/missing.fpt") + " " + run.Path2("tables/t/t.fpt"), "wait 20");
+				Assert.Contains("extractor stand-in: -badfile " + run.Path2("tables/t/t.fpt"), output);
+				output = run.Run(run.Path2("tables/notes.txt") + " " + run.Path2("tables/t/t.fpt"), "wait 20");
+				Assert.Contains("extractor stand-in: -badfile", output);
+			}
+		}
+
+		[Fact]
+		public void ConfigAndVerboseOptions()
+		{
+			using (var run = new PlayerRun())
+			{
+				run.Write("tables/t/t.fpt", "");
+				run.Write("tmp/selected.txt", run.Path2("tables/t/t.fpt") + "\n");
+				string output = run.Run("/config missing.puo /verbose", "wait 5", "tree WindowsManager", "quit");
+				Assert.Contains("Specified Configuration file doesn't exist", output);
+				Assert.Contains("/verbose commandline argument must be followed by a value", output);
+				Assert.DoesNotContain("SelectedFile:", output);
+
+				run.Write("cab.puo", File.ReadAllText(run.Path2("Config/options.ui.puo")).Replace("\"camCabinetRB\">false", "\"camCabinetRB\">true"));
+				output = run.Run("/config " + run.Path2("cab.puo") + " /verbose 10", "wait 5", "tree WindowsManager", "quit");
+				Assert.DoesNotContain("Specified Configuration file doesn't exist", output);
+				Assert.Contains("SelectedFile:", output);
+				Assert.Contains("CabCalib", output);
 			}
 		}
 	}
