@@ -72,6 +72,10 @@ namespace Start
 					Console.WriteLine("--- tree\n" + Host.Tree(rest.Length > 0 ? rest : null).TrimEnd('\n') + "\n---");
 					break;
 				case "quit":
+					// As when the window is closed: the engine quits at the end of the frame, which calls
+					// OnApplicationQuit and writes the PlayerPrefs.
+					Application.Quit();
+					while (Host.Step()) { }
 					return false;
 				default:
 					Console.WriteLine("unknown command: " + line);

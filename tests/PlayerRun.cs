@@ -21,7 +21,7 @@ namespace Tests
 		{
 			Directory.CreateDirectory(to);
 			foreach (string f in Directory.GetFiles(from))
-				File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+				File.Copy(f, Path.Combine(to, Path.GetFileName(f)), true);
 			foreach (string d in Directory.GetDirectories(from))
 				Copy(d, Path.Combine(to, Path.GetFileName(d)));
 		}
@@ -62,6 +62,19 @@ namespace Tests
 				}
 				return output.Result + err.Result;
 			}
+		}
+
+		/// <summary>
+		/// Copies the table dump tests/data/NAME into the copy: its tmp/ into the app's tmp/, its table/ folder to
+		/// tables/NAME/. Returns the full path of tables/NAME/NAME.fpt, for the command line.
+		/// </summary>
+		public string InstallTable(string name)
+		{
+			string data = Path.Combine(s_app, "../tests/data", name);
+			Copy(Path.Combine(data, "tmp"), Path2("tmp"));
+			string table = Path2(Path.Combine("tables", name));
+			Copy(Path.Combine(data, "table"), table);
+			return Path.Combine(table, name + ".fpt");
 		}
 
 		public void Dispose()

@@ -31,6 +31,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void UptPathLogsTheBundleError()
+		{
+			using (var run = new PlayerRun())
+			{
+				run.Write("tables/u/u.upt", "");
+				// The bundle is read on the first frame, while the loading window draws its dots.
+				string output = run.Run(run.Path2("tables/u/u.upt") + " /verbose 10", "wait 1", "screen", "wait 2", "quit");
+				Assert.Contains("Loading error:The asset bundle " + run.Path2("tables/u/u.upt") + " is in the engine's own format", output);
+				Assert.Contains("Label \"Loading\"", output);
+				Assert.Contains("Texture [dotdark]", output);
+				Assert.Contains("Texture [dotlight]", output);
+			}
+		}
+
+		[Fact]
 		public void NoSelectionQuits()
 		{
 			using (var run = new PlayerRun())

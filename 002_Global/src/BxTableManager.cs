@@ -114,6 +114,7 @@ public class BxTableManager : BxBehaviour
 		
 		// reload sounds
 		Utils.reload_sounds();
+		Global.Sound.InitDefaultSounds();
 
 		// Input Manager
 		InitInputManager();

@@ -497,7 +497,8 @@ public class MinimalLauncher : MonoBehaviour
         // being enumerated.
         List<string> toRemove = new List<string>();
 
-        foreach (string tp in m_last)
+        // A copy is enumerated: the < and > buttons swap entries of m_last while it is drawn.
+        foreach (string tp in m_last.ToArray())
         {
             Color oldc = GUI.color;
             if (tp.Equals(m_selected))

@@ -143,6 +143,7 @@ public class Wguide : MonoBehaviour
                 {
                     str = reader.ReadLine();
                 }
+                str = reader.ReadLine();
             }
         }
         Utils.smooth_points(ref dragpointz, false, false);

@@ -491,13 +491,19 @@ namespace UnityEngine
 
 	/// <summary>
 	/// Loads from Player_Data/Resources: images as Texture2D, .txt/.xml/.bytes as TextAsset, .wav/.ogg
-	/// as AudioClip. Names match without regard to case; a path with no such file gives null. The
-	/// same path gives the same object each time.
+	/// as AudioClip. The engine's own asset kinds, which it can't parse, are blank placeholders given
+	/// by their extension: .mat a Material (Diffuse), .shader the Shader named as the file,
+	/// .physicMaterial a PhysicMaterial, .cubemap a 1x1 Cubemap, .guiskin a GUISkin whose custom
+	/// styles are the file's lines (one name a line), .prefab a template object outside the scene
+	/// (Instantiate copies it) whose lines are "tag NAME" or a component type to add. Lines starting
+	/// with # are comments. Each object is named after its file. Names match without regard to case;
+	/// a path with no such file gives null. The same path gives the same object each time.
 	/// </summary>
 	public sealed class Resources
 	{
 		static readonly Dictionary<string, Object> s_loaded = new Dictionary<string, Object>();
-		static readonly string[] s_exts = { ".png", ".jpg", ".jpeg", ".txt", ".xml", ".bytes", ".wav", ".ogg" };
+		static readonly string[] s_exts = { ".png", ".jpg", ".jpeg", ".txt", ".xml", ".bytes", ".wav", ".ogg",
+			".mat", ".shader", ".physicMaterial", ".cubemap", ".guiskin", ".prefab" };
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 
@@ -540,6 +546,18 @@ namespace UnityEngine
 					o = AudioClip.LoadFile(f);
 				else if (ext == ".bytes")
 					o = new TextAsset(File.ReadAllBytes(f));
+				else if (ext == ".mat")
+					o = new Material(Shader.Find("Diffuse"));
+				else if (ext == ".shader")
+					o = Shader.Find(Path.GetFileNameWithoutExtension(f));
+				else if (ext == ".physicMaterial")
+					o = new PhysicMaterial();
+				else if (ext == ".cubemap")
+					o = new Cubemap(1, TextureFormat.ARGB32, false);
+				else if (ext == ".guiskin")
+					o = LoadSkin(f);
+				else if (ext == ".prefab")
+					o = LoadPrefab(f);
 				else
 					o = new TextAsset(File.ReadAllText(f));
 				if (o != null)
@@ -547,6 +565,46 @@ namespace UnityEngine
 				return o;
 			}
 			return null;
+		}
+
+		static List<string> Lines(string file)
+		{
+			List<string> lines = new List<string>();
+			foreach (string l in File.ReadAllLines(file))
+			{
+				if (l.Trim().Length > 0 && !l.Trim().StartsWith("#"))
+					lines.Add(l.Trim());
+			}
+			return lines;
+		}
+
+		static GUISkin LoadSkin(string file)
+		{
+			GUISkin skin = new GUISkin();
+			List<GUIStyle> styles = new List<GUIStyle>();
+			foreach (string l in Lines(file))
+			{
+				GUIStyle s = new GUIStyle();
+				s.name = l;
+				styles.Add(s);
+			}
+			skin.customStyles = styles.ToArray();
+			return skin;
+		}
+
+		// An asset, not a scene object: unregistered, so nothing finds or updates it; its copies are.
+		// Its components are engine ones (a script's Awake would run on the template).
+		static GameObject LoadPrefab(string file)
+		{
+			GameObject go = new GameObject(Path.GetFileNameWithoutExtension(file), false);
+			foreach (string l in Lines(file))
+			{
+				if (l.StartsWith("tag "))
+					go.tag = l.Substring(4).Trim();
+				else
+					go.AddComponent(l);
+			}
+			return go;
 		}
 
 		static string FindEntry(string[] entries, string name)
@@ -584,7 +642,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Reads file:// URLs at once (isDone is true on return). Other URLs and missing files set
+	/// Reads file:// URLs at once (isDone is false on its first look only). Other URLs and missing files set
 	/// error. Asset bundles (.upt) are the engine's own format and cannot be read: assetBundle
 	/// stays null and error says so.
 	/// </summary>
@@ -623,8 +681,11 @@ namespace UnityEngine
 		public void Dispose() { }
 
 		public string url { get { return m_url; } }
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
+		// The engine reads in the background: the first look at isDone finds the read under way (a
+		// loop that yields shows its progress for a frame), every later look finds it done.
+		bool m_looked;
+		public bool isDone { get { bool done = m_looked; m_looked = true; return done; } }
+		public float progress { get { return m_looked ? 1f : 0f; } }
 		public string error { get { return m_error; } }
 		public ThreadPriority threadPriority { get; set; } = ThreadPriority.Normal;
 		public byte[] bytes { get { return m_bytes ?? new byte[0]; } }

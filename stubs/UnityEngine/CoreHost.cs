@@ -241,11 +241,19 @@ namespace UnityEngine
 				first = false;
 			}
 			sb.Append(']');
+			// A camera's view is what the code computes with it: its world position and angles.
+			if (t.m_gameObject.GetComponent<Camera>() != null)
+				sb.Append(" at ").Append(Vec(t.position)).Append(" angles ").Append(Vec(t.eulerAngles));
 			if (!t.m_gameObject.m_activeSelf)
 				sb.Append(" (inactive)");
 			sb.Append('\n');
 			foreach (Transform c in t.m_children)
 				TreeLines(sb, c, depth + 1);
+		}
+
+		static string Vec(Vector3 v)
+		{
+			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##})", v.x, v.y, v.z);
 		}
 
 		/// <summary>The object at a "/" path from a root, active or not.</summary>
@@ -780,12 +788,18 @@ namespace UnityEngine
 
 		static void EndFrame()
 		{
-			foreach (PendingDestroy d in s_destroys.ToArray())
+			// Objects that OnDisable/OnDestroy destroy in turn go in this same pass, as in the engine.
+			for (bool again = true; again; )
 			{
-				if (d.m_due <= Time.s_time)
+				again = false;
+				foreach (PendingDestroy d in s_destroys.ToArray())
 				{
-					s_destroys.Remove(d);
-					DestroyNow(d.m_obj);
+					if (d.m_due <= Time.s_time)
+					{
+						s_destroys.Remove(d);
+						DestroyNow(d.m_obj);
+						again = true;
+					}
 				}
 			}
 			while (s_loads.Count > 0)

@@ -433,8 +433,9 @@ namespace UnityEngine
 	public partial class Renderer
 	{
 		bool m_enabled = true;
-		Material[] m_materials = new Material[0];
-		bool[] m_instanced = new bool[0];
+		// A new renderer has one empty material slot, as in the engine.
+		Material[] m_materials = new Material[1];
+		bool[] m_instanced = new bool[1];
 
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		public int lightmapIndex { get; set; } = -1;
