@@ -52,7 +52,7 @@ namespace Start
 			foreach (string g in new[] { "IMAGES", "MODELS", "SHAPES", "SOUNDS", "IMAGELISTS", "LIGHTLISTS", "Cabinet" })
 				new GameObject(g);
 			// On TABLE, where its AddScript goes as in a bundle's load; first, so that its Start puts FP_Globals on
-			// TABLE before CameraManager reads it.
+			// TABLE before the others start.
 			table.AddComponent<FPTReader>();
 			// The menus that code looks up on TABLE, after the input manager that InstructionsViewer joins in Start.
 			table.AddComponent<BxInputManager>();

@@ -49,7 +49,7 @@ namespace Tests
 				string output = run.Run(args, "wait 40", Cam,
 					"key C down", "wait 2", "key C up", "wait 70",
 					"key C down", "wait 2", "key C up", "wait 70",
-					"key C down", "wait 2", "key C up", "wait 70", Cam, "screen", "quit");
+					"key C down", "wait 2", "key C up", "wait 2", "screen", "wait 60", Cam, "quit");
 				string[] views = Views(output);
 				Assert.Equal(2, views.Length);
 				Assert.StartsWith("at (-250, 350, 1200)", views[0]);		// Fixed, the standard file's lastcamera

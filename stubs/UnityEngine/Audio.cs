@@ -84,7 +84,19 @@ namespace UnityEngine
 			}
 		}
 
-		public void Play() { PlayDelayed(0f); }
+		/// <summary>
+		/// Resumes a paused clip where it was paused, as the engine's does; otherwise restarts it.
+		/// </summary>
+		public void Play()
+		{
+			if (m_playing && m_paused)
+			{
+				m_paused = false;
+				m_startClock = Clock;
+				return;
+			}
+			PlayDelayed(0f);
+		}
 
 		/// <summary>
 		/// Restarts the clip from its beginning after the delay in seconds. Without a clip nothing

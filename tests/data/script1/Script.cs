@@ -15,15 +15,14 @@ public class Script
 
 public class SampleTable : BxTableManager
 {
-	// The element names of the sample table (tests/data/table1).
+	// The element names of the sample table (tests/data/play1).
 	public static string s_trigger = "Trigger1";
-	public static string s_target = "LeafTarget1";
+	public static string s_target = "Target1";
 	public static string s_drop = "DropTarget1-1";
 	public static string s_bumper = "Bumper1";
-	public static string s_sling = "Sling1";
 	public static string s_kicker = "Kicker1";
 	public static string s_lamp = "Lamp1";
-	public static string s_gi = "Bulb1";
+	public static string s_gi = "GI1";
 	public static string s_diverter = "Diverter1";
 	public static string s_magnet = "Magnet1";
 	public static string s_leftFlipper = "LeftFlipper";
@@ -31,8 +30,8 @@ public class SampleTable : BxTableManager
 	public static string s_plunger = "Plunger1";
 
 	// Switches: the driver's (BxDriver_sam: start 16, coins 65-67, tilt -7, flippers 84/82), then the table's.
-	public const int swTrigger = 20, swTarget = 21, swDrop = 22, swBumper = 23, swSling = 24, swKicker = 25, swPulsed = 40;
-	// Solenoids: 0 is the bumper's and the slingshot's automatic kick (AddSwitch links them).
+	public const int swTrigger = 20, swTarget = 21, swDrop = 22, swBumper = 23, swKicker = 25, swPulsed = 40;
+	// Solenoids: 0 is the bumper's automatic kick (AddSwitch links it to the bumper's switch).
 	public const int solKicker = 1, solDrop = 2, solDiverter = 3, solMagnet = 4, solLeftFlipper = 5, solRightFlipper = 6;
 	public const int lampTrigger = 1, giPlayfield = 0;
 
@@ -50,7 +49,6 @@ public class SampleTable : BxTableManager
 	public void Setup()
 	{
 		BxBumperKick.s_AutoKickBumperMode = true;
-		BxSlingshotKick.s_AutoKickSlingshotMode = true;
 		Init();
 		InitArrays(8, 8, 2, 128);
 
@@ -58,7 +56,6 @@ public class SampleTable : BxTableManager
 		AddSwitch(s_target, swTarget);
 		AddSwitch(s_drop, swDrop, "BxDropTargetSwitch");
 		AddSwitch(s_bumper, swBumper);
-		AddSwitch(s_sling, swSling, "BxSlingshotSwitch");
 		m_kickerSwitch = AddSwitch(s_kicker, swKicker);
 
 		m_lamp = AddLamp(s_lamp, lampTrigger);
@@ -72,7 +69,7 @@ public class SampleTable : BxTableManager
 		AddSolenoid(s_rightFlipper, solRightFlipper, "BxBasicFlip");
 		AddPlungerBehaviour(s_plunger);
 
-		foreach (int sw in new int[] { 16, 65, 66, 67, -7, -6, 82, 84, swTrigger, swTarget, swDrop, swBumper, swSling, swKicker, swPulsed }) {
+		foreach (int sw in new int[] { 16, 65, 66, 67, -7, -6, 82, 84, swTrigger, swTarget, swDrop, swBumper, swKicker, swPulsed }) {
 			AddSwitchCallBack(sw, OnSwitch);
 		}
 		AddLampCallBack(lampTrigger, OnLamp);
@@ -115,7 +112,7 @@ public class SampleTable : BxTableManager
 		}
 	}
 
-	// A lamp: its behaviour was called first (added by AddLamp); GetLamp still has the old state.
+	// A lamp: the behaviour that AddLamp added to the slot is called before this callback.
 	void OnLamp(int slot, bool state)
 	{
 		Debug.Log("Script: lamp " + slot + " " + state + " (GetLamp " + GetLamp(slot) + ", behaviour " + (m_lamp != null ? m_lamp.GetState().ToString() : "none") + ")");
@@ -123,7 +120,7 @@ public class SampleTable : BxTableManager
 
 	void OnGI(int slot, int value)
 	{
-		Debug.Log("Script: GI " + slot + " " + value + " (GetGI " + GetGI(slot) + ")");
+		Debug.Log("Script: GI " + slot + " " + value + " (behaviour " + (m_gi != null ? m_gi.GetState().ToString() : "none") + ")");
 	}
 
 	void OnSolenoid(int slot, bool state)
