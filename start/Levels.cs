@@ -22,6 +22,9 @@ namespace Start
 			GameObject camera = Child(userCams, "Camera");
 			camera.AddComponent<Camera>();
 			camera.tag = "MainCamera";
+			// The cabinet's screen mappings (CabCalib, in cabinet mode) view through these two.
+			Child(userCams, "CameraCAB").AddComponent<Camera>();
+			Child(userCams, "CameraTRANS").AddComponent<Camera>();
 			GameObject player = new GameObject("Player");
 			player.AddComponent<global::Player>();
 			player.AddComponent<DirectJoyWrapper>();
@@ -96,6 +99,8 @@ namespace Start
 			GameObject table = GameObject.Find("TABLE");
 			table.AddComponent<TransformManager>();
 			table.AddComponent<ColliderPhysicsManager>();
+			// Maps the virtual windows that the import put on the cabinet and the backglass.
+			table.AddComponent<CabCalib>();
 			GameObject.Find("CAMERAS/UserCams/Camera").AddComponent<CameraManager>();
 			GameObject editor = GameObject.Find("EDITOR");
 			editor.AddComponent<TableExplorer>();

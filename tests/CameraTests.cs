@@ -89,5 +89,26 @@ namespace Tests
 				Assert.Equal(views[0], views[2]);							// off again: back on the preset
 			}
 		}
+			[Fact]
+		public void TheCameraEditorTunesAPresetAndSavesOrDeletesTheFiles()
+		{
+			using (var run = new PlayerRun())
+			{
+				string args = Install(run);
+				run.Write("tables/table1/CustomCams.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<cameras>\n  <freecam enabled=\"off\" />\n</cameras>\n");
+				// Esc shows the main menu; its Cameras button the editor, whose tree lists the presets; Fixed's
+				// Default node shows the tuner's sliders (line 35: the camera's height).
+				string output = run.Run(args, "wait 40", "key Escape down", "wait 2", "key Escape up", "wait 2",
+					"click Cameras", "wait 2", "click Default", "wait 2", "screen", "set 35 600", "wait 2",
+					"click Save Default", "click Save Custom", "wait 2", Cam, "quit");
+				Assert.Contains("Box \"Camera Editor\"", output);
+				Assert.Contains("Button \"Follow\"", output);
+				Assert.Contains("35. HorizontalSlider = 350", output);
+				Assert.StartsWith("at (-250, 600, 1200)", Views(output)[0]);
+				Assert.Contains("<posy>600</posy>", File.ReadAllText(run.Path2("Config/StandardCams.xml")));
+				// No custom preset left: Save Custom deletes the table's file.
+				Assert.False(File.Exists(run.Path2("tables/table1/CustomCams.xml")));
+			}
+		}
 	}
 }

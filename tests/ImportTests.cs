@@ -58,7 +58,7 @@ namespace Tests
 					pf + "Bulbs/Bulb1", pf + "Lamps/Lamp1", pf + "Lamps/Shape1", pf + "Decals/Decal1", pf + "Wguides/Guide1",
 					pf + "Wramps/WireRamp1", pf + "RampModels/RampModel1", pf + "Kickers/Kicker1", pf + "Toys/Toy1",
 					pf + "Rubbers/Rubber1", pf + "SRubbers/SRubber1", pf + "ModelRubbers/ModelRubber1", pf + "Triggers/Trigger1",
-					pf + "TriggerOptos/Opto1", pf + "Diverters/Diverter1", pf + "Gates/Gate1", pf + "DropTargets/DropTarget1",
+					pf + "TriggerOptos/Opto1", pf + "Diverters/Diverter1", pf + "Gates/Gate1", pf + "DropTargets/DropTarget1-1",
 					pf + "LeafTargets/Target1", pf + "Flippers/LeftFlipper", pf + "Plungers/Plunger1",
 					pf + "AutoPlungers/AutoPlunger1", pf + "Flashers/Flasher1", pf + "LaneGuides/LaneGuide1", pf + "Popups/Popup1",
 					pf + "Overlays/Overlay1", pf + "Bumpers/Bumper1", pf + "Ramps/Ramp1", pf + "Spinners/Spinner1",

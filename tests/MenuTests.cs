@@ -69,7 +69,8 @@ namespace Tests
 		{
 			using (var run = new PlayerRun())
 			{
-				string output = run.Run(Table(run), Commands(
+				string table = Table(run);
+				string output = run.Run(table, Commands(
 					"screen", Key("Escape"), "screen",
 					"click Options", "wait 2", "screen", "click Options",
 					"click Table Options", "wait 2", "screen", "click Table Options",
@@ -88,6 +89,23 @@ namespace Tests
 				Assert.Contains("Box \"Camera Editor\"", s[5]);
 				// Esc hides the other panels and the menu.
 				Assert.Equal("(nothing drawn)", s[6]);
+
+				// In editor mode, the editor tools' buttons too.
+				var panels = new[] { "Explorer", "Table Explorer", "Curves", "Curves Editor", "Memory", "Memory Monitor",
+					"Physics", "Physics Tuner", "Slots", "Slot Explorer" };
+				var commands = new List<object> { Key("Escape") };
+				for (int i = 0; i < panels.Length; i += 2)
+					commands.AddRange(new[] { "click " + panels[i], "wait 2", "screen", "click " + panels[i] });
+				commands.Add(Key("Escape"));
+				commands.Add("screen");
+				s = Screens(run.Run(table + " /editor", Commands(commands.ToArray())));
+				Assert.Equal(6, s.Count);
+				for (int i = 0; i < 5; i++)
+				{
+					Assert.Contains("Button \"" + panels[2 * i] + "\"", s[i]);
+					Assert.Contains("15. Box \"" + panels[2 * i + 1] + "\"", s[i]);
+				}
+				Assert.Equal("(nothing drawn)", s[5]);
 			}
 		}
 

@@ -35,8 +35,9 @@ public class BxSwManager : MonoBehaviour
 
     public void DoStep(float elapsed = 0.01f)
     {
-        // Balls advance before node updates, so a node sees the positions of this step.
-        foreach (BxSwVirtualBall vb in m_balls)
+        // Balls advance before node updates, so a node sees the positions of this step. A copy is
+        // walked because a ball kicked out on its step leaves m_balls (ReportBallExit).
+        foreach (BxSwVirtualBall vb in m_balls.ToArray())
         {
             vb.advance(elapsed);
         }

@@ -200,7 +200,9 @@ public class CameraManager : MonoBehaviour {
         bool exists = false;
         int existingnb = 0;
         Utils.U3DP_Debug(Utils.DebugType.Log, "loading Cameras from " + file, 10);
-        using (XmlReader reader = XmlReader.Create(file)) {
+        // Read from memory: the freecam element below saves the last camera into this same file, and
+        // Mono empties a file that is still open here before it refuses to write it.
+        using (XmlReader reader = XmlReader.Create(new StringReader(File.ReadAllText(file)))) {
             while (reader.Read()) {
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "freecam") {
                     string state = reader.GetAttribute("enabled");

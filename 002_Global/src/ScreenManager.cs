@@ -111,10 +111,7 @@ public class ScreenManager : MonoBehaviour
                             try
                             {
                                 bool AAoff = reader.ReadElementString().Equals("true");
-                                // A second ReadElementString is run here, on the element that
-                                // follows AAoff.
-                                bool AA2x = reader.ReadElementString().Equals("true");
-                                if (AA2x)
+                                if (AAoff)
                                 {
                                     QualitySettings.antiAliasing = 0;
                                     Utils.U3DP_Debug(Utils.DebugType.Warning, "Early antiAliasing set to " + 0, 5);
@@ -132,7 +129,7 @@ public class ScreenManager : MonoBehaviour
                                 bool AA2x = reader.ReadElementString().Equals("true");
                                 if (AA2x)
                                 {
-                                    QualitySettings.antiAliasing = 0;
+                                    QualitySettings.antiAliasing = 2;
                                     Utils.U3DP_Debug(Utils.DebugType.Warning, "Early antiAliasing set to " + 2, 5);
                                 }
                             }

@@ -156,6 +156,9 @@ public class Segment : pos_element
         MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
         MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
         meshFilter.mesh = Utils.create_plane((int)w, (int)h, false);
+        // The digit planes get the backing material that BxDigit.Create gives them again, so that
+        // no renderer of the table is left without a material when the materials are saved.
+        meshRenderer.material = new Material(Resources.Load("Shaders/Managed_TexBack") as Shader);
         return gameObject;
     }
 

@@ -615,7 +615,8 @@ namespace UnityEngine
 			Mesh mesh = Mesh.Primitive(type);
 			mesh.name = type.ToString();
 			go.AddComponent<MeshFilter>().sharedMesh = mesh;
-			go.AddComponent<MeshRenderer>();
+			// A primitive comes with the engine's default material.
+			go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "Default-Diffuse" };
 			switch (type)
 			{
 				case PrimitiveType.Cube: go.AddComponent<BoxCollider>(); break;

@@ -241,9 +241,14 @@ namespace UnityEngine
 				first = false;
 			}
 			sb.Append(']');
-			// A camera's view is what the code computes with it: its world position and angles.
-			if (t.m_gameObject.GetComponent<Camera>() != null)
+			// A camera's view is what the code computes with it: its world position, angles and viewport.
+			Camera cam = t.m_gameObject.GetComponent<Camera>();
+			if (cam != null)
+			{
+				Rect r = cam.pixelRect;
 				sb.Append(" at ").Append(Vec(t.position)).Append(" angles ").Append(Vec(t.eulerAngles));
+				sb.Append(" rect ").Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##}, {2:0.##}, {3:0.##})", r.x, r.y, r.width, r.height));
+			}
 			if (!t.m_gameObject.m_activeSelf)
 				sb.Append(" (inactive)");
 			sb.Append('\n');

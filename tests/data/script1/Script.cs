@@ -36,10 +36,10 @@ public class SampleTable : BxTableManager
 	public const int lampTrigger = 1, giPlayfield = 0;
 
 	BxActivable m_lamp;
-	BxActivable m_gi;
 	BxKicker m_kickerCoil;
 	BxBasicSwitch m_kickerSwitch;
 	GameObject m_kickerBall;
+	List<string> m_analogStates = new List<string>();
 
 	public override void InitDriver()
 	{
@@ -59,7 +59,7 @@ public class SampleTable : BxTableManager
 		m_kickerSwitch = AddSwitch(s_kicker, swKicker);
 
 		m_lamp = AddLamp(s_lamp, lampTrigger);
-		m_gi = AddGI(s_gi, giPlayfield);
+		AddGI(s_gi, giPlayfield);
 
 		m_kickerCoil = (BxKicker)AddSolenoid(s_kicker, solKicker, "BxKicker");
 		AddSolenoid(s_drop, solDrop, "BxDropTargetSolenoid");
@@ -120,12 +120,16 @@ public class SampleTable : BxTableManager
 
 	void OnGI(int slot, int value)
 	{
-		Debug.Log("Script: GI " + slot + " " + value + " (behaviour " + (m_gi != null ? m_gi.GetState().ToString() : "none") + ")");
+		Debug.Log("Script: GI " + slot + " " + value + " (GetGI " + GetGI(slot) + ")");
 	}
 
 	void OnSolenoid(int slot, bool state)
 	{
-		Debug.Log("Script: solenoid " + slot + " " + state + " (GetSolenoid " + GetSolenoid(slot) + ")");
+		string more = string.Empty;
+		if (slot == solDiverter) {
+			more = ", " + s_diverter + " motor " + GameObject.Find("Diverters/" + s_diverter + "/" + s_diverter).hingeJoint.motor.targetVelocity;
+		}
+		Debug.Log("Script: solenoid " + slot + " " + state + more);
 		if (slot == solKicker && state && m_kickerCoil != null) {
 			m_kickerCoil.EjectBall(m_kickerBall);
 			m_kickerBall = null;
@@ -135,6 +139,17 @@ public class SampleTable : BxTableManager
 	// Runs after BxTableManager's own handler, which subscribed first.
 	void OnAction(string name, bool state)
 	{
+		// Analog actions report every step of their ramp: only their on and off are logged.
+		if (BxInputManager.g_InputManager.m_inputActions[name].m_type == BxInputAction.ActionType.Analogic) {
+			if (m_analogStates.Contains(name) == state) {
+				return;
+			}
+			if (state) {
+				m_analogStates.Add(name);
+			} else {
+				m_analogStates.Remove(name);
+			}
+		}
 		string more = string.Empty;
 		if (name == "LeftFlipCommand" || name == "RightFlipCommand") {
 			foreach (BxBasicFlip f in (name == "LeftFlipCommand") ? m_lfb : m_rfb) {
@@ -147,8 +162,10 @@ public class SampleTable : BxTableManager
 			SetSolenoid(solMagnet, state);
 		} else if (name == "Tilt") {
 			more = ", TABLE at " + transform.position;
+		} else if (name == "Plunger" || name == "BallLaunch") {
+			more = ", rod at " + GameObject.Find("Plungers/" + s_plunger + "/" + s_plunger).transform.localPosition;
 		}
-		Debug.Log("Script: action " + name + " " + state + more);
+		Debug.Log("Script: action " + name + " " + state + more + BallText());
 	}
 
 	public override void Reset()

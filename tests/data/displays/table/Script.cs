@@ -148,7 +148,7 @@ public class DisplayTable : BxTableManager
 		// 4. Timer, STA, difficulty
 		m_timer = BxTimer.Find("Timer1", true);
 		m_timer.Set(true, 100, OnTimer);
-		m_sta = BxSTA.Find("STA1");
+		m_sta = BxSTA.Find("STA1", true);
 		m_sta.UpdateInterval = 100;
 		m_sta.Frame(1, 3, 2);
 		m_sta.MotorRotateTo(90f, 500);
@@ -163,7 +163,7 @@ public class DisplayTable : BxTableManager
 
 		// 5. Mech: solenoid 10 runs it, switch 50 at step 0, 51 at step 9
 		GameObject mechObj = new GameObject("Mech");
-		mechObj.transform.parent = GameObject.Find("TABLE/Toys").transform;
+		mechObj.transform.parent = transform;
 		ScriptMech mech = mechObj.AddComponent<ScriptMech>();
 		mech.m_Sol1 = solMech;
 		mech.m_MType = BxMech.vpmMechOneSol | BxMech.vpmMechReverse;
@@ -187,6 +187,7 @@ public class DisplayTable : BxTableManager
 		rubber.collider.material = rm;
 
 		PostInit();
+		Debug.Log("Script: time scale " + Time.timeScale + ", fixed step " + Time.fixedDeltaTime + ", time " + Time.time);
 		StartCoroutine(Run());
 	}
 
@@ -223,10 +224,10 @@ public class DisplayTable : BxTableManager
 		m_ballVelocity = m_ball.rigidbody.velocity;
 		Debug.Log("Script: air ball on, velocity " + m_ballVelocity);
 
-		yield return new WaitForSeconds(0.4f);
+		yield return new WaitForSeconds(0.4f * Time.timeScale);
 		m_segment.QueueText("SCORE", BxSegmentEffect.seScrollIn, 100);
 		m_dmd.ShowText("HI 42");
-		yield return new WaitForSeconds(0.2f);
+		yield return new WaitForSeconds(0.2f * Time.timeScale);
 		bool[] frame = new bool[128 * 32];
 		for (int i = 0; i < frame.Length; i++) {
 			frame[i] = ((i % 128) + (i / 128)) % 2 == 0;
@@ -235,7 +236,7 @@ public class DisplayTable : BxTableManager
 
 		// the mech runs while solenoid 10 is on
 		SetSolenoid(solMech, true);
-		yield return new WaitForSeconds(1.25f);
+		yield return new WaitForSeconds(1.25f * Time.timeScale);
 		SetSolenoid(solMech, false);
 		Debug.Log("Script: reel value " + m_reel.Value + ", reels " + Reels());
 		m_reel.SetValue(56);

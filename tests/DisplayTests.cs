@@ -1,0 +1,131 @@
+using System;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>
+	/// Issue 10: displays, effects, mechs and the subway, driven by the table script of tests/data/displays
+	/// (one Player run, shared by the tests; each reads the "Script:" lines of its job).
+	/// </summary>
+	public class DisplayTests : IClassFixture<DisplayTests.Run>
+	{
+		public sealed class Run
+		{
+			public readonly string Output;
+
+			public Run()
+			{
+				using (var r = new PlayerRun())
+				{
+					string fpt = r.InstallTable("displays");
+					Output = r.Run("\"" + fpt + "\" /verbose 10", "wait 60", "touch AirRubber", "wait 20",
+						"touch Kickers/Kicker1/Trigger", "wait 150", "touch Kickers/Kicker1/Trigger", "wait 150",
+						"tree TABLE/SUBWAY", "quit");
+				}
+			}
+		}
+
+		readonly string m_out;
+
+		public DisplayTests(Run run)
+		{
+			m_out = run.Output;
+		}
+
+		// Each line is found after the one before it.
+		void InOrder(params string[] lines)
+		{
+			int at = 0;
+			foreach (string l in lines)
+			{
+				int i = m_out.IndexOf(l, at, StringComparison.Ordinal);
+				Assert.True(i >= 0, "not found after position " + at + ": " + l + "\n" + m_out);
+				at = i + l.Length;
+			}
+		}
+
+		[Fact]
+		public void DmdShowsTheTextThenTheFrameItIsGiven()
+		{
+			InOrder("Script: DMD 128x32 lit 12, text \"HI 42\"", "Script: DMD 128x32 lit 2048,");
+		}
+
+		[Fact]
+		public void SegmentQueueRunsItsEffectsOnTheDigits()
+		{
+			Assert.Contains("Script: digit 0 index 0, 18 batons, queue 2000/2050", m_out);
+			InOrder("Script: segment \"HELLO   \"",
+				// scroll left: one digit a step from the next text
+				"\"ELLO   W\"", "\"LLO   WO\"", "\"   WORLD\"", "\"WORLD   \"",
+				// blink: blank and shown in turn, ending shown
+				"Script: segment \"        \"", "\"BLINK   \"", "Script: segment \"        \"", "\"BLINK   \"",
+				// scroll in from the text queued before
+				"\"SCORE   \"", "Script: segment queue empty");
+		}
+
+		[Fact]
+		public void EmReelTurnsToItsValueThenIsSetAtOnce()
+		{
+			// units on reel 0: 0.9 - digit/10
+			InOrder("Script: reel value 1234, reels 0.50 0.60 0.70 0.80", "Script: reel set to 56, reels 0.30 0.40 0.90 0.90");
+		}
+
+		[Fact]
+		public void LightSequencerSweepsTheLampsThenRestoresThem()
+		{
+			InOrder("Script: sequencer drives 3 lamps", "Script: lamps ...", "Script: lamps ..*", "Script: lamps .**",
+				"Script: lamps ***", "Script: lamps ...", "Script: sequencer queue empty");
+		}
+
+		[Fact]
+		public void TimerCallsBackOnItsIntervalUntilDisabled()
+		{
+			// 100 ms at the game's time scale of 200 is 20 s of game time
+			InOrder("Script: timer tick 1 at 20.85", "Script: timer tick 2 at 40.85", "Script: timer tick 8 at");
+			Assert.DoesNotContain("Script: timer tick 9", m_out);
+		}
+
+		[Fact]
+		public void StaFramesLoopFromTheRepeatFrameAndRotateToTheAngle()
+		{
+			InOrder("STA frame 0 angle 18", "STA frame 1 angle 36", "STA frame 2", "STA frame 1", "STA frame 2 angle 90", "STA frame 1 angle 90");
+		}
+
+		[Fact]
+		public void DifficultyAdjusterSlidesBetweenItsReferences()
+		{
+			InOrder("Script: adjuster True, bumper at (-250,-52,497)",
+				"Script: difficulty 0.5, bumper at (-55,-47,448), refs (-450,-73,696) (-60,-63,597)",
+				"Script: difficulty 1, bumper at (140,-42,398)",
+				"Script: difficulty 0, bumper at (-250,-52,497)");
+		}
+
+		[Fact]
+		public void MechMovesOnItsSolenoidSetsItsSwitchesAndReverses()
+		{
+			InOrder("Script: switch 50 on", "Script: switch 51 off", "Script: mech 0 -> 1, angle 10", "Script: switch 50 off",
+				"Script: mech 8 -> 9, angle 90", "Script: switch 51 on", "Script: mech 9 -> 8", "Script: switch 51 off");
+		}
+
+		[Fact]
+		public void SubwayCarriesTheBallToAnExitKickerThroughItsSwitches()
+		{
+			Assert.Contains("SUBWAY [BxSwVisualManager]", m_out);
+			InOrder("Script: subway built, entry at", "2 ways out of the diverter",
+				// first ball: diverter off, out through Kicker2 at once
+				"trigger ball(Clone)(SphereCollider) / Trigger(BoxCollider)", "Script: switch 30 off", "Script: switch 31 on",
+				"Script: switch 31 off", "Script: switch 32 on", "Script: switch 32 off", "Script: switch 33 on",
+				"Ball kickout Kicker2", "Script: switch 33 off", "Script: 1 ball(s) on the table",
+				// second ball: diverter on, waits in Kicker3 for its solenoid
+				"Script: switch 30 on", "Script: 0 ball(s) on the table", "Script: switch 32 off", "Script: switch 34 on",
+				"Ball kickout Kicker3", "Script: switch 34 off", "Script: 1 ball(s) on the table");
+		}
+
+		[Fact]
+		public void BallSpeedIsCappedAndRubberLiftsAnAirBall()
+		{
+			InOrder("Script: ball speed limit 10, velocity (6.0, 0.0, 8.0) speed 10.0", "Script: air ball on, velocity (0.0, 0.0, 40.0)",
+				"collision ball(Clone)(SphereCollider) / AirRubber(BoxCollider)", "Script: ball velocity (0.0, 522.9,");
+		}
+	}
+}
