@@ -110,5 +110,53 @@ namespace Tests
 				Assert.False(File.Exists(run.Path2("tables/table1/CustomCams.xml")));
 			}
 		}
+			/// <summary>
+		/// The shipped options file with some values changed.
+		/// </summary>
+		static void Options(PlayerRun run, string name, params string[] replace)
+		{
+			string text = File.ReadAllText(run.Path2("Config/options.ui.puo"));
+			for (int i = 0; i < replace.Length; i += 2)
+				text = text.Replace(replace[i], replace[i + 1]);
+			run.Write(name, text);
+		}
+
+		[Fact]
+		public void CabinetModeMapsTheVirtualWindowsFromTheCalibrationFile()
+		{
+			using (var run = new PlayerRun())
+			{
+				string args = Install(run) + " /config \"" + run.Path2("cab.puo") + "\"";
+				Options(run, "cab.puo", "name=\"camCabinetRB\">false", "name=\"camCabinetRB\">true");
+				const string tree = "tree CAMERAS/UserCams";
+				// No calibration file: CabCalib's two default mappings, the cabinet's and the backglass's.
+				string first = run.Run(args, "wait 40", tree, "quit");
+				Assert.Contains("CameraCAB [Camera, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0) rect (0, 576, 256, 192)", first);
+				Assert.Contains("CameraTRANS [Camera, AsymetricFrustrum] at (0, 0, 0) angles (0, 0, 0) rect (512, 576, 512, 192)", first);
+				// A saved calibration (screen corners in GUI coordinates) is what the next start maps.
+				run.Write("Config/CabCalibration.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<CabCalibration>\n"
+					+ "  <vw2smapping name=\"Cabinet\" cam=\"CameraCAB\">\n    <topleft>\n      <screenpos>100,50</screenpos>\n    </topleft>\n"
+					+ "    <bottomright>\n      <screenpos>600,700</screenpos>\n    </bottomright>\n    <realsize>600,1200</realsize>\n"
+					+ "    <stretch>Full</stretch>\n  </vw2smapping>\n</CabCalibration>\n");
+				string second = run.Run(args, "wait 40", tree, "quit");
+				Assert.Contains("CameraCAB [Camera, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0) rect (100, 68, 500, 650)", second);
+				Assert.Contains("CameraTRANS [Camera] ", second);
+			}
+		}
+
+		[Fact]
+		public void TheScreenManagerAppliesTheDisplayOptions()
+		{
+			using (var run = new PlayerRun())
+			{
+				Options(run, "display.puo", "name=\"CBVSync\">false", "name=\"CBVSync\">true", "name=\"AAoff\">true", "name=\"AAoff\">false",
+					"name=\"AA2x\">false", "name=\"AA2x\">true", "name=\"displayModeCB\">0", "name=\"displayModeCB\">3");
+				string output = run.Run(Install(run) + " /config \"" + run.Path2("display.puo") + "\"", "wait 40", "quit");
+				Assert.Contains("Early V-Sync set to 1", output);
+				Assert.Contains("Early antiAliasing set to 2", output);
+				Assert.DoesNotContain("Early antiAliasing set to 0", output);
+				Assert.Contains("Display mode: RealFullScreenMono", output);
+			}
+		}
 	}
 }

@@ -96,7 +96,7 @@ namespace Tests
 		/// </summary>
 		static readonly string[] s_edit = Steps(s_openEditor,
 			new[] { "key LeftShift down", "wait 2", "screen", "key LeftShift up", "click LeftShift", "wait 2", "screen" },
-			Press("A"), new[] { "screen", "click RightShift", "wait 250", "screen", "click " },
+			Press("A"), new[] { "screen", "click RightShift", "wait 250", "screen", "click ", "wait 2" },
 			Press("Z"), new[] { "click +", "wait 2", "screen" });
 
 		[Fact]
@@ -118,7 +118,7 @@ namespace Tests
 			Assert.Contains("Button \"Press Input 3 s\"", Row(s[2], "LeftFlipCommand"));
 			Assert.StartsWith("Box \"Binary\" | Button \"A\" | Button \"+\" | Button |", Row(s[3], "LeftFlipCommand"));
 			Assert.DoesNotContain("RightShift", Row(s[4], "RightFlipCommand"));
-			Assert.StartsWith("Box \"Binary\" | Button \"A\" | Button \"+\" | Button \"Z\" | Button \"+\" | Button |", Row(options, "LeftFlipCommand"));
+			Assert.StartsWith("Box \"Binary\" | Button \"A\" | Button \"-\" | Button \"Z\" | Button \"+\" | Button |", Row(options, "LeftFlipCommand"));
 			Assert.Contains("Label \"Invert\"", options);
 			Assert.EndsWith("Toggle = off", options.Split('\n')[invert]);
 
