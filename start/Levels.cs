@@ -28,6 +28,17 @@ namespace Start
 			GameObject player = new GameObject("Player");
 			player.AddComponent<global::Player>();
 			player.AddComponent<DirectJoyWrapper>();
+			// The templates that the builders copy, under the Player as Global.Physics finds the ball
+			// ("/Player/Shop/ball"), so they live as long as it does.
+			GameObject shop = Child(player, "Shop");
+			Child(shop, "Halo").AddComponent<Light>();
+			Child(shop, "FakeLight");
+			Child(shop, "gizmo");
+			GameObject ball = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+			ball.name = "ball";
+			ball.transform.parent = shop.transform;
+			ball.AddComponent<Rigidbody>();
+			ball.AddComponent<TrailRenderer>();
 		}
 
 		// The groups that the importer's builders and Utils.attach_to look up under TABLE and TABLE/TRANSLITE.
@@ -40,8 +51,7 @@ namespace Start
 			"Timers", "EMreels", "Segments", "STAs" };
 
 		/// <summary>
-		/// Scene 1, the .fpt importer: TABLE with its groups, the resource holders, the cabinet, the templates
-		/// in Shop, the cameras, the main light, the editor panels, and the FPTReader that builds the table.
+		/// Scene 1, the .fpt importer: TABLE with its groups, the resource holders, the cabinet, the cameras, the main light, the editor panels, and the FPTReader that builds the table.
 		/// </summary>
 		static void Importer()
 		{
@@ -64,16 +74,6 @@ namespace Start
 			table.AddComponent<TableOptions>();
 			table.AddComponent<InstructionsViewer>();
 			table.AddComponent<HUDFPS>();
-
-			GameObject shop = new GameObject("Shop");
-			Child(shop, "Halo").AddComponent<Light>();
-			Child(shop, "FakeLight");
-			Child(shop, "gizmo");
-			GameObject ball = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-			ball.name = "ball";
-			ball.transform.parent = shop.transform;
-			ball.AddComponent<Rigidbody>();
-			ball.AddComponent<TrailRenderer>();
 
 			GameObject cameras = new GameObject("CAMERAS");
 			GameObject userCams = Child(cameras, "UserCams");

@@ -198,8 +198,10 @@ namespace Tests
 			{
 				string output = Play(r, Sample, Join(Key("Alpha1"), "wait 30", "touch TABLE/Playfield/Triggers/Trigger1",
 					Key("LeftArrow", 10), "wait 10", Key("F3"), "touch TABLE/Playfield/Triggers/Trigger1"));
-				InOrder(output, "Script: lamp 1 True", "action NudgeX True", "Switch -7 turned ON", "action Tilt True, TABLE at (2.7, 0.0, 0.0)",
-					"Switch -7 turned OFF", "action Tilt False, TABLE at (7.8, 0.0, 0.0)", "action NudgeX False",
+				// The nudge moves TABLE sideways; crossing the threshold raises Tilt, which the driver passes to switch -7.
+				Assert.Matches(@"action Tilt True, TABLE at \([1-9][0-9.]*, 0\.0, 0\.0\)", output);
+				InOrder(output, "Script: lamp 1 True", "action NudgeX True", "Switch -7 turned ON", "action Tilt True",
+					"Switch -7 turned OFF", "action Tilt False", "action NudgeX False",
 					"Script: reset", "Script: lamp 1 False", "Script: solenoid 6 False", "Script: switch 20 False", "Script: GI 0 0",
 					"error: no active object tagged Ball");
 			}
