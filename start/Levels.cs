@@ -33,7 +33,11 @@ namespace Start
 			GameObject shop = Child(player, "Shop");
 			Child(shop, "Halo").AddComponent<Light>();
 			Child(shop, "FakeLight");
-			Child(shop, "gizmo");
+			// The transform gizmo's handles, by the names TransformGizmo looks up: planes and rings that each
+			// mode shows, and the three axes; a plain renderer each (the gizmo adds their colliders).
+			GameObject gizmo = Child(shop, "gizmo");
+			foreach (string h in new[] { "Txy", "Txz", "Tyz", "Rx", "Ry", "Rz", "Sxy", "Sxz", "Syz", "Sxyz", "xAxis", "yAxis", "zAxis" })
+				Child(gizmo, h).AddComponent<MeshRenderer>();
 			GameObject ball = GameObject.CreatePrimitive(PrimitiveType.Sphere);
 			ball.name = "ball";
 			ball.transform.parent = shop.transform;
@@ -74,6 +78,8 @@ namespace Start
 			table.AddComponent<TableOptions>();
 			table.AddComponent<InstructionsViewer>();
 			table.AddComponent<HUDFPS>();
+			// The function library (Config/StandardFunctions.xml) that the flippers and the curves editor read.
+			table.AddComponent<FunctionManager>();
 
 			GameObject cameras = new GameObject("CAMERAS");
 			GameObject userCams = Child(cameras, "UserCams");
@@ -98,6 +104,8 @@ namespace Start
 		{
 			GameObject table = GameObject.Find("TABLE");
 			table.AddComponent<TransformManager>();
+			// Starts on the next frame, once the import has saved materials.xml, and loads it and the edits.
+			table.AddComponent<MaterialsManager>();
 			table.AddComponent<ColliderPhysicsManager>();
 			// Maps the virtual windows that the import put on the cabinet and the backglass.
 			table.AddComponent<CabCalib>();

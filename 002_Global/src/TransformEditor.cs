@@ -147,14 +147,10 @@ public class TransformEditor : MonoBehaviour {
 		// Comparing Euler angles can report a change when the same rotation is stored as different
 		// angles, e.g. 360 versus 0, which reapplies the rotation.
 		if((t - o.transform.position).magnitude > 0.001f || (s - o.transform.localScale).magnitude > 0.001f || (r - o.transform.rotation.eulerAngles).magnitude > 0.001f) {
-			o.transform.position = t;
 			Quaternion q = Quaternion.identity;
 			q.eulerAngles = r;
-			o.transform.rotation = q;
-			o.transform.localScale = s;
-			// The token records the already-applied transform as its "before" state, so its undo
-			// restores the new values; TryCompressInto then merges into the earlier token whose
-			// before state predates the change.
+			// The token records the transform as it is as its "before" state and applies the new
+			// one; TryCompressInto merges it into an earlier token of the same object.
 			BxUndo.Register(new ChangeTrafoToken(o, t, q, s, this), "Trafo changed");
 			TransformChanged(o);
 		}

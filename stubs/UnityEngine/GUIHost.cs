@@ -14,6 +14,7 @@ namespace UnityEngine
 		internal string m_text;
 		internal string m_value;
 		internal bool m_disabled;
+		internal Color m_background;
 		// Which control it is from frame to frame: the behaviour whose OnGUI drew it, its kind and how
 		// many controls of that kind that OnGUI drew before it.
 		internal object m_owner;
@@ -59,7 +60,7 @@ namespace UnityEngine
 			int n;
 			s_ordinals.TryGetValue(kind, out n);
 			s_ordinals[kind] = n + 1;
-			GUIRecord r = new GUIRecord { m_kind = kind, m_text = text, m_disabled = !GUI.enabled, m_owner = s_owner, m_ordinal = n };
+			GUIRecord r = new GUIRecord { m_kind = kind, m_text = text, m_disabled = !GUI.enabled, m_background = GUI.backgroundColor, m_owner = s_owner, m_ordinal = n };
 			s_pass.Add(r);
 			return r;
 		}
@@ -174,6 +175,8 @@ namespace UnityEngine
 				sb.Append(" = ").Append(m_value);
 			if (m_disabled)
 				sb.Append(" (disabled)");
+			if (m_background != Color.white)
+				sb.Append(" (background ").Append(m_background).Append(')');
 			return sb.ToString();
 		}
 	}
@@ -267,7 +270,8 @@ namespace UnityEngine
 		// What OnGUI drew in the last frame's Repaint pass, one control a line, every line numbered
 		// from 1 (`set N` addresses line N; only toggles, text fields/areas, sliders and selection
 		// grids take a value): kind, text (texture names in brackets), "= value" for input
-		// controls, "(disabled)" when drawn with GUI.enabled false.
+		// controls, "(disabled)" when drawn with GUI.enabled false, "(background RGBA(..))" when drawn with
+		// a GUI.backgroundColor other than white.
 		public static string Screen()
 		{
 			if (GUIRecord.s_last.Count == 0)

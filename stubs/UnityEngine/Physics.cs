@@ -106,13 +106,24 @@ namespace UnityEngine
 					if (m_sharedMaterial != null)
 						inst.CopyFrom(m_sharedMaterial);
 					inst.name = (m_sharedMaterial != null ? m_sharedMaterial.name : "Default") + " (Instance)";
+					inst.m_owner = this;
 					m_sharedMaterial = m_ownMaterial = inst;
 				}
 				return m_ownMaterial;
 			}
 			set
 			{
-				m_sharedMaterial = m_ownMaterial = value;
+				// Another collider's own instance is shared, not taken: the next read here makes a copy.
+				Collider owner = value != null ? value.m_owner : null;
+				m_sharedMaterial = value;
+				if (owner != null && owner != this && ReferenceEquals(owner.m_ownMaterial, value))
+					m_ownMaterial = null;
+				else
+				{
+					m_ownMaterial = value;
+					if (value != null)
+						value.m_owner = this;
+				}
 			}
 		}
 
@@ -305,6 +316,7 @@ namespace UnityEngine
 		public float staticFriction = 0.6f;
 		public PhysicMaterialCombine frictionCombine = PhysicMaterialCombine.Average;
 		public PhysicMaterialCombine bounceCombine = PhysicMaterialCombine.Average;
+		internal Collider m_owner;	// the collider whose own instance this is
 
 		internal void CopyFrom(PhysicMaterial other)
 		{
