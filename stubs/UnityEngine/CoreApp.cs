@@ -492,7 +492,7 @@ namespace UnityEngine
 	/// <summary>
 	/// Loads from Player_Data/Resources: images as Texture2D, .txt/.xml/.bytes as TextAsset, .wav/.ogg
 	/// as AudioClip. The engine's own asset kinds, which it can't parse, are blank placeholders given
-	/// by their extension: .mat a Material (Diffuse), .shader the Shader named as the file,
+	/// by their extension: .mat a Material (Diffuse), .shader the Shader its header names (else its file),
 	/// .physicMaterial a PhysicMaterial, .cubemap a 1x1 Cubemap, .guiskin a GUISkin whose custom
 	/// styles are the file's lines (one name a line), .prefab a template object outside the scene
 	/// (Instantiate copies it) whose lines are "tag NAME" or a component type to add. Lines starting
@@ -549,7 +549,7 @@ namespace UnityEngine
 				else if (ext == ".mat")
 					o = new Material(Shader.Find("Diffuse"));
 				else if (ext == ".shader")
-					o = Shader.Find(Path.GetFileNameWithoutExtension(f));
+					return Shader.Find(ShaderName(f));
 				else if (ext == ".physicMaterial")
 					o = new PhysicMaterial();
 				else if (ext == ".cubemap")
@@ -565,6 +565,17 @@ namespace UnityEngine
 				return o;
 			}
 			return null;
+		}
+
+		// A shader asset is named by its ShaderLab header, `Shader "NAME" {`; a placeholder without one by its file.
+		static string ShaderName(string file)
+		{
+			foreach (string l in Lines(file))
+			{
+				if (l.StartsWith("Shader \"") && l.IndexOf('"', 8) > 8)
+					return l.Substring(8, l.IndexOf('"', 8) - 8);
+			}
+			return Path.GetFileNameWithoutExtension(file);
 		}
 
 		static List<string> Lines(string file)

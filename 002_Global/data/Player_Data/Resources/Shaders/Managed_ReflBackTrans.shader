@@ -1,0 +1,1 @@
+Shader "PU3D/Managed_ReflBackTrans" { }
