@@ -126,8 +126,8 @@ namespace Tests
 		{
 			using (var run = new PlayerRun())
 			{
-				string args = Install(run) + " /config \"" + run.Path2("cab.puo") + "\"";
-				Options(run, "cab.puo", "name=\"camCabinetRB\">false", "name=\"camCabinetRB\">true");
+				string args;
+				string[] open = CabOptions(run, out args);
 				const string tree = "tree CAMERAS/UserCams";
 				// No calibration file: CabCalib's two default mappings, the cabinet's and the backglass's.
 				string first = run.Run(args, "wait 40", tree, "quit");
@@ -136,11 +136,69 @@ namespace Tests
 				// A saved calibration (screen corners in GUI coordinates) is what the next start maps.
 				run.Write("Config/CabCalibration.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<CabCalibration>\n"
 					+ "  <vw2smapping name=\"Cabinet\" cam=\"CameraCAB\">\n    <topleft>\n      <screenpos>100,50</screenpos>\n    </topleft>\n"
-					+ "    <bottomright>\n      <screenpos>600,700</screenpos>\n    </bottomright>\n    <realsize>600,1200</realsize>\n"
+					+ "    <bottomright>\n      <screenpos>600,700</screenpos>\n    </bottomright>\n    <realsize>900,1200</realsize>\n"
 					+ "    <stretch>Full</stretch>\n  </vw2smapping>\n</CabCalibration>\n");
-				string second = run.Run(args, "wait 40", tree, "quit");
+				string second = run.Run(args, Then(open, tree, "click Calibrate", "wait 2", "screen", "quit"));
 				Assert.Contains("CameraCAB [Camera, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0) rect (100, 68, 500, 650)", second);
 				Assert.Contains("CameraTRANS [Camera] ", second);
+				Assert.Contains("TextField = \"900\"", second);				// the real width, in the calibration's field
+			}
+		}
+
+		/// <summary>
+		/// Cabinet mode from the options file, the options panel open (Esc, Options).
+		/// </summary>
+		static string[] CabOptions(PlayerRun run, out string args)
+		{
+			args = Install(run) + " /config \"" + run.Path2("cab.puo") + "\"";
+			Options(run, "cab.puo", "name=\"camCabinetRB\">false", "name=\"camCabinetRB\">true");
+			return new[] { "wait 40", "key Escape down", "wait 2", "key Escape up", "wait 2", "click Options", "wait 2" };
+		}
+
+		static string[] Then(string[] first, params string[] more)
+		{
+			string[] all = new string[first.Length + more.Length];
+			first.CopyTo(all, 0);
+			more.CopyTo(all, first.Length);
+			return all;
+		}
+
+		[Fact]
+		public void CalibratingEditsTheRealSizesAndLeavingWritesTheCalibrationFile()
+		{
+			using (var run = new PlayerRun())
+			{
+				string args;
+				string[] open = CabOptions(run, out args);
+				// Calibrate (in the Cab Options group, shown in cabinet mode) draws each mapping's markers
+				// and real-size fields (lines 74 and 75 the cabinet's, 86 and 87 the backglass's).
+				string output = run.Run(args, Then(open, "click Calibrate", "wait 2", "screen",
+					"set 74 900", "set 87 800", "wait 2", "click Calibrate", "wait 2", "screen", "quit"));
+				Assert.Contains("Box \"Cab Options\"", output);
+				Assert.Contains("74. TextField = \"600\"", output);
+				Assert.Contains("81. Label \"BOTTOM\\nRIGHT\"", output);
+				Assert.Equal(4, Regex.Matches(output, "TextField").Count);		// none drawn once left
+				string file = File.ReadAllText(run.Path2("Config/CabCalibration.xml"));
+				Assert.Contains("<vw2smapping name=\"Cabinet\" cam=\"CameraCAB\">", file);
+				Assert.Contains("<screenpos>256,192</screenpos>", file);
+				Assert.Contains("<realsize>900,1200</realsize>", file);
+				Assert.Contains("<realsize>600,800</realsize>", file);
+			}
+		}
+
+		[Fact]
+		public void TheCabinetCamerasFollowTheHeadPoint()
+		{
+			using (var run = new PlayerRun())
+			{
+				string args;
+				const string tree = "tree CAMERAS/UserCams";
+				// The Cab Options sliders: line 19 the head's depth (z), 21 its height (y).
+				string[] open = CabOptions(run, out args);
+				string output = run.Run(args, Then(open, tree, "screen", "set 19 30", "set 21 -20", "wait 2", tree, "quit"));
+				Assert.Contains("CameraCAB [Camera, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0)", output);
+				Assert.Contains("CameraCAB [Camera, AsymetricFrustrum] at (0, -20, 30) angles (281.71, 0, 0)", output);
+				Assert.Contains("CameraTRANS [Camera, AsymetricFrustrum] at (0, -20, 30) ", output);
 			}
 		}
 

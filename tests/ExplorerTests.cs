@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
+using static Tests.PlayerRun;
 
 namespace Tests
 {
@@ -22,12 +23,7 @@ namespace Tests
 		const string Materials = "tables/table1/modified_materials.xml";
 
 		/// <summary>Installs table1 with the script; returns the command line that imports it in editor mode.</summary>
-		static string Install(PlayerRun run)
-		{
-			string fpt = run.InstallTable("table1");
-			run.Write("tables/table1/Script.cs", Script);
-			return "\"" + fpt + "\" /verbose 10 /editor";
-		}
+		static string Install(PlayerRun run) => "\"" + run.InstallTable("table1", Script) + "\" /verbose 10 /editor";
 
 		/// <summary>
 		/// Opens the explorer from the main menu, filters its tree by name (line 20: the filter field) and opens
@@ -47,20 +43,6 @@ namespace Tests
 		static string[] Do(params string[] commands)
 		{
 			return commands.SelectMany(x => new[] { x, "wait 2" }).Concat(new[] { "screen" }).ToArray();
-		}
-
-		/// <summary>The screens printed, in order.</summary>
-		static List<string> Screens(string output)
-		{
-			var screens = new List<string>();
-			int at = 0;
-			while ((at = output.IndexOf("--- screen\n", at, StringComparison.Ordinal)) >= 0)
-			{
-				int end = output.IndexOf("\n---\n", at + 11, StringComparison.Ordinal);
-				screens.Add(output.Substring(at + 11, (end < 0 ? output.Length : end) - at - 11));
-				at += 11;
-			}
-			return screens;
 		}
 
 		// The transform editor's fields (translation, rotation, scale) when base is selected.

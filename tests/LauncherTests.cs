@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using Xunit;
+using static Tests.PlayerRun;
 
 namespace Tests
 {
@@ -38,35 +39,6 @@ namespace Tests
 
 		static string PrefsFile(PlayerRun run) => File.ReadAllText(run.Path2("PlayerPrefs.xml"));
 
-		static string[] Key(string key) => new[] { "key " + key + " down", "wait 2", "key " + key + " up", "wait 2" };
-
-		static string[] Commands(params object[] parts)
-		{
-			var list = new System.Collections.Generic.List<string>();
-			foreach (object p in parts)
-			{
-				if (p is string[] a)
-					list.AddRange(a);
-				else
-					list.Add((string)p);
-			}
-			return list.ToArray();
-		}
-
-		/// <summary>The screens the output printed, in order.</summary>
-		static string[] Screens(string output)
-		{
-			var list = new System.Collections.Generic.List<string>();
-			int i = 0;
-			while ((i = output.IndexOf("--- screen\n", i, StringComparison.Ordinal)) >= 0)
-			{
-				int end = output.IndexOf("\n---", i + 11, StringComparison.Ordinal);
-				list.Add(output.Substring(i + 11, end - i - 11));
-				i = end;
-			}
-			return list.ToArray();
-		}
-
 		[Fact]
 		public void RecentTablesAreListedWithThumbnailsFlippersSelectAndStartLaunches()
 		{
@@ -78,8 +50,8 @@ namespace Tests
 				Prefs(run, a, a, b, c);
 				string output = run.Run(Launcher, Commands("wait 10", "screen",
 					Key("RightShift"), "screen", Key("RightShift"), "screen", Key("LeftShift"), Key("Alpha1"), "quit"));
-				string[] s = Screens(output);
-				Assert.Equal(3, s.Length);
+				var s = Screens(output);
+				Assert.Equal(3, s.Count);
 				Assert.Matches("Button \"a\"[\\s\\S]*Button \"b\"[\\s\\S]*Button \"c\"", s[0]);
 				// a (no thumbnail) is selected first, then b (PNG), then c (JPG data in thumb.png).
 				Assert.DoesNotContain("Texture", s[0]);
@@ -120,7 +92,7 @@ namespace Tests
 				Table(run, "scan/y/z/z.upt");
 				string output = run.Run(Launcher, "wait 10", "screen", "click folder_scan_icon", "wait 2", "click scan", "wait 2",
 					"click Select", "wait 2", "screen", "quit");
-				string[] s = Screens(output);
+				var s = Screens(output);
 				Assert.DoesNotContain("Button \"x\"", s[0]);
 				Assert.Matches("Button \"x\"\\n.*Box \"Import\"\\n.*Button \"z\"\\n.*Box \"Native\"", s[1]);
 				// Only subfolders are searched.
@@ -138,7 +110,7 @@ namespace Tests
 				// > on a's row moves a below b; X on the first row removes b; the editor mode is saved with the list.
 				string output = run.Run(Launcher, Commands("wait 10", "screen", Key("Escape"), "screen", "click >", "wait 2",
 					"click  Full Debug Mode", "wait 2", "click X", "wait 2", Key("Escape"), "screen", "quit"));
-				string[] s = Screens(output);
+				var s = Screens(output);
 				Assert.DoesNotContain("Button \"X\"", s[0]);
 				Assert.Contains("Button \"<\" (disabled)", s[1]);
 				Assert.Contains("Button \"X\"", s[1]);

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
+using static Tests.PlayerRun;
 
 namespace Tests
 {
@@ -19,45 +20,7 @@ namespace Tests
 		static readonly string s_data = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../tests/data/menus"));
 
 		/// <summary>Installs table1 with the probe script; returns the command line that imports it.</summary>
-		static string Table(PlayerRun run)
-		{
-			string fpt = run.InstallTable("table1");
-			run.Write("tables/table1/Script.cs", File.ReadAllText(Path.Combine(s_data, "Script.cs")));
-			return "\"" + fpt + "\"";
-		}
-
-		static string[] Commands(params object[] parts)
-		{
-			var list = new List<string> { "wait 40" };
-			foreach (object p in parts)
-			{
-				if (p is string[] a)
-					list.AddRange(a);
-				else
-					list.Add((string)p);
-			}
-			list.Add("quit");
-			return list.ToArray();
-		}
-
-		static string[] Key(string key)
-		{
-			return new[] { "key " + key + " down", "wait 1", "key " + key + " up", "wait 2" };
-		}
-
-		/// <summary>The screens printed, in order.</summary>
-		static List<string> Screens(string output)
-		{
-			var screens = new List<string>();
-			int at = 0;
-			while ((at = output.IndexOf("--- screen\n", at, StringComparison.Ordinal)) >= 0)
-			{
-				int end = output.IndexOf("\n---\n", at + 11, StringComparison.Ordinal);
-				screens.Add(output.Substring(at + 11, (end < 0 ? output.Length : end) - at - 11));
-				at += 11;
-			}
-			return screens;
-		}
+		static string Table(PlayerRun run) => "\"" + run.InstallTable("table1", File.ReadAllText(Path.Combine(s_data, "Script.cs"))) + "\"";
 
 		static string LastProbe(string output)
 		{
@@ -70,13 +33,13 @@ namespace Tests
 			using (var run = new PlayerRun())
 			{
 				string table = Table(run);
-				string output = run.Run(table, Commands(
-					"screen", Key("Escape"), "screen",
+				string output = run.Run(table, AfterImport(
+					"screen", Key("Escape", 1), "screen",
 					"click Options", "wait 2", "screen", "click Options",
 					"click Table Options", "wait 2", "screen", "click Table Options",
 					"click Input", "wait 2", "screen", "click Input",
 					"click Cameras", "wait 2", "screen",
-					Key("Escape"), "screen"));
+					Key("Escape", 1), "screen"));
 				List<string> s = Screens(output);
 				Assert.Equal(7, s.Count);
 				Assert.Equal("(nothing drawn)", s[0]);
@@ -93,12 +56,12 @@ namespace Tests
 				// In editor mode, the editor tools' buttons too.
 				var panels = new[] { "Explorer", "Table Explorer", "Curves", "Curves Editor", "Memory", "Memory Monitor",
 					"Physics", "Physics Tuner", "Slots", "Slot Explorer" };
-				var commands = new List<object> { Key("Escape") };
+				var commands = new List<object> { Key("Escape", 1) };
 				for (int i = 0; i < panels.Length; i += 2)
 					commands.AddRange(new[] { "click " + panels[i], "wait 2", "screen", "click " + panels[i] });
-				commands.Add(Key("Escape"));
+				commands.Add(Key("Escape", 1));
 				commands.Add("screen");
-				s = Screens(run.Run(table + " /editor", Commands(commands.ToArray())));
+				s = Screens(run.Run(table + " /editor", AfterImport(commands.ToArray())));
 				Assert.Equal(6, s.Count);
 				for (int i = 0; i < 5; i++)
 				{
@@ -164,13 +127,13 @@ namespace Tests
 				// DirectQuit (End) with a table loaded in launcher mode: the player starts itself again with its arguments.
 				string table = Table(run);
 				string output;
-				List<string> relaunched = RunAndKillRelaunches(run, table + " /minimalLauncher", Commands(Key("End"), "wait 5"), out output);
+				List<string> relaunched = RunAndKillRelaunches(run, table + " /minimalLauncher", AfterImport(Key("End", 1), "wait 5"), out output);
 				string cmd = Assert.Single(relaunched);
 				Assert.Contains("/minimalLauncher", cmd);
 				Assert.Contains("tables/table1/table1.fpt", cmd);
 
 				// The Quit button, out of launcher mode: the player ends and nothing is relaunched.
-				relaunched = RunAndKillRelaunches(run, table + " /verbose 10", Commands(Key("Escape"), "click Quit", "wait 5", "screen"), out output);
+				relaunched = RunAndKillRelaunches(run, table + " /verbose 10", AfterImport(Key("Escape", 1), "click Quit", "wait 5", "screen"), out output);
 				Assert.Empty(relaunched);
 				Assert.Contains("Button pressed: quitButton", output);
 				Assert.DoesNotContain("--- screen", output);
@@ -184,8 +147,8 @@ namespace Tests
 			{
 				string defaults = File.ReadAllText(run.Path2("Config/options.ui.puo"));
 				string table = Table(run);
-				string output = run.Run(table, Commands(
-					Key("O"), "screen",
+				string output = run.Run(table, AfterImport(
+					Key("O", 1), "screen",
 					"click Lamps", "click Solenoids", "click GI", "click Playfield reflection", "click Front glass reflection",
 					"click Cabinet", "click Ball trail", "click DOF", "click Nudge debug", "click Complex flippers",
 					"set 42 0.25", "wait 2", "click Save Options", "wait 2"));
@@ -201,8 +164,8 @@ namespace Tests
 				// The next start, with that file as /config: it reads it back, and Save Options writes it there.
 				File.WriteAllText(run.Path2("my.puo"), saved);
 				File.WriteAllText(run.Path2("Config/options.ui.puo"), defaults);
-				output = run.Run(table + " /config \"" + run.Path2("my.puo") + "\"", Commands(
-					Key("O"), "screen", "click FPS", "wait 2", "click Save Options", "wait 2"));
+				output = run.Run(table + " /config \"" + run.Path2("my.puo") + "\"", AfterImport(
+					Key("O", 1), "screen", "click FPS", "wait 2", "click Save Options", "wait 2"));
 				string screen = Screens(output)[0];
 				Assert.Contains("2. Toggle \"Lamps\" = off", screen);
 				Assert.Contains("7. Toggle \"Cabinet\" = on", screen);
@@ -219,8 +182,8 @@ namespace Tests
 			{
 				// The specifics field, backlight amount, main light, DMD red and difficulty, then the two Save
 				// Options buttons drawn (the menu's and the panel's).
-				string output = run.Run(Table(run), Commands(
-					Key("Escape"), "click Table Options", "wait 2", "screen",
+				string output = run.Run(Table(run), AfterImport(
+					Key("Escape", 1), "click Table Options", "wait 2", "screen",
 					"set 14 2.5", "set 17 0.7", "set 19 8", "set 33 0.5", "set 51 10", "wait 2",
 					"click Save Options", "click Save Options", "wait 2"));
 				string screen = Screens(output)[0];
@@ -249,10 +212,10 @@ namespace Tests
 				run.Write("tables/table1/instructions/a.txt", "[T1]Rules\nline one\n");
 				File.WriteAllBytes(run.Path2("tables/table1/instructions/b.png"), Convert.FromBase64String(
 					"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
-				string output = run.Run(args, Commands(
-					Key("Escape"), "click Instructions", "wait 2", "screen", Key("Escape"),
-					Key("I"), "screen", "click >", "wait 2", "screen", "click <", "wait 2", "screen",
-					Key("RightShift"), "screen", Key("LeftShift"), "screen", Key("I"), "screen"));
+				string output = run.Run(args, AfterImport(
+					Key("Escape", 1), "click Instructions", "wait 2", "screen", Key("Escape", 1),
+					Key("I", 1), "screen", "click >", "wait 2", "screen", "click <", "wait 2", "screen",
+					Key("RightShift", 1), "screen", Key("LeftShift", 1), "screen", Key("I", 1), "screen"));
 				List<string> s = Screens(output);
 				string text = "1. Button \"<\" (disabled)\n2. Button \">\"\n3. Label \"Rules\"\n4. Label \"line one\"";
 				string picture = "1. Button \"<\"\n2. Button \">\" (disabled)\n3. Texture []";
@@ -272,8 +235,8 @@ namespace Tests
 		{
 			using (var run = new PlayerRun())
 			{
-				string output = run.Run(Table(run), Commands(
-					Key("O"), "click FPS", "wait 1300", "screen", "click FPS", "wait 2", "screen"));
+				string output = run.Run(Table(run), AfterImport(
+					Key("O", 1), "click FPS", "wait 1300", "screen", "click FPS", "wait 2", "screen"));
 				List<string> s = Screens(output);
 				Assert.Contains("Toggle \"FPS\" = on\n", s[0]);
 				Assert.Contains("Window\n", s[0]);
@@ -288,13 +251,13 @@ namespace Tests
 			using (var run = new PlayerRun())
 			{
 				string table = Table(run);
-				run.Run(table, Commands(Key("Escape"), "click Save Options", "wait 2"));
+				run.Run(table, AfterImport(Key("Escape", 1), "click Save Options", "wait 2"));
 				string saved = File.ReadAllText(run.Path2("Config/MainMenu.ui.puo"));
 				Assert.Contains("<text name=\"labelAdd\">SVN ", saved);
 				Assert.Contains("<text name=\"quitButton\">Quit</text>", saved);
 
 				File.WriteAllText(run.Path2("Config/MainMenu.ui.puo"), saved.Replace("<text name=\"quitButton\">Quit</text>", "<text name=\"quitButton\">Leave</text>"));
-				string output = run.Run(table, Commands(Key("Escape"), "screen"));
+				string output = run.Run(table, AfterImport(Key("Escape", 1), "screen"));
 				Assert.Contains("7. Button \"Leave\"\n", Screens(output)[0]);
 			}
 		}
@@ -310,8 +273,8 @@ namespace Tests
 			{
 				string args = Table(run);
 				run.Write("Config/MainMenu.ui", File.ReadAllText(Path.Combine(s_data, "rules.ui")));
-				string output = run.Run(args, Commands(
-					Key("Escape"), "screen", "click A", "set 5 7.5", "wait 2", "screen", "click -", "wait 2", "screen",
+				string output = run.Run(args, AfterImport(
+					Key("Escape", 1), "screen", "click A", "set 5 7.5", "wait 2", "screen", "click -", "wait 2", "screen",
 					"click Save Options", "wait 2"));
 				List<string> s = Screens(output);
 				// A button without text reads "Button"; a <bool> property sets a check box; a group box draws its
@@ -355,7 +318,7 @@ namespace Tests
 					"  <GroupBoxes>\n    <groupbox name=\"GB_Group_TABLE\">false</groupbox>\n  </GroupBoxes>\n" +
 					"  <Sliders>\n    <slider name=\"bad\">abc</slider>\n  </Sliders>\n" +
 					"  <Texts>\n    <text name=\"plainButton\">never read</text>\n  </Texts>\n</Options>\n");
-				string output = run.Run(args, Commands(Key("Escape"), "screen"));
+				string output = run.Run(args, AfterImport(Key("Escape", 1), "screen"));
 				Assert.Equal("1. Box \"Main Menu\"\n2. Toggle \"A\" = on\n3. Button \"Explorer\"\n4. Button \"Button\"\n" +
 					"5. TextField = \"loaded\" (disabled)\n6. HorizontalSlider = 8 (0..10)\n7. Label \"8.00\"\n8. Label \"8\"\n" +
 					"9. Button \"+\"\n10. Button \"x\"\n11. Box \"Group\"\n12. Button \"+\"\n13. Button \"Save Options\"", Screens(output)[0]);

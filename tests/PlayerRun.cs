@@ -1,5 +1,6 @@
 // Runs Player.exe under Mono in a fresh copy of the app folder, feeds it host commands and returns what it printed.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -75,6 +76,51 @@ namespace Tests
 			string table = Path2(Path.Combine("tables", name));
 			Copy(Path.Combine(data, "table"), table);
 			return Path.Combine(table, name + ".fpt");
+		}
+
+		/// <summary>InstallTable(name), with the table script as tables/NAME/Script.cs.</summary>
+		public string InstallTable(string name, string script)
+		{
+			string fpt = InstallTable(name);
+			Write("tables/" + name + "/Script.cs", script);
+			return fpt;
+		}
+
+		/// <summary>The commands, strings or arrays of them, in one list.</summary>
+		public static string[] Commands(params object[] parts)
+		{
+			var list = new List<string>();
+			foreach (object p in parts)
+			{
+				if (p is string[] a)
+					list.AddRange(a);
+				else
+					list.Add((string)p);
+			}
+			return list.ToArray();
+		}
+
+		/// <summary>The wait for a table's import (40 frames), the commands, then quit.</summary>
+		public static string[] AfterImport(params object[] parts) => Commands("wait 40", Commands(parts), "quit");
+
+		/// <summary>Presses a key for the frames, releases it and waits 2 frames.</summary>
+		public static string[] Key(string key, int frames = 2)
+		{
+			return new[] { "key " + key + " down", "wait " + frames, "key " + key + " up", "wait 2" };
+		}
+
+		/// <summary>The blocks that the `screen` commands printed, in order.</summary>
+		public static List<string> Screens(string output)
+		{
+			var screens = new List<string>();
+			int at = 0;
+			while ((at = output.IndexOf("--- screen\n", at, StringComparison.Ordinal)) >= 0)
+			{
+				int end = output.IndexOf("\n---\n", at + 11, StringComparison.Ordinal);
+				screens.Add(output.Substring(at + 11, (end < 0 ? output.Length : end) - at - 11));
+				at += 11;
+			}
+			return screens;
 		}
 
 		public void Dispose()
