@@ -87,6 +87,8 @@ namespace Start
 			{
 				GameObject cam = Child(userCams, c);
 				cam.AddComponent<Camera>();
+				// The image effect that PlayerOptions.SetBloom switches, found by name.
+				cam.AddComponent<BloomAndLensFlares>();
 				cam.tag = "Camera";
 			}
 			Child(Child(cameras, "HELPERS"), "Head");
