@@ -131,16 +131,16 @@ namespace Tests
 				const string tree = "tree CAMERAS/UserCams";
 				// No calibration file: CabCalib's two default mappings, the cabinet's and the backglass's.
 				string first = run.Run(args, "wait 40", tree, "quit");
-				Assert.Contains("CameraCAB [Camera, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0) rect (0, 576, 256, 192)", first);
-				Assert.Contains("CameraTRANS [Camera, AsymetricFrustrum] at (0, 0, 0) angles (0, 0, 0) rect (512, 576, 512, 192)", first);
+				Assert.Contains("CameraCAB [Camera, BloomAndLensFlares, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0) rect (0, 576, 256, 192)", first);
+				Assert.Contains("CameraTRANS [Camera, BloomAndLensFlares, AsymetricFrustrum] at (0, 0, 0) angles (0, 0, 0) rect (512, 576, 512, 192)", first);
 				// A saved calibration (screen corners in GUI coordinates) is what the next start maps.
 				run.Write("Config/CabCalibration.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<CabCalibration>\n"
 					+ "  <vw2smapping name=\"Cabinet\" cam=\"CameraCAB\">\n    <topleft>\n      <screenpos>100,50</screenpos>\n    </topleft>\n"
 					+ "    <bottomright>\n      <screenpos>600,700</screenpos>\n    </bottomright>\n    <realsize>900,1200</realsize>\n"
 					+ "    <stretch>Full</stretch>\n  </vw2smapping>\n</CabCalibration>\n");
 				string second = run.Run(args, Then(open, tree, "click Calibrate", "wait 2", "screen", "quit"));
-				Assert.Contains("CameraCAB [Camera, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0) rect (100, 68, 500, 650)", second);
-				Assert.Contains("CameraTRANS [Camera] ", second);
+				Assert.Contains("CameraCAB [Camera, BloomAndLensFlares, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0) rect (100, 68, 500, 650)", second);
+				Assert.Contains("CameraTRANS [Camera, BloomAndLensFlares] ", second);
 				Assert.Contains("TextField = \"900\"", second);				// the real width, in the calibration's field
 			}
 		}
@@ -196,9 +196,9 @@ namespace Tests
 				// The Cab Options sliders: line 19 the head's depth (z), 21 its height (y).
 				string[] open = CabOptions(run, out args);
 				string output = run.Run(args, Then(open, tree, "screen", "set 19 30", "set 21 -20", "wait 2", tree, "quit"));
-				Assert.Contains("CameraCAB [Camera, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0)", output);
-				Assert.Contains("CameraCAB [Camera, AsymetricFrustrum] at (0, -20, 30) angles (281.71, 0, 0)", output);
-				Assert.Contains("CameraTRANS [Camera, AsymetricFrustrum] at (0, -20, 30) ", output);
+				Assert.Contains("CameraCAB [Camera, BloomAndLensFlares, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0)", output);
+				Assert.Contains("CameraCAB [Camera, BloomAndLensFlares, AsymetricFrustrum] at (0, -20, 30) angles (281.71, 0, 0)", output);
+				Assert.Contains("CameraTRANS [Camera, BloomAndLensFlares, AsymetricFrustrum] at (0, -20, 30) ", output);
 			}
 		}
 

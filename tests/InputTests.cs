@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using Xunit;
+using static Tests.PlayerRun;
 
 namespace Tests
 {
@@ -33,12 +33,7 @@ namespace Tests
 					File.Copy(Path.Combine(s_data, inputXml), run.Path2("Config/input.xml"), true);
 				var outputs = new List<string>();
 				foreach (string[] commands in runs)
-				{
-					var all = new List<string> { "wait 40" };
-					all.AddRange(commands);
-					all.Add("quit");
-					outputs.Add(run.Run("\"" + fpt + "\" /verbose 10", all.ToArray()));
-				}
+					outputs.Add(run.Run("\"" + fpt + "\" /verbose 10", AfterImport(commands)));
 				if (File.Exists(run.Path2("Config/input.xml")))
 					outputs.Add(File.ReadAllText(run.Path2("Config/input.xml")));
 				return outputs.ToArray();
@@ -79,25 +74,15 @@ namespace Tests
 			return int.Parse(lines[i].Substring(0, lines[i].IndexOf('.')));
 		}
 
-		static string[] Steps(params string[][] parts)
-		{
-			return parts.SelectMany(p => p).ToArray();
-		}
-
-		static string[] Press(string key, int frames = 1)
-		{
-			return new[] { "key " + key + " down", "wait " + frames, "key " + key + " up", "wait 2" };
-		}
-
 		/// <summary>
 		/// The editor's steps up to the options of the LeftFlipCommand's first binding: LeftShift while the
 		/// window shows, its slot rebound to A, the RightShift slot left to time out, Z added in the spare
 		/// column.
 		/// </summary>
-		static readonly string[] s_edit = Steps(s_openEditor,
+		static readonly string[] s_edit = Commands(s_openEditor,
 			new[] { "key LeftShift down", "wait 2", "screen", "key LeftShift up", "click LeftShift", "wait 2", "screen" },
-			Press("A"), new[] { "screen", "click RightShift", "wait 250", "screen", "click ", "wait 2" },
-			Press("Z"), new[] { "click +", "wait 2", "screen" });
+			Key("A", 1), new[] { "screen", "click RightShift", "wait 250", "screen", "click ", "wait 2" },
+			Key("Z", 1), new[] { "click +", "wait 2", "screen" });
 
 		[Fact]
 		public void EditorListensAddsSetsOptionsSavesAndTheNextStartLoads()
@@ -110,8 +95,8 @@ namespace Tests
 			int gravity = Number(options, "Label \"Gravity\"", "TextField");
 			int threshold = Number(options, "Label \"Threshold\"", "TextField");
 			string[] outputs = RunInputTable(null,
-				Steps(s_edit, new[] { "set " + sensitivity + " 2", "set " + gravity + " 4", "set " + threshold + " 0.5", "wait 2", "click SAVE", "wait 2" }),
-				Steps(new[] { "key A down", "wait 12", "screen", "wait 18", "screen", "key A up", "wait 2" }, s_openEditor, new[] { "screen" }));
+				Commands(s_edit, new[] { "set " + sensitivity + " 2", "set " + gravity + " 4", "set " + threshold + " 0.5", "wait 2", "click SAVE", "wait 2" }),
+				Commands(new[] { "key A down", "wait 12", "screen", "wait 18", "screen", "key A up", "wait 2" }, s_openEditor, new[] { "screen" }));
 
 			Assert.Contains("\"flipper LeftFlipper: type 0 on False\"", s[1]);
 			Assert.Contains("\"input enabled False\"", s[1]);
@@ -188,7 +173,7 @@ namespace Tests
 
 		/// <summary>devices.xml: a joystick axis, hat and button, and a ComAxis on COM4.</summary>
 		static readonly Lazy<string> s_devices = new Lazy<string>(() => RunInputTable("devices.xml",
-			Steps(new[] { "screen", "tree TABLE" }, s_openEditor, new[] { "screen" }))[0]);
+			Commands(new[] { "screen", "tree TABLE" }, s_openEditor, new[] { "screen" }))[0]);
 
 		[Fact]
 		public void JoystickBindingsFindNoJoystick()

@@ -148,10 +148,11 @@ namespace Tests
 				string defaults = File.ReadAllText(run.Path2("Config/options.ui.puo"));
 				string table = Table(run);
 				string output = run.Run(table, AfterImport(
-					Key("O", 1), "screen",
+					Key("O", 1), "screen", "set 42 0.25", "wait 2",
 					"click Lamps", "click Solenoids", "click GI", "click Playfield reflection", "click Front glass reflection",
+					// Cabinet shows the cab options group above the volume slider, which is why that is set first.
 					"click Cabinet", "click Ball trail", "click DOF", "click Nudge debug", "click Complex flippers",
-					"set 42 0.25", "wait 2", "click Save Options", "wait 2"));
+					"wait 2", "click Save Options", "wait 2"));
 				Assert.Contains("\n42. HorizontalSlider = 1 (0..1)\n", Screens(output)[0]);
 				Assert.Contains("probe lamp=True solenoid=True gi=True pfRefl=True fgRefl=True cam=Camera cab=False trail=True volume=1 dof=False nudgeDebug=False complex=True ", output);
 				Assert.StartsWith("probe lamp=False solenoid=False gi=False pfRefl=False fgRefl=False cam=CameraCAB cab=True trail=False volume=0.25 dof=True nudgeDebug=True complex=False ", LastProbe(output));

@@ -1,10 +1,10 @@
 // Issue 9, table script and play: the sample table tests/data/play1 with the table scripts of tests/data/script1,
 // through Player.exe.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.PlayerRun;
 
 namespace Tests
 {
@@ -17,34 +17,10 @@ namespace Tests
 		/// </summary>
 		static string Play(PlayerRun r, string script, params string[] commands)
 		{
-			string fpt = r.InstallTable("play1");
-			r.Write("tables/play1/Script.cs", script);
-			var all = new List<string> { "wait 40" };
-			all.AddRange(commands);
-			all.Add("quit");
-			return r.Run("\"" + fpt + "\" /verbose 10", all.ToArray());
+			return r.Run("\"" + r.InstallTable("play1", script) + "\" /verbose 10", AfterImport(commands));
 		}
 
 		static string Sample { get { return File.ReadAllText(Path.Combine(s_scripts, "Script.cs")); } }
-
-		/// <summary>Presses and releases a key.</summary>
-		static string[] Key(string key, int frames = 2)
-		{
-			return new[] { "key " + key + " down", "wait " + frames, "key " + key + " up", "wait 2" };
-		}
-
-		static string[] Join(params object[] parts)
-		{
-			var all = new List<string>();
-			foreach (object p in parts)
-			{
-				if (p is string[] a)
-					all.AddRange(a);
-				else
-					all.Add((string)p);
-			}
-			return all.ToArray();
-		}
 
 		/// <summary>Each part is found after the one before.</summary>
 		static void InOrder(string output, params string[] parts)
@@ -75,7 +51,7 @@ namespace Tests
 			{
 				using (var r = new PlayerRun())
 				{
-					Output = Play(r, Sample, Join(Key("Alpha1"), "wait 30",
+					Output = Play(r, Sample, Commands(Key("Alpha1"), "wait 30",
 						"touch TABLE/Playfield/Triggers/Trigger1", "wait 2",
 						"touch TABLE/Playfield/LeafTargets/Target1/Target1_animated", "wait 10",
 						"touch TABLE/Playfield/DropTargets/DropTarget1-1", "wait 10",
@@ -98,7 +74,7 @@ namespace Tests
 				using (var r = new PlayerRun())
 				{
 					Output = Play(r, File.ReadAllText(Path.Combine(s_scripts, "Probe.cs")),
-						Join(Key("LeftShift", 10), Key("Return", 10), Key("LeftArrow", 10), "wait 20"));
+						Commands(Key("LeftShift", 10), Key("Return", 10), Key("LeftArrow", 10), "wait 20"));
 				}
 			}
 		}
@@ -121,7 +97,7 @@ namespace Tests
 				r.Write("Config/input.xml", "<InputActions><action name=\"StartCommand\" type=\"Binary\" inverted=\"false\" speed=\"Fast\">"
 					+ "<couple><up><activator><type>KeyMouseButton</type><name>S</name><key>S</key></activator></up><down /></couple>"
 					+ "</action></InputActions>");
-				string output = Play(r, Sample, Join(Key("Alpha1"), Key("S"), "tree TABLE"));
+				string output = Play(r, Sample, Commands(Key("Alpha1"), Key("S"), "tree TABLE"));
 				InOrder(output, "Compilation successful", "input file loading =", "Script: ready, 61 actions, driver BxDriver_sam, nudge True",
 					"Script: switch 16 True", "TABLE [", "SampleTable, BxInputEditor, BxNudge");
 				Assert.Equal(1, Count(output, "Script: switch 16 True"));
@@ -139,7 +115,7 @@ namespace Tests
 			using (var r = new PlayerRun())
 			{
 				r.Write("tables/play1/instructions/rules.txt", "Hit the bumper.\n");
-				string output = Play(r, Sample, Join(Key("LeftShift"), Key("RightShift"), Key("Alpha1"), Key("Alpha3"), Key("Alpha4"),
+				string output = Play(r, Sample, Commands(Key("LeftShift"), Key("RightShift"), Key("Alpha1"), Key("Alpha3"), Key("Alpha4"),
 					Key("Alpha5"), Key("Backslash"), Key("Escape"), "screen", Key("Escape"), Key("O"), "screen", Key("O"),
 					Key("I"), "screen", Key("I"), Key("C"), Key("F"), Key("Tab", 5), "key End down", "wait 5", "tree TABLE"));
 				InOrder(output, "Switch 84 turned ON", "action LeftFlipCommand True, LeftFlipper motor 1E+07/5000",
@@ -196,7 +172,7 @@ namespace Tests
 		{
 			using (var r = new PlayerRun())
 			{
-				string output = Play(r, Sample, Join(Key("Alpha1"), "wait 30", "touch TABLE/Playfield/Triggers/Trigger1",
+				string output = Play(r, Sample, Commands(Key("Alpha1"), "wait 30", "touch TABLE/Playfield/Triggers/Trigger1",
 					Key("LeftArrow", 10), "wait 10", Key("F3"), "touch TABLE/Playfield/Triggers/Trigger1"));
 				// The nudge moves TABLE sideways; crossing the threshold raises Tilt, which the driver passes to switch -7.
 				Assert.Matches(@"action Tilt True, TABLE at \([1-9][0-9.]*, 0\.0, 0\.0\)", output);
@@ -216,7 +192,7 @@ namespace Tests
 				File.WriteAllText(r.Path2("Config/options.ui.puo"), File.ReadAllText(r.Path2("Config/options.ui.puo"))
 					.Replace("<CheckBoxes>", "<CheckBoxes><checkbox name=\"dofCB\">true</checkbox>"));
 				r.Write("tables/play1/Script.cs", Sample);
-				string output = r.Run("\"" + fpt + "\" /verbose 10", Join("wait 40", Key("Alpha1"), "wait 30",
+				string output = r.Run("\"" + fpt + "\" /verbose 10", Commands("wait 40", Key("Alpha1"), "wait 30",
 					"touch TABLE/Playfield/Triggers/Trigger1", "wait 5", "quit"));
 				Assert.Contains("DOF True", output);
 				InOrder(File.ReadAllText(r.Path2("DirectOutput.log")), "Init config=", "Data W16=1", "Data S1=1", "Data W16=0",

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Xunit;
+using static Tests.PlayerRun;
 
 namespace Tests
 {
@@ -28,10 +29,7 @@ namespace Tests
 				Copy("theme.wav", "tmp/table.grab/theme.wav", run);
 				Copy("chime.wav", "tables/table1/sounds/mylib.fpl.grab/chime.wav", run);
 				Copy("Script.cs", "tables/table1/Script.cs", run);
-				var all = new List<string> { "wait 40" };
-				all.AddRange(commands);
-				all.Add("quit");
-				return run.Run("\"" + fpt + "\" /verbose 10", all.ToArray());
+				return run.Run("\"" + fpt + "\" /verbose 10", AfterImport(commands));
 			}
 		}
 

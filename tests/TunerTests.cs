@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
+using static Tests.PlayerRun;
 
 namespace Tests
 {
@@ -12,32 +13,7 @@ namespace Tests
 	{
 		const string Red = " (background RGBA(1.000, 0.000, 0.000, 1.000))";
 
-		static string Install(PlayerRun run)
-		{
-			string fpt = run.InstallTable("play1");
-			run.Write("tables/play1/Script.cs", File.ReadAllText(CameraTests.Data("tuner/Script.cs")));
-			return "\"" + fpt + "\" /editor /verbose 10";
-		}
-
-		static string[] Key(string key, int frames = 2)
-		{
-			return new[] { "key " + key + " down", "wait " + frames, "key " + key + " up", "wait 2" };
-		}
-
-		/// <summary>The import, then the commands (strings or arrays of them), then quit.</summary>
-		static string[] Commands(params object[] parts)
-		{
-			var all = new List<string> { "wait 40" };
-			foreach (object p in parts)
-			{
-				if (p is string[] a)
-					all.AddRange(a);
-				else
-					all.Add((string)p);
-			}
-			all.Add("quit");
-			return all.ToArray();
-		}
+		static string Install(PlayerRun run) => "\"" + run.InstallTable("play1", File.ReadAllText(CameraTests.Data("tuner/Script.cs"))) + "\" /editor /verbose 10";
 
 		/// <summary>Esc shows the main menu; its button opens the panel.</summary>
 		static string[] Open(string button)
@@ -46,16 +22,6 @@ namespace Tests
 			c.Add("click " + button);
 			c.Add("wait 2");
 			return c.ToArray();
-		}
-
-		/// <summary>The text of each `screen` of the run.</summary>
-		static string[] Screens(string output)
-		{
-			MatchCollection m = Regex.Matches(output, @"--- screen\n(.*?)\n---", RegexOptions.Singleline);
-			string[] s = new string[m.Count];
-			for (int i = 0; i < s.Length; i++)
-				s[i] = m[i].Groups[1].Value;
-			return s;
 		}
 
 		static string[] Forces(string output)
@@ -88,10 +54,10 @@ namespace Tests
 			{
 				string args = Install(run);
 				// A ball out of the kicker (start key) gives the ball's panel; the ball is edited in two frames.
-				string output = run.Run(args, Commands(Key("Alpha1"), "wait 30", FlipperPhysics("Physics Rubber(Clone)"),
+				string output = run.Run(args, AfterImport(Key("Alpha1"), "wait 30", FlipperPhysics("Physics Rubber(Clone)"),
 					"set 45 0.8", "click >", "set 60 0.9", "set 68 5", "wait 2", "set 60 0.7", "wait 2",
 					"click Save Collider Physics", "wait 2", "screen"));
-				string[] s = Screens(output);
+				List<string> s = Screens(output);
 				Assert.Contains("45. HorizontalSlider = 0.5 (0..1)", s[0]);
 				Assert.Contains("Box \"Ball Physics (Default (Instance))\"", s[0]);
 				Assert.Contains("41. Box \"Collider Physics Editor (2)\"", s[1]);
@@ -106,7 +72,7 @@ namespace Tests
 				// about, and still counts): the collider and the ball, with no ball in play yet.
 				run.Write("tables/play1/modified_physics.xml", file.Replace("<PhysicMaterials>",
 					"<PhysicMaterials>\n  <physicMaterial path=\"/TABLE/Gone\">\n    <bounciness>1</bounciness>\n  </physicMaterial>"));
-				output = run.Run(args, Commands(FlipperPhysics("Physics Rubber(Clone)(Clone)")));
+				output = run.Run(args, AfterImport(FlipperPhysics("Physics Rubber(Clone)(Clone)")));
 				Assert.Contains("Object not found while looking for collider: /TABLE/Gone", output);
 				s = Screens(output);
 				Assert.Contains("41. Box \"Collider Physics Editor (3)\"", s[0]);
@@ -127,9 +93,9 @@ namespace Tests
 				run.Write("tables/play1/GlobalPhysics.xml", "<GlobalPhysics>\n  <g_FlipperForceMultiplier>1500</g_FlipperForceMultiplier>\n"
 					+ "  <g_Unknown>3</g_Unknown>\n</GlobalPhysics>\n");
 				// Line 25: g_FlipperForceMultiplier, 69: g_BallMass, 77: g_TimeScale.
-				string output = run.Run(args, Commands(Open("Physics"), "screen", "set 25 1200", "set 69 2", "wait 2",
+				string output = run.Run(args, AfterImport(Open("Physics"), "screen", "set 25 1200", "set 69 2", "wait 2",
 					Key("LeftShift", 5), "click Save", "wait 2", "set 25 700", "wait 2", "screen", "click Reload", "wait 2", "screen"));
-				string[] s = Screens(output);
+				List<string> s = Screens(output);
 				Assert.Contains("15. Box \"Physics Tuner\"", s[0]);
 				Assert.Contains("25. TextField = \"1500\"", s[0]);		// the table's file over the config's 1000
 				Assert.Contains("77. TextField = \"200\"", s[0]);		// the config's
@@ -153,7 +119,7 @@ namespace Tests
 			using (var run = new PlayerRun())
 			{
 				// Start lights lamp 1, GI 0 (level 4 of 8) and solenoid 3; the left flipper key holds switch 84.
-				string output = run.Run(Install(run), Commands(Key("Alpha1"), "wait 5", "key LeftShift down", "wait 3",
+				string output = run.Run(Install(run), AfterImport(Key("Alpha1"), "wait 5", "key LeftShift down", "wait 3",
 					Open("Slots"), "click Show unassigned Lamps", "wait 2", "screen"));
 				string s = Screens(output)[0];
 				Assert.Contains("15. Box \"Slot Explorer\"", s);
@@ -173,10 +139,10 @@ namespace Tests
 			{
 				string args = Install(run);
 				// The curve's points need the mouse; its bounds are text fields once E is on (line 37: y max).
-				string output = run.Run(args, Commands(Open("Curves"), "click Flipper Force/Stroke", "wait 2",
+				string output = run.Run(args, AfterImport(Open("Curves"), "click Flipper Force/Stroke", "wait 2",
 					"click E", "wait 2", "screen", "set 37 0.5", "wait 2", "click Save", "wait 2",
 					"set 37 2", "wait 2", "click Reload", "wait 2", "screen"));
-				string[] s = Screens(output);
+				List<string> s = Screens(output);
 				Assert.Contains("21. Toggle \"Flipper Force/Stroke\" = on", s[0]);
 				Assert.Contains("37. TextField = \"1\"", s[0]);
 				// Each physics step the force is strength 5 x 1000 x 5 x the stroke curve x 0.5: the flat curve, its top
@@ -189,7 +155,7 @@ namespace Tests
 				Assert.Equal(4, Regex.Matches(saved, "<function ").Count);
 
 				// The next start loads the saved library: the flipper has the halved force from its first step.
-				output = run.Run(args, Commands("wait 5"));
+				output = run.Run(args, AfterImport("wait 5"));
 				Assert.Equal(new[] { "5000", "6250" }, Forces(output));
 			}
 		}
@@ -200,9 +166,9 @@ namespace Tests
 			using (var run = new PlayerRun())
 			{
 				// G makes the probe feed the flipper force to DebugCurves and turn its plot on.
-				string output = run.Run(Install(run), Commands(Open("Memory"), "click Count objects", "wait 2", "screen",
+				string output = run.Run(Install(run), AfterImport(Open("Memory"), "click Count objects", "wait 2", "screen",
 					Key("Alpha1"), "wait 5", "click Count objects", "wait 2", "screen", Key("G"), "wait 2", "screen", "tree DebugCurves"));
-				string[] s = Screens(output);
+				List<string> s = Screens(output);
 				Assert.Contains("15. Box \"Memory Monitor\"", s[0]);
 				Assert.Matches(@"17\. Label ""Objects: \d+   Managed heap: \d+ MB""", s[0]);
 				Assert.Contains("Label \"GameObject\"\n19. Label \"", s[0]);
