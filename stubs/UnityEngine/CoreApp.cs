@@ -275,20 +275,15 @@ namespace UnityEngine
 
 		public static string dataPath { get { return s_dataPath; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
-		public static bool isEditor { get { return false; } }
 		public static bool runInBackground { get; set; }
 		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
-		public static int loadedLevel { get { return Host.s_loadedLevel; } }
 		public static string loadedLevelName { get { return Host.s_loadedLevelName; } }
-		public static int levelCount { get { return Host.LevelCount; } }
 
 		/// <summary>Quits at the end of the frame, after OnApplicationQuit.</summary>
 		public static void Quit() { Host.RequestQuit(); }
 
 		// A level is loaded at the end of the frame.
 		public static void LoadLevel(int index) { Host.QueueLoad(index, index.ToString(), false); }
-		public static void LoadLevel(string name) { Host.QueueLoad(Host.LevelIndex(name), name, false); }
-		public static void LoadLevelAdditive(int index) { Host.QueueLoad(index, index.ToString(), true); }
 		public static void LoadLevelAdditive(string name) { Host.QueueLoad(Host.LevelIndex(name), name, true); }
 	}
 
@@ -319,19 +314,9 @@ namespace UnityEngine
 			s_queue.Clear();
 		}
 
-		internal static void Reset()
-		{
-			s_queue.Clear();
-			s_held.Clear();
-			s_down.Clear();
-			s_up.Clear();
-		}
-
 		public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
 		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
-		public static bool anyKey { get { return s_held.Count > 0; } }
-		public static bool anyKeyDown { get { return s_down.Count > 0; } }
 
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
@@ -339,7 +324,6 @@ namespace UnityEngine
 
 		/// <summary>Axes (mouse, joystick) have no device here and stay at 0.</summary>
 		public static float GetAxis(string axisName) { return 0f; }
-		public static float GetAxisRaw(string axisName) { return 0f; }
 
 		/// <summary>There is no mouse: it stays at the bottom left corner.</summary>
 		public static Vector3 mousePosition { get { return new Vector3(0f, 0f, 0f); } }
@@ -355,7 +339,7 @@ namespace UnityEngine
 	/// <summary>A window of 1024x768 that is never shown.</summary>
 	public sealed class Screen
 	{
-		static int s_width = 1024, s_height = 768, s_refresh = 60;
+		static int s_width = 1024, s_height = 768;
 
 		public static int width { get { return s_width; } }
 		public static int height { get { return s_height; } }
@@ -373,16 +357,10 @@ namespace UnityEngine
 			}
 		}
 
-		public static Resolution currentResolution { get { return new Resolution { width = s_width, height = s_height, refreshRate = s_refresh }; } }
-
-		public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
-
 		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
 		{
 			s_width = width;
 			s_height = height;
-			if (preferredRefreshRate > 0)
-				s_refresh = preferredRefreshRate;
 			fullScreen = fullscreen;
 		}
 	}
@@ -435,33 +413,19 @@ namespace UnityEngine
 		}
 
 		public static void SetInt(string key, int value) { Prefs[key] = value; }
-		public static void SetFloat(string key, float value) { Prefs[key] = value; }
 		public static void SetString(string key, string value) { Prefs[key] = value ?? string.Empty; }
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
 		{
 			object v;
 			return Prefs.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
 		}
 
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
-		{
-			object v;
-			return Prefs.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
-		}
-
-		public static string GetString(string key) { return GetString(key, string.Empty); }
 		public static string GetString(string key, string defaultValue)
 		{
 			object v;
 			return Prefs.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
 		}
-
-		public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { Prefs.Remove(key); }
-		public static void DeleteAll() { Prefs.Clear(); }
 
 		public static void Save()
 		{
@@ -632,24 +596,12 @@ namespace UnityEngine
 	/// <summary>Logs to stdout (Log) and stderr (warnings, errors, exceptions); nothing is drawn.</summary>
 	public sealed class Debug
 	{
-		public static bool isDebugBuild { get { return false; } }
-
 		public static void Log(object message) { Console.Out.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
 
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	/// <summary>
@@ -659,14 +611,12 @@ namespace UnityEngine
 	/// </summary>
 	public sealed partial class WWW
 	{
-		string m_url;
 		string m_path;
 		byte[] m_bytes;
 		string m_error;
 
 		public WWW(string url)
 		{
-			m_url = url;
 			if (url == null || !url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
 			{
 				m_error = "Unsupported URL (only file:// is read here): " + url;
@@ -691,7 +641,6 @@ namespace UnityEngine
 
 		public void Dispose() { }
 
-		public string url { get { return m_url; } }
 		// The engine reads in the background: the first look at isDone finds the read under way (a
 		// loop that yields shows its progress for a frame), every later look finds it done.
 		bool m_looked;
@@ -699,19 +648,7 @@ namespace UnityEngine
 		public float progress { get { return m_looked ? 1f : 0f; } }
 		public string error { get { return m_error; } }
 		public ThreadPriority threadPriority { get; set; } = ThreadPriority.Normal;
-		public byte[] bytes { get { return m_bytes ?? new byte[0]; } }
-		public string text { get { return m_bytes == null ? string.Empty : System.Text.Encoding.UTF8.GetString(m_bytes); } }
 		public AssetBundle assetBundle { get { return null; } }
-
-		public Texture2D texture
-		{
-			get
-			{
-				Texture2D t = new Texture2D(2, 2);
-				LoadImageIntoTexture(t);
-				return t;
-			}
-		}
 
 		public void LoadImageIntoTexture(Texture2D tex)
 		{
@@ -720,8 +657,6 @@ namespace UnityEngine
 			if (!tex.LoadImage(m_bytes) && m_error == null)
 				m_error = "Cannot decode the image " + m_path;
 		}
-
-		public AudioClip GetAudioClip(bool threeD) { return GetAudioClip(threeD, false); }
 
 		public AudioClip GetAudioClip(bool threeD, bool stream)
 		{
@@ -734,7 +669,6 @@ namespace UnityEngine
 	public partial class AssetBundle
 	{
 		public Object[] LoadAll() { return new Object[0]; }
-		public Object Load(string name) { return null; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 }

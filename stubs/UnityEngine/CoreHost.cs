@@ -29,9 +29,6 @@ namespace UnityEngine
 	public partial class AsyncOperation
 	{
 		public bool isDone { get; internal set; } = true;
-		public float progress { get { return isDone ? 1f : 0f; } }
-		public int priority { get; set; }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	public static class Time
@@ -46,11 +43,8 @@ namespace UnityEngine
 
 		public static float time { get { return s_inFixed ? s_fixedTime : s_time; } }
 		public static float deltaTime { get { return s_inFixed ? s_fixedDeltaTime : s_deltaTime; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float fixedTime { get { return s_fixedTime; } }
 		public static float timeSinceLevelLoad { get { return s_timeSinceLevelLoad; } }
 		public static float realtimeSinceStartup { get { return s_realtime; } }
-		public static int frameCount { get { return s_frameCount; } }
 
 		public static float timeScale
 		{
@@ -128,13 +122,10 @@ namespace UnityEngine
 		static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
 		static bool s_quitRequested;
 		static bool s_quit;
-		internal static int s_loadedLevel = -1;
 		internal static string s_loadedLevelName = string.Empty;
 
 		/// <summary>The arguments given to Start.</summary>
 		public static string[] CommandLine { get; private set; } = new string[0];
-
-		public static bool Quitting { get { return s_quitRequested || s_quit; } }
 
 		// ---- Host API ----
 
@@ -277,28 +268,6 @@ namespace UnityEngine
 					return t.m_gameObject;
 			}
 			return null;
-		}
-
-		/// <summary>Destroys every object and forgets levels, timers and the clock (for tests).</summary>
-		public static void Reset()
-		{
-			foreach (GameObject go in s_objects.ToArray())
-			{
-				if (!go.m_destroyed && go.m_transform.m_parent == null)
-					DestroyNow(go);
-			}
-			s_objects.Clear();
-			s_behaviours.Clear();
-			s_levels.Clear();
-			s_destroys.Clear();
-			s_coroutines.Clear();
-			s_invokes.Clear();
-			s_loads.Clear();
-			s_loadedLevel = -1;
-			s_loadedLevelName = string.Empty;
-			s_quit = s_quitRequested = false;
-			Time.Reset();
-			Input.Reset();
 		}
 
 		/// <summary>The enabled, started behaviours on active objects, in creation order.</summary>
@@ -832,8 +801,6 @@ namespace UnityEngine
 
 		// ---- Levels ----
 
-		internal static int LevelCount { get { return s_levels.Count; } }
-
 		internal static int LevelIndex(string name)
 		{
 			foreach (KeyValuePair<int, Level> l in s_levels)
@@ -871,7 +838,6 @@ namespace UnityEngine
 					if (!go.m_destroyed && go.m_transform.m_parent == null && !go.m_dontDestroyOnLoad)
 						DestroyNow(go);
 				}
-				s_loadedLevel = index;
 				s_loadedLevelName = level.m_name;
 				Time.s_timeSinceLevelLoad = 0f;
 			}

@@ -171,9 +171,6 @@ namespace UnityEngine
 
 		public static void Label(Rect position, string text) { DoLabel(position, Content(text), null); }
 		public static void Label(Rect position, string text, GUIStyle style) { DoLabel(position, Content(text), style); }
-		public static void Label(Rect position, Texture image) { DoLabel(position, Content(image), null); }
-		public static void Label(Rect position, GUIContent content) { DoLabel(position, content, null); }
-		public static void Label(Rect position, GUIContent content, GUIStyle style) { DoLabel(position, content, style); }
 
 		internal static void DoLabel(Rect position, GUIContent content, GUIStyle style)
 		{
@@ -182,9 +179,6 @@ namespace UnityEngine
 
 		public static void Box(Rect position, string text) { DoBox(position, Content(text), null); }
 		public static void Box(Rect position, string text, GUIStyle style) { DoBox(position, Content(text), style); }
-		public static void Box(Rect position, Texture image) { DoBox(position, Content(image), null); }
-		public static void Box(Rect position, GUIContent content) { DoBox(position, content, null); }
-		public static void Box(Rect position, GUIContent content, GUIStyle style) { DoBox(position, content, style); }
 
 		internal static void DoBox(Rect position, GUIContent content, GUIStyle style)
 		{
@@ -193,8 +187,6 @@ namespace UnityEngine
 
 		public static void DrawTexture(Rect position, Texture image) { DoTexture(image); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { DoTexture(image); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { DoTexture(image); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect) { DoTexture(image); }
 
 		static void DoTexture(Texture image)
 		{
@@ -206,11 +198,6 @@ namespace UnityEngine
 		// ---- Buttons and toggles: a pending `click` with their text makes them act once.
 
 		public static bool Button(Rect position, string text) { return DoButton(position, Content(text), null); }
-		public static bool Button(Rect position, string text, GUIStyle style) { return DoButton(position, Content(text), style); }
-		public static bool Button(Rect position, Texture image) { return DoButton(position, Content(image), null); }
-		public static bool Button(Rect position, Texture image, GUIStyle style) { return DoButton(position, Content(image), style); }
-		public static bool Button(Rect position, GUIContent content) { return DoButton(position, content, null); }
-		public static bool Button(Rect position, GUIContent content, GUIStyle style) { return DoButton(position, content, style); }
 
 		internal static bool DoButton(Rect position, GUIContent content, GUIStyle style)
 		{
@@ -249,12 +236,7 @@ namespace UnityEngine
 		// ---- Text
 
 		public static string TextField(Rect position, string text) { return DoText("TextField", text, -1); }
-		public static string TextField(Rect position, string text, int maxLength) { return DoText("TextField", text, maxLength); }
-		public static string TextField(Rect position, string text, GUIStyle style) { return DoText("TextField", text, -1); }
-		public static string TextField(Rect position, string text, int maxLength, GUIStyle style) { return DoText("TextField", text, maxLength); }
 		public static string TextArea(Rect position, string text) { return DoText("TextArea", text, -1); }
-		public static string TextArea(Rect position, string text, int maxLength) { return DoText("TextArea", text, maxLength); }
-		public static string TextArea(Rect position, string text, GUIStyle style) { return DoText("TextArea", text, -1); }
 
 		internal static string DoText(string kind, string text, int maxLength)
 		{
@@ -297,10 +279,7 @@ namespace UnityEngine
 
 		// ---- Grids: a `click` with a cell's text selects that cell.
 
-		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount) { return DoGrid("SelectionGrid", selected, GUIRecord.Contents(texts)); }
 		public static int SelectionGrid(Rect position, int selected, Texture[] images, int xCount) { return DoGrid("SelectionGrid", selected, GUIRecord.Contents(images)); }
-		public static int SelectionGrid(Rect position, int selected, GUIContent[] content, int xCount) { return DoGrid("SelectionGrid", selected, content); }
-		public static int SelectionGrid(Rect position, int selected, string[] texts, int xCount, GUIStyle style) { return DoGrid("SelectionGrid", selected, GUIRecord.Contents(texts)); }
 
 		internal static int DoGrid(string kind, int selected, GUIContent[] cells)
 		{
@@ -332,8 +311,6 @@ namespace UnityEngine
 		// ---- Windows: the function runs at once, inside the window's area.
 
 		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text) { return DoWindow(id, clientRect, func, Content(text), null, false); }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, string text, GUIStyle style) { return DoWindow(id, clientRect, func, Content(text), style, false); }
-		public static Rect Window(int id, Rect clientRect, WindowFunction func, GUIContent content) { return DoWindow(id, clientRect, func, content, null, false); }
 
 		internal static Rect DoWindow(int id, Rect clientRect, WindowFunction func, GUIContent title, GUIStyle style, bool layout)
 		{
@@ -364,7 +341,6 @@ namespace UnityEngine
 			return content;
 		}
 
-		public static void DragWindow() { }
 		public static void DragWindow(Rect position) { }
 		public static void BringWindowToFront(int windowID) { }
 	}

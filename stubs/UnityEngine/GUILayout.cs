@@ -244,9 +244,6 @@ namespace UnityEngine
 
 		public static void Label(string text, params GUILayoutOption[] options) { DoLabel(GUI.Content(text), null, options); }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { DoLabel(GUI.Content(text), style, options); }
-		public static void Label(Texture image, params GUILayoutOption[] options) { DoLabel(GUI.Content(image), null, options); }
-		public static void Label(GUIContent content, params GUILayoutOption[] options) { DoLabel(content, null, options); }
-		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { DoLabel(content, style, options); }
 
 		static void DoLabel(GUIContent content, GUIStyle style, GUILayoutOption[] options)
 		{
@@ -254,9 +251,6 @@ namespace UnityEngine
 		}
 
 		public static void Box(string text, params GUILayoutOption[] options) { DoBox(GUI.Content(text), null, options); }
-		public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { DoBox(GUI.Content(text), style, options); }
-		public static void Box(Texture image, params GUILayoutOption[] options) { DoBox(GUI.Content(image), null, options); }
-		public static void Box(GUIContent content, params GUILayoutOption[] options) { DoBox(content, null, options); }
 
 		static void DoBox(GUIContent content, GUIStyle style, GUILayoutOption[] options)
 		{
@@ -266,7 +260,6 @@ namespace UnityEngine
 		public static bool Button(string text, params GUILayoutOption[] options) { return DoButton(GUI.Content(text), null, options); }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return DoButton(GUI.Content(text), style, options); }
 		public static bool Button(Texture image, params GUILayoutOption[] options) { return DoButton(GUI.Content(image), null, options); }
-		public static bool Button(Texture image, GUIStyle style, params GUILayoutOption[] options) { return DoButton(GUI.Content(image), style, options); }
 		public static bool Button(GUIContent content, params GUILayoutOption[] options) { return DoButton(content, null, options); }
 		public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { return DoButton(content, style, options); }
 
@@ -276,8 +269,6 @@ namespace UnityEngine
 		}
 
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return DoToggle(value, GUI.Content(text), null, options); }
-		public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return DoToggle(value, GUI.Content(text), style, options); }
-		public static bool Toggle(bool value, GUIContent content, params GUILayoutOption[] options) { return DoToggle(value, content, null, options); }
 
 		static bool DoToggle(bool value, GUIContent content, GUIStyle style, GUILayoutOption[] options)
 		{
@@ -286,9 +277,7 @@ namespace UnityEngine
 
 		public static string TextField(string text, params GUILayoutOption[] options) { return DoText("TextField", text, -1, options); }
 		public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return DoText("TextField", text, maxLength, options); }
-		public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return DoText("TextField", text, -1, options); }
 		public static string TextArea(string text, params GUILayoutOption[] options) { return DoText("TextArea", text, -1, options); }
-		public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return DoText("TextArea", text, -1, options); }
 
 		static string DoText(string kind, string text, int maxLength, GUILayoutOption[] options)
 		{
@@ -308,21 +297,14 @@ namespace UnityEngine
 			return GUI.DoSlider("VerticalSlider", value, topValue, bottomValue);
 		}
 
-		public static int SelectionGrid(int selected, string[] texts, int xCount, params GUILayoutOption[] options) { return DoGrid(selected, GUIRecord.Contents(texts), xCount, options); }
 		public static int SelectionGrid(int selected, string[] texts, int xCount, GUIStyle style, params GUILayoutOption[] options) { return DoGrid(selected, GUIRecord.Contents(texts), xCount, options); }
 		public static int SelectionGrid(int selected, Texture[] images, int xCount, params GUILayoutOption[] options) { return DoGrid(selected, GUIRecord.Contents(images), xCount, options); }
-		public static int SelectionGrid(int selected, GUIContent[] content, int xCount, params GUILayoutOption[] options) { return DoGrid(selected, content, xCount, options); }
 
 		static int DoGrid(int selected, GUIContent[] cells, int xCount, GUILayoutOption[] options)
 		{
 			int rows = xCount > 0 ? (cells.Length + xCount - 1) / xCount : 1;
 			GUILayoutState.GetRect(100 * Math.Max(1, xCount), GUILayoutState.c_lineHeight * Math.Max(1, rows), options);
 			return GUI.DoGrid("SelectionGrid", selected, cells);
-		}
-
-		public static void Space(float pixels)
-		{
-			GUILayoutState.Top.m_cursor += pixels;
 		}
 
 		public static void FlexibleSpace() { }

@@ -121,23 +121,11 @@ namespace UnityEngine
 	{
 		public string text = string.Empty;
 		public Texture image;
-		public string tooltip = string.Empty;
-
-		public static GUIContent none = new GUIContent();
 
 		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
 		public GUIContent(Texture image) { this.image = image; }
 		public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
-		public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
-		public GUIContent(GUIContent src)
-		{
-			if (src == null)
-				return;
-			text = src.text;
-			image = src.image;
-			tooltip = src.tooltip;
-		}
 	}
 
 	public partial class GUISkin

@@ -115,6 +115,5 @@ namespace UnityEngine
 		public float spotAngle { get; set; } = 30f;
 		public LightShadows shadows { get; set; }
 		public LightRenderMode renderMode { get; set; }
-		public int cullingMask { get; set; } = -1;
 	}
 }

@@ -109,7 +109,6 @@ namespace UnityEngine
 		public void Apply() { }
 
 		// The engine leaves the contents undefined after a resize: here they start cleared.
-		public bool Resize(int width, int height) { Alloc(width, height, m_format, m_mipmap); return true; }
 		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { Alloc(width, height, format, hasMipMap); return true; }
 
 		// PNG loads as ARGB32, JPG (and the other formats) as RGB24, as the engine does; the size follows the image.
@@ -169,17 +168,13 @@ namespace UnityEngine
 	public partial class Cubemap
 	{
 		Color[][] m_faces = new Color[6][];
-		TextureFormat m_format;
 
 		public Cubemap(int size, TextureFormat format, bool mipmap)
 		{
 			m_width = m_height = size;
-			m_format = format;
 			for (int i = 0; i < 6; i++) m_faces[i] = new Color[size * size];
 			name = "";
 		}
-
-		public TextureFormat format { get { return m_format; } }
 
 		public void SetPixels(Color[] colors, CubemapFace face) { SetPixels(colors, face, 0); }
 		public void SetPixels(Color[] colors, CubemapFace face, int miplevel)

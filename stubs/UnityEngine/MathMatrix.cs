@@ -66,7 +66,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity
 		{
 			get
@@ -83,15 +82,6 @@ namespace UnityEngine
 			for (int row = 0; row < 4; row++)
 				for (int col = 0; col < 4; col++)
 					r[row, col] = lhs[row, 0] * rhs[0, col] + lhs[row, 1] * rhs[1, col] + lhs[row, 2] * rhs[2, col] + lhs[row, 3] * rhs[3, col];
-			return r;
-		}
-		public static Vector4 operator *(Matrix4x4 lhs, Vector4 v)
-		{
-			Vector4 r;
-			r.x = lhs.m00 * v.x + lhs.m01 * v.y + lhs.m02 * v.z + lhs.m03 * v.w;
-			r.y = lhs.m10 * v.x + lhs.m11 * v.y + lhs.m12 * v.z + lhs.m13 * v.w;
-			r.z = lhs.m20 * v.x + lhs.m21 * v.y + lhs.m22 * v.z + lhs.m23 * v.w;
-			r.w = lhs.m30 * v.x + lhs.m31 * v.y + lhs.m32 * v.z + lhs.m33 * v.w;
 			return r;
 		}
 		public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
@@ -112,9 +102,6 @@ namespace UnityEngine
 		}
 
 		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-		public Vector4 GetRow(int i) { return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]); }
-		public void SetColumn(int i, Vector4 v) { this[0, i] = v.x; this[1, i] = v.y; this[2, i] = v.z; this[3, i] = v.w; }
-		public void SetRow(int i, Vector4 v) { this[i, 0] = v.x; this[i, 1] = v.y; this[i, 2] = v.z; this[i, 3] = v.w; }
 
 		public Vector3 MultiplyPoint(Vector3 v)
 		{
@@ -127,32 +114,6 @@ namespace UnityEngine
 			r.y *= w;
 			r.z *= w;
 			return r;
-		}
-		public Vector3 MultiplyPoint3x4(Vector3 v)
-		{
-			Vector3 r;
-			r.x = m00 * v.x + m01 * v.y + m02 * v.z + m03;
-			r.y = m10 * v.x + m11 * v.y + m12 * v.z + m13;
-			r.z = m20 * v.x + m21 * v.y + m22 * v.z + m23;
-			return r;
-		}
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			Vector3 r;
-			r.x = m00 * v.x + m01 * v.y + m02 * v.z;
-			r.y = m10 * v.x + m11 * v.y + m12 * v.z;
-			r.z = m20 * v.x + m21 * v.y + m22 * v.z;
-			return r;
-		}
-
-		public static Matrix4x4 Scale(Vector3 v)
-		{
-			Matrix4x4 m = new Matrix4x4();
-			m.m00 = v.x;
-			m.m11 = v.y;
-			m.m22 = v.z;
-			m.m33 = 1f;
-			return m;
 		}
 		// Translation * Rotation * Scale.
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -179,17 +140,6 @@ namespace UnityEngine
 			m.m23 = pos.z;
 			m.m33 = 1f;
 			return m;
-		}
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-		public Matrix4x4 transpose { get { return Transpose(this); } }
-		public static Matrix4x4 Transpose(Matrix4x4 m)
-		{
-			Matrix4x4 r = new Matrix4x4();
-			for (int row = 0; row < 4; row++)
-				for (int col = 0; col < 4; col++)
-					r[row, col] = m[col, row];
-			return r;
 		}
 
 		public Matrix4x4 inverse { get { return Inverse(this); } }

@@ -61,14 +61,12 @@ namespace UnityEngine
 		}
 
 		public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force), ForceMode.Force); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
 
 		/// <summary>
 		/// Only the linear part is applied: without an inertia tensor the torque part has nothing to
 		/// act on here.
 		/// </summary>
 		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force, ForceMode.Force); }
-		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { AddForce(force, mode); }
 	}
 
 	/// <summary>

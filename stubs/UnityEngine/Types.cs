@@ -16,7 +16,6 @@ namespace UnityEngine
 	public partial class MeshRenderer : Renderer { }
 	public partial class SkinnedMeshRenderer : Renderer { }
 	public partial class TrailRenderer : Renderer { }
-	public partial class LineRenderer : Renderer { }
 	public partial class MeshFilter : Component { }
 	public partial class Camera : Behaviour { }
 	public partial class Light : Behaviour { }
@@ -33,7 +32,6 @@ namespace UnityEngine
 	public partial class Texture2D : Texture { }
 	public partial class Cubemap : Texture { }
 	public partial class RenderTexture : Texture { }
-	public partial class Font : Object { }
 	public partial class TextAsset : Object { }
 	public partial class AssetBundle : Object { }
 
