@@ -55,7 +55,8 @@ namespace Start
 			"Timers", "EMreels", "Segments", "STAs" };
 
 		/// <summary>
-		/// Scene 1, the .fpt importer: TABLE with its groups, the resource holders, the cabinet, the cameras, the main light, the editor panels, and the FPTReader that builds the table.
+		/// Scene 1, the .fpt importer: TABLE with its groups, the resource holders, the cabinet, the cameras, the
+		/// main light, the editor panels, and the FPTReader that builds the table.
 		/// </summary>
 		static void Importer()
 		{
