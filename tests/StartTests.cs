@@ -63,9 +63,10 @@ namespace Tests
 			{
 				run.Write("tables/notes.txt", "");
 				run.Write("tables/t/t.fpt", "");
-				// Arguments before the first existing table set badfile: the extractor gets -badfile, then the player quits.
+				// Arguments before the first existing table set badfile: the extractor gets -badfile, once, then the player quits.
 				string output = run.Run(run.Path2("tables/missing.fpt") + " " + run.Path2("tables/t/t.fpt"), "wait 20");
 				Assert.Contains("extractor stand-in: -badfile " + run.Path2("tables/t/t.fpt"), output);
+				Assert.DoesNotContain("extractor stand-in: -fpt", output);
 				output = run.Run(run.Path2("tables/notes.txt") + " " + run.Path2("tables/t/t.fpt"), "wait 20");
 				Assert.Contains("extractor stand-in: -badfile", output);
 			}

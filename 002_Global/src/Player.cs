@@ -199,6 +199,7 @@ public class Player : MonoBehaviour
 		{
 			Utils.U3DP_Debug (Utils.DebugType.Log, tablefullpath + " is not a valid file , launching Extractor whith -badfile param", 10);
 			LaunchExtractor(false, true, "\""+tablefullpath+"\"");
+			return;
 		}
 		if (table_is_put)
 		{
