@@ -89,9 +89,10 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// Wall B stands on wall A (listed after it) on surface S (top 30), C on a base that does not exist; kicker K1
-		/// is on the playfield and K2 on S; an unknown type code is skipped. A table script reports the heights and
-		/// the triangle counts of the cut playfield and of S's physics mesh.
+		/// Wall B stands on wall A (listed after it) on surface S (top 30, five corners), C on a base that does not
+		/// exist; kicker K1 is on the playfield, K2 on S and K3 on the three-corner surface U; an unknown type code is
+		/// skipped. A table script reports the heights and the triangle counts of the cut playfield and of S's and
+		/// U's physics meshes.
 		/// </summary>
 		[Fact]
 		public void WallsStackAndKickersCutHoles()
@@ -107,16 +108,19 @@ public class Script
 		foreach (string w in new[] { ""A"", ""B"", ""C"" })
 			Debug.Log(""probe wall "" + w + "" z="" + GameObject.Find(""TABLE/Walls/"" + w).transform.localPosition.z);
 		Debug.Log(""probe playfield triangles="" + GameObject.Find(""TABLE/Phpf"").GetComponent<MeshFilter>().mesh.triangles.Length / 3);
-		Debug.Log(""probe S triangles="" + GameObject.Find(""TABLE/Surfaces/S/S_PH"").GetComponent<MeshFilter>().mesh.triangles.Length / 3);
+		foreach (string s in new[] { ""S"", ""U"" })
+			Debug.Log(""probe "" + s + "" triangles="" + GameObject.Find(""TABLE/Surfaces/"" + s + ""/"" + s + ""_PH"").GetComponent<MeshFilter>().mesh.triangles.Length / 3);
 	}
 }");
 				string output = r.Run("\"" + fpt + "\" /verbose 10", "wait 100", "tree TABLE", "quit");
 				Assert.Contains("probe wall A z=30", output);
 				Assert.Contains("probe wall B z=50", output);
 				Assert.Contains("probe wall C z=0", output);
-				// A rectangle with a triangular hole: 7 triangles (2 without).
+				// A rectangle with a triangular hole: 7 triangles (2 without); the whole outline is cut, whatever its
+				// number of points: 8 for S's five, 6 for U's three.
 				Assert.Contains("probe playfield triangles=7", output);
-				Assert.Contains("probe S triangles=7", output);
+				Assert.Contains("probe S triangles=8", output);
+				Assert.Contains("probe U triangles=6", output);
 				var tree = Tree(output);
 				Assert.True(tree.ContainsKey("TABLE/Walls/A/Pegs/P1"));
 				Assert.True(tree.ContainsKey("TABLE/Playfield/Kickers/K1"));

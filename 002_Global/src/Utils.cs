@@ -2220,7 +2220,7 @@ public static class Utils
     public static Mesh CutHolesInShape(Vector2[] surface_points, List<Kicker> holes)
     {
         List<PolygonPoint> outterPoints = new List<PolygonPoint>();
-        for (int index = 0; index < 4; index++)
+        for (int index = 0; index < surface_points.Length; index++)
         {
             outterPoints.Add(new PolygonPoint(surface_points[index].x, surface_points[index].y));
         }
