@@ -53,7 +53,8 @@ namespace Tests
 				{
 					Output = Play(r, Sample, Commands(Key("Alpha1"), "wait 30",
 						"touch TABLE/Playfield/Triggers/Trigger1", "wait 2",
-						"touch TABLE/Playfield/LeafTargets/Target1/Target1_animated", "wait 10",
+						"touch TABLE/Playfield/LeafTargets/Target1/Target1_animated", "wait 2", "tree TABLE/Playfield/LeafTargets/Target1", "wait 3",
+						"tree TABLE/Playfield/LeafTargets/Target1", "wait 5",
 						"touch TABLE/Playfield/DropTargets/DropTarget1-1", "wait 10",
 						"touch TABLE/Playfield/Bumpers/Bumper1/base", "wait 2",
 						Key("Q"),
@@ -98,7 +99,7 @@ namespace Tests
 					+ "<couple><up><activator><type>KeyMouseButton</type><name>S</name><key>S</key></activator></up><down /></couple>"
 					+ "</action></InputActions>");
 				string output = Play(r, Sample, Commands(Key("Alpha1"), Key("S"), "tree TABLE"));
-				InOrder(output, "Compilation successful", "input file loading =", "Script: ready, 61 actions, driver BxDriver_sam, nudge True",
+				InOrder(output, "Compilation successful", "input file loading =", "Script: ready, 61 actions, driver BxDriver_sam, nudge True, plunger True",
 					"Script: switch 16 True", "TABLE [", "SampleTable, BxInputEditor, BxNudge");
 				Assert.Equal(1, Count(output, "Script: switch 16 True"));
 			}
@@ -151,8 +152,8 @@ namespace Tests
 				"Script: solenoid 1 True", "Eject ball", "Script: switch 20 True (GetSwitch True), ball velocity (0.0, 522.6, -4972.6)",
 				// Trigger: SetLamp and SetGI reach the lamp behaviour first, then the callbacks.
 				"Script: lamp 1 True (GetLamp True, behaviour True)", "Script: GI 0 4",
-				// Target: PulseSwitch closes and opens switch 40.
-				"Script: switch 40 True", "Script: switch 40 False",
+				// Target: PulseSwitch closes switch 40 after 50 ms of game time (3 frames) and opens it 50 ms later.
+				"--- tree", "Script: switch 40 True", "--- tree", "Script: switch 40 False",
 				// Drop target: its reset solenoid raises it (switch 22 opens) before the script's callback.
 				"Script: switch 22 True", "Script: switch 22 False", "Script: solenoid 2 True", "Script: solenoid 2 False",
 				// Bumper: the linked kick pushes the ball.
@@ -180,6 +181,8 @@ namespace Tests
 					"Switch -7 turned OFF", "action Tilt False", "action NudgeX False",
 					"Script: reset", "Script: lamp 1 False", "Script: solenoid 6 False", "Script: switch 20 False", "Script: GI 0 0",
 					"error: no active object tagged Ball");
+				// One reset a press, not one on the release too.
+				Assert.Equal(1, Count(output, "Script: reset"));
 			}
 		}
 
@@ -219,10 +222,10 @@ namespace Tests
 			InOrder(m_probe,
 				"Probe: BxDriver:\n",
 				"Probe: BxDriver_BALLY: StartCommand=6 keyInsertCoin1=11 keyInsertCoin2=10 keyInsertCoin3=9 Tilt=7 keySlamDoorHit=16 LeftFlipCommand=84 RightFlipCommand=82 keyCPUDiag=-6 keySoundDiag=-5\n",
-				"Probe: BxDriver_GTS3: keyInsertCoin1=0 keyInsertCoin2=1 keyInsertCoin3=2 keyInsertCoin4=3 keySlamDoorHit=-6 LeftFlipCommand=143 RightFlipCommand=141 keyCPUDiag=-8\n",
+				"Probe: BxDriver_GTS3: keyInsertCoin1=0 keyInsertCoin2=1 keyInsertCoin3=2 keyInsertCoin4=3 Tilt=-7 keySlamDoorHit=-6 LeftFlipCommand=143 RightFlipCommand=141 keyCPUDiag=-8\n",
 				"Probe: BxDriver_SYS80: StartCommand=47 keyInsertCoin1=17 keyInsertCoin2=27 keyInsertCoin3=37 Tilt=57 keySlamDoorHit=-1 LeftFlipCommand=114 RightFlipCommand=112 keyCPUDiag=7\n",
-				"Probe: BxDriver_s11: StartCommand=3 keyInsertCoin1=6 keyInsertCoin2=5 keyInsertCoin3=4 keySlamDoorHit=7 LeftFlipCommand=84 RightFlipCommand=82 keyCPUDiag=-5 keySoundDiag=-4 keyAdvance=-7 keyUpDown=-6 keyHiScoreReset=8\n",
-				"Probe: BxDriver_s7: StartCommand=3 keyInsertCoin1=6 keyInsertCoin2=5 keyInsertCoin3=4 keySlamDoorHit=7 LeftFlipCommand=84 RightFlipCommand=82 keyCPUDiag=-5 keySoundDiag=-4 keyAdvance=-7 keyUpDown=-6 keyHiScoreReset=8\n",
+				"Probe: BxDriver_s11: StartCommand=3 keyInsertCoin1=6 keyInsertCoin2=5 keyInsertCoin3=4 Tilt=1 keySlamDoorHit=7 LeftFlipCommand=84 RightFlipCommand=82 keyCPUDiag=-5 keySoundDiag=-4 keyAdvance=-7 keyUpDown=-6 keyHiScoreReset=8\n",
+				"Probe: BxDriver_s7: StartCommand=3 keyInsertCoin1=6 keyInsertCoin2=5 keyInsertCoin3=4 Tilt=1 keySlamDoorHit=7 LeftFlipCommand=84 RightFlipCommand=82 keyCPUDiag=-5 keySoundDiag=-4 keyAdvance=-7 keyUpDown=-6 keyHiScoreReset=8\n",
 				"Probe: BxDriver_sam: StartCommand=16 keyInsertCoin1=65 keyInsertCoin2=66 keyInsertCoin3=67 Tilt=-7 keySlamDoorHit=-6 LeftFlipCommand=84 RightFlipCommand=82 keyCancel=-3 keyDown=-2 keyUp=-1 keyEnter=0\n",
 				"Probe: BxDriver_wpc: StartCommand=13 keyInsertCoin1=1 keyInsertCoin2=2 keyInsertCoin3=3 keyInsertCoin4=4 keySlamDoorHit=21 LeftFlipCommand=114,118 RightFlipCommand=112,116 keyCancel=5 keyDown=6 keyUp=7 keyEnter=8 keyCoinDoor=22\n");
 		}

@@ -231,6 +231,7 @@ public class BxDriver_GTS3 : BxDriver
                 AddActionSwitch("keyInsertCoin2", swCoin2);
                 AddActionSwitch("keyInsertCoin3", swCoin3);
                 AddActionSwitch("keyInsertCoin4", swCoin4);
+                AddActionSwitch("Tilt", swTilt);
                 AddActionSwitch("keySlamDoorHit", swSlamTilt);
                 AddActionSwitch("LeftFlipCommand", swLLFlip);
                 AddActionSwitch("RightFlipCommand", swLRFlip);
@@ -299,6 +300,7 @@ public class BxDriver_s11 : BxDriver
                 AddActionSwitch("keyInsertCoin1", swCoin1);
                 AddActionSwitch("keyInsertCoin2", swCoin2);
                 AddActionSwitch("keyInsertCoin3", swCoin3);
+                AddActionSwitch("Tilt", swTilt);
                 AddActionSwitch("keySlamDoorHit", swSlamTilt);
                 AddActionSwitch("keyHiScoreReset", swHiScoreReset);
                 AddActionSwitch("LeftFlipCommand", swLLFlip);
@@ -340,6 +342,7 @@ public class BxDriver_s7 : BxDriver
                 AddActionSwitch("keyInsertCoin1", swCoin1);
                 AddActionSwitch("keyInsertCoin2", swCoin2);
                 AddActionSwitch("keyInsertCoin3", swCoin3);
+                AddActionSwitch("Tilt", swTilt);
                 AddActionSwitch("keySlamDoorHit", swSlamTilt);
                 AddActionSwitch("keyHiScoreReset", swHiScoreReset);
                 AddActionSwitch("LeftFlipCommand", swLLFlip);

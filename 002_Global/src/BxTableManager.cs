@@ -507,9 +507,10 @@ public class BxTableManager : BxBehaviour
 	//=======================================================
 	public BxPlunger AddPlungerBehaviour(string plungerName, string  behaviour = "BxPlunger", float posTravel = 60.0f, float negTravel = 20.0f)
 	{
+		BxPlunger comp = null;
 		try
 		{
-			BxPlunger comp = (BxPlunger) GameObject.Find("Plungers/" + plungerName).AddComponent(behaviour);
+			comp = (BxPlunger) GameObject.Find("Plungers/" + plungerName).AddComponent(behaviour);
 			comp.m_posTravel = posTravel;
 			comp.m_negTravel = negTravel;
 		}
@@ -517,7 +518,7 @@ public class BxTableManager : BxBehaviour
 		{
 			Utils.U3DP_Debug(Utils.DebugType.Error, "Error while trying to add plunger behaviour " + behaviour + " to object " + plungerName, 1);
 		}
-		return null;
+		return comp;
 	}
 
 	public List<GameObject> ScanUnassignedLamps()
@@ -1219,10 +1220,10 @@ public class BxTableManager : BxBehaviour
 				Utils.QuitApplication();
 			}
 			break;
-		// No key is bound to this action here; it is reached only when something raises it, for
-		// example through GenerateAction.
 		case "keyReset": 
-			AskReset();
+			if (state) {
+				AskReset();
+			}
 			break;
 		case "Enable/Disable FreeCam": 
 			if (state) {
@@ -1568,15 +1569,13 @@ public class BxTableManager : BxBehaviour
 	private IEnumerator PulseSwitchCor(int switchSlot, int ms = 5, int delay = 0)
 	{
 		if (delay > 0) {
-			// Unlike PulseSolenoidCor, this wait is not multiplied by Time.timeScale, so the pulse
-			// length follows scaled game time; ms = 5 becomes 0.005 scaled seconds.
-			yield	return new WaitForSeconds(delay*0.001f);
+			yield	return new WaitForSeconds(delay*0.001f*Time.timeScale);
 		}
 		SetSwitch(switchSlot, true);
 		// With ms of 0 or less the switch is turned on and off in the same frame with no wait
 		// between.
 		if (ms > 0) {
-			yield	return new WaitForSeconds(ms*0.001f);
+			yield	return new WaitForSeconds(ms*0.001f*Time.timeScale);
 		}
 		SetSwitch(switchSlot, false);
 	}

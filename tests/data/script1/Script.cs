@@ -67,7 +67,7 @@ public class SampleTable : BxTableManager
 		AddSolenoid(s_magnet, solMagnet, "BxCoilMagnet");
 		AddSolenoid(s_leftFlipper, solLeftFlipper, "BxBasicFlip");
 		AddSolenoid(s_rightFlipper, solRightFlipper, "BxBasicFlip");
-		AddPlungerBehaviour(s_plunger);
+		BxPlunger plunger = AddPlungerBehaviour(s_plunger);
 
 		foreach (int sw in new int[] { 16, 65, 66, 67, -7, -6, 82, 84, swTrigger, swTarget, swDrop, swBumper, swKicker, swPulsed }) {
 			AddSwitchCallBack(sw, OnSwitch);
@@ -81,7 +81,7 @@ public class SampleTable : BxTableManager
 
 		PostInit();
 		Debug.Log("Script: ready, " + BxInputManager.g_InputManager.m_inputActions.Count + " actions, driver " + m_driver.GetType().Name
-			+ ", nudge " + (GetComponent<BxNudge>() != null) + ", DOF " + Globals.g_dofActivated);
+			+ ", nudge " + (GetComponent<BxNudge>() != null) + ", plunger " + (plunger != null) + ", DOF " + Globals.g_dofActivated);
 	}
 
 	// A switch: the state is stored before the callback runs.
@@ -100,7 +100,7 @@ public class SampleTable : BxTableManager
 			SetGI(giPlayfield, 4);
 			break;
 		case swTarget:
-			PulseSwitch(swPulsed, 50);
+			PulseSwitch(swPulsed, 50, 50);
 			break;
 		case swDrop:
 			PulseSolenoid(solDrop, 50);
