@@ -56,9 +56,9 @@ namespace Tests
 			using (var run = new PlayerRun())
 			{
 				string output = run.Run(Install(run), Explore("base", Do("click base").Concat(Do("click Undo")).Concat(Do("click Redo"))
-					.Concat(new[] { "tree TABLE/Playfield/Bumpers/Bumper1/base" }).ToArray()));
+					.Concat(new[] { "tree TABLE/Playfield/Bumpers/Bumper1/base" }).Concat(Do("set 20 Metal")).ToArray()));
 				List<string> s = Screens(output);
-				Assert.Equal(4, s.Count);
+				Assert.Equal(5, s.Count);
 				Assert.Contains("15. Box \"Table Explorer\"", s[0]);
 				Assert.Contains("22. Button \"TABLE\"", s[0]);
 				Assert.DoesNotContain("Playfield", s[0]);									// closed
@@ -79,6 +79,9 @@ namespace Tests
 				Assert.DoesNotContain("Transform Editor", s[2]);
 				Assert.Contains("43. Box \"base\"", s[3]);
 				Assert.Contains("17. Button \"Redo\" (disabled)", s[3]);
+				// Filtered by "Metal", in no object's name: the items of the physics and materials named so, with their paths.
+				Assert.Contains("40. Button \"Physics Metal(Clone) (Instance)\"", s[4]);	// under base
+				Assert.Contains("52. Button \"Cabinet\"", s[4]);								// its legs' MetalCab material
 			}
 		}
 

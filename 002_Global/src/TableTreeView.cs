@@ -24,6 +24,7 @@ public class TableTreeView : BxTreeView {
 				BxTreeView.Item tm = new BxTreeView.Item();
 				tm.o = Utils.GetGameObjectPath(o) + "_" + i;
 				tm.name = "Material " + (i+1) + "("+ o.renderer.materials[i].name +")";
+				tm.parent = t;
 				t.children.Add(tm);
 			}
 		}
@@ -37,6 +38,7 @@ public class TableTreeView : BxTreeView {
 				BxTreeView.Item tm = new BxTreeView.Item();
 				tm.o = o.collider;
 				tm.name = "Physics " + o.collider.material.name;
+				tm.parent = t;
 				t.children.Add(tm);
 			}
 		}
@@ -61,7 +63,7 @@ public class TableTreeView : BxTreeView {
 		if(part == string.Empty) {
 			SetFilterOff();
 		} else {
-			m_nameFilter = part;
+			m_nameFilter = part.ToLower();
 			SetFilter(new BxTreeView.Filter(NameFilter));
 		}
 		ApplyFilter(null, true);
@@ -69,8 +71,6 @@ public class TableTreeView : BxTreeView {
 	private bool NameFilter(BxTreeView.Item i) {
 
 		if(i == null) return false;
-		// The item name is lowercased but the filter text is not, so a filter containing capitals
-		// never matches.
 		if(i.name.ToLower().Contains(m_nameFilter)) {
 			return true;
 		}
