@@ -171,25 +171,31 @@ namespace Tests
 			Assert.Contains("\"action TestActionInvert: value -1.00 state False up 1.00\"", s[4]);
 		}
 
-		/// <summary>devices.xml: a joystick axis, hat and button, and a ComAxis on COM4.</summary>
-		static readonly Lazy<string> s_devices = new Lazy<string>(() => RunInputTable("devices.xml",
-			Commands(new[] { "screen", "tree TABLE" }, s_openEditor, new[] { "screen" }))[0]);
+		/// <summary>
+		/// devices.xml: a joystick axis, hat and button, and a ComAxis on COM4 at sensitivity 0.5. In the editor,
+		/// the joystick axis slot is rebound to X and saved; the editor closed, X is held 12 frames.
+		/// </summary>
+		static readonly Lazy<string[]> s_devices = new Lazy<string[]>(() => RunInputTable("devices.xml",
+			Commands(new[] { "screen", "tree TABLE" }, s_openEditor, new[] { "screen", "click Joystick not found", "wait 2" }, Key("X", 1),
+				new[] { "screen", "click SAVE", "wait 2", "click Input", "wait 2", "key X down", "wait 12", "screen", "key X up" })));
 
 		[Fact]
-		public void JoystickBindingsFindNoJoystick()
+		public void JoystickBindingsFindNoJoystickAndASlotReboundToAKeyActs()
 		{
-			string[] s = Screens(s_devices.Value);
+			string[] s = Screens(s_devices.Value[0]);
 			Assert.Equal("Box \"Analogic\" | Button \"Joystick not found\" | Button \"+\" | Button \"Joystick not found\" | Button \"+\" | Button | Label | Button | Label",
 				Row(s[2], "TestJoystick"));
 			Assert.StartsWith("Box \"Binary\" | Button \"Joystick not found\" | Button \"+\" |", Row(s[2], "TestJoyButton"));
 			Assert.Contains("\"action TestJoystick: value 0.00 state False up 0.00\"", s[1]);
 			Assert.Contains("\"action TestJoyButton: value 0.00 state False up 0.00\"", s[1]);
+			Assert.StartsWith("Box \"Analogic\" | Button \"X\" | Button \"+\" | Button \"Joystick not found\"", Row(s[3], "TestJoystick"));
+			Assert.Contains("\"action TestJoystick: value 1.00 state True up 1.00\"", s[4]);
 		}
 
 		[Fact]
-		public void ComAxisAddsTheSerialDeviceWhichFindsNoPort()
+		public void ComAxisAddsTheSerialDeviceWhichFindsNoPortAndKeepsItsSensitivity()
 		{
-			string output = s_devices.Value;
+			string output = s_devices.Value[0];
 			Assert.Contains("InputTable, BxInputEditor, ComPortDevice", output);
 			Assert.Contains("System.IO.IOException", output);
 			Assert.Contains("at System.IO.Ports.SerialPort.Open", output);
@@ -197,6 +203,8 @@ namespace Tests
 			string[] s = Screens(output);
 			Assert.Contains("\"action TestCom: value 0.00 state False up 0.00\"", s[1]);
 			Assert.StartsWith("Box \"Analogic\" | Button \"COM4-Axis1-Pos\" | Button \"+\"", Row(s[2], "TestCom"));
+			string com = s_devices.Value[1].Substring(s_devices.Value[1].IndexOf("<type>ComAxis</type>"));
+			Assert.Contains("<sensitivity>0.5</sensitivity>", com.Substring(0, com.IndexOf("</activator>")));
 		}
 	}
 }

@@ -188,6 +188,7 @@ public class BxInputActivator {
 		m_Value = 0;
 		m_JoyAxis = string.Empty;
 		m_JoyPOV = string.Empty;		// Reset all possible axis types if already set
+		m_joyFound = true;
 	}
 	
 	// Extracting names functions

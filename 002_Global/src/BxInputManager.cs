@@ -406,7 +406,9 @@ public class BxInputManager : MonoBehaviour
 							ai.SearchForJoystickAndPOVFromDescription ();
 						}
 						if (ai.m_Type == BxInputActivator.InputType.ComAxis) {
+							float sensitivity = ai.m_Sensitivity;
 							ai.SetComAxisActivated (ai.m_Name);
+							ai.m_Sensitivity = sensitivity;
 							// Set after SetComAxisActivated, so the name suffix is the final value
 							// of m_JoyDown.
 							ai.m_JoyDown = ai.m_Name.Substring(ai.m_Name.Length-3).Equals("Neg");
