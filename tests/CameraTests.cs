@@ -39,12 +39,12 @@ namespace Tests
 		}
 
 		[Fact]
-		public void CCyclesThePresetsShowsTheNameAndWritesTheLastCamera()
+		public void CCyclesThePresetsShowsTheNameAndWritesTheLastCameraForTheNextStart()
 		{
 			using (var run = new PlayerRun())
 			{
 				string args = Install(run);
-				run.Write("tables/table1/CustomCams.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<cameras>\n  <camera name=\"Table View\" type=\"fixed\">\n"
+				run.Write("tables/table1/CustomCams.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<cameras>\n  <freecam enabled=\"off\" />\n  <camera name=\"Table View\" type=\"fixed\">\n"
 					+ "    <posy>500</posy>\n    <posz>1000</posz>\n    <targetposz>500</targetposz>\n  </camera>\n</cameras>\n");
 				string output = run.Run(args, "wait 40", Cam,
 					"key C down", "wait 2", "key C up", "wait 70",
@@ -57,6 +57,8 @@ namespace Tests
 				Assert.Contains("Label \"Table View\"", output);
 				Assert.Contains("<lastcamera>Table View</lastcamera>", File.ReadAllText(run.Path2("tables/table1/CustomCams.xml")));
 				Assert.Contains("<lastcamera>Scroll</lastcamera>", File.ReadAllText(run.Path2("Config/StandardCams.xml")));
+				// The next start opens on it, though the table's file holds a freecam element (as Save writes it).
+				Assert.StartsWith("at (-250, 500, 1000)", Views(run.Run(args, "wait 40", Cam, "quit"))[0]);
 			}
 		}
 

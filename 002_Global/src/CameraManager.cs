@@ -200,9 +200,7 @@ public class CameraManager : MonoBehaviour {
         bool exists = false;
         int existingnb = 0;
         Utils.U3DP_Debug(Utils.DebugType.Log, "loading Cameras from " + file, 10);
-        // Read from memory: the freecam element below saves the last camera into this same file, and
-        // Mono empties a file that is still open here before it refuses to write it.
-        using (XmlReader reader = XmlReader.Create(new StringReader(File.ReadAllText(file)))) {
+        using (XmlReader reader = XmlReader.Create(file)) {
             while (reader.Read()) {
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "freecam") {
                     string state = reader.GetAttribute("enabled");
@@ -210,7 +208,7 @@ public class CameraManager : MonoBehaviour {
                     // turns it off.
                     m_freecam_enabled = string.Equals(state, "on");
                     m_freecam_last_state = m_freecam_enabled;
-                    SetFreeCamMode(m_freecam_enabled);
+                    cammove.enabled = m_freecam_enabled;
                 }
                 if (reader.NodeType == XmlNodeType.Element && reader.Name == "camera") {
                     OK = true;
