@@ -56,6 +56,10 @@ namespace Start
 					if (vk != 0)
 						SetKeyState(vk, down ? 1 : 0);
 					break;
+				case "mouse":
+					string[] m = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+					Host.Mouse(int.Parse(m[1]), int.Parse(m[2]), m.Length > 3 ? int.Parse(m[3]) : -1, m.Length < 5 || m[4] == "down");
+					break;
 				case "click":
 					HostGUI.Click(rest);
 					break;

@@ -89,6 +89,21 @@ namespace Tests
 				Assert.Equal(views[0], views[2]);							// off again: back on the preset
 			}
 		}
+		[Fact]
+		public void TheFreeCameraTurnsWithTheMouseWhileTheRightButtonIsHeld()
+		{
+			using (var run = new PlayerRun())
+			{
+				// 100 px right and 50 down: Mouse X 10 and Mouse Y -5, 3 degrees each; no turn once released.
+				string output = run.Run(Install(run), "wait 40", "key F down", "wait 2", "key F up", "mouse 500 400", "wait 2", Cam,
+					"mouse 500 400 1 down", "wait 1", "mouse 600 350", "wait 1", Cam, "mouse 600 350 1 up", "mouse 700 350", "wait 1", Cam, "quit");
+				string[] views = Views(output);
+				Assert.Equal(3, views.Length);
+				Assert.EndsWith("angles (37.05, 180, 0)", views[0]);
+				Assert.EndsWith("angles (52.05, 210, 0)", views[1]);
+				Assert.Equal(views[1], views[2]);
+			}
+		}
 			[Fact]
 		public void TheCameraEditorTunesAPresetAndSavesOrDeletesTheFiles()
 		{
@@ -183,6 +198,26 @@ namespace Tests
 				Assert.Contains("<screenpos>256,192</screenpos>", file);
 				Assert.Contains("<realsize>900,1200</realsize>", file);
 				Assert.Contains("<realsize>600,800</realsize>", file);
+			}
+		}
+
+		[Fact]
+		public void TheMouseDragsACalibrationCornerAndPicksTheStretchMode()
+		{
+			using (var run = new PlayerRun())
+			{
+				string args;
+				string[] open = CabOptions(run, out args);
+				// The cabinet's bottom right corner is at (256, 192) in the GUI, whose y runs down: (256, 576) on the
+				// screen. Dragged by 40 px, then a right click in the mapping opens the grid of stretch modes.
+				string output = run.Run(args, Then(open, "click Calibrate", "wait 2", "mouse 256 576 0 down", "wait 1",
+					"mouse 296 536", "wait 1", "mouse 296 536 0 up", "wait 1", "tree CAMERAS/UserCams/CameraCAB",
+					"mouse 100 668 1 down", "wait 1", "mouse 100 668 1 up", "wait 1", "screen", "click stretch_stretch", "wait 1",
+					"click Calibrate", "wait 2", "quit"));
+				Assert.Contains("CameraCAB [Camera, BloomAndLensFlares, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0) rect (0, 536, 296, 232)", output);
+				Assert.Contains("SelectionGrid [[stretch_full] | [stretch_fill] | [stretch_stretch] | [stretch_real]] = 0", output);
+				Assert.Matches(@"name=""Cabinet""[\s\S]*<screenpos>296,232</screenpos>\s*</bottomright>\s*<realsize>600,1200</realsize>\s*<stretch>Stretched</stretch>",
+					File.ReadAllText(run.Path2("Config/CabCalibration.xml")));
 			}
 		}
 

@@ -161,6 +161,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void CurvesEditorDragsAPointOfTheFlipperForceAndTheLibraryIsSaved()
+		{
+			using (var run = new PlayerRun())
+			{
+				// The stroke curve's first point (0, 1) is at (632, 381) in the GUI: (632, 387) on the screen, y up. Dragged
+				// down by half the canvas' 120 px, it is (0, 0.5): the force at rest is halved.
+				string output = run.Run(Install(run), AfterImport(Open("Curves"), "click Flipper Force/Stroke", "wait 2", "click E", "wait 2",
+					"mouse 632 387 0 down", "wait 1", "mouse 632 327", "wait 1", "mouse 632 327 0 up", "wait 1", "click Save", "wait 2"));
+				Assert.Equal(new[] { "5000", "12500", "6250" }, Forces(output));
+				Assert.Matches(@"name=""Flipper Force/Stroke""[^>]*>[\s\S]*?<nodes>\s*<node type=""SmoothCorner"">\s*<pos>0,0.5</pos>",
+					File.ReadAllText(run.Path2("Config/StandardFunctions.xml")));
+			}
+		}
+
+		[Fact]
 		public void MemoryMonitorCountsTheNewBallAndDebugCurvesPlotsWhatAScriptFeedsIt()
 		{
 			using (var run = new PlayerRun())

@@ -287,18 +287,23 @@ namespace UnityEngine
 		public static void LoadLevelAdditive(string name) { Host.QueueLoad(Host.LevelIndex(name), name, true); }
 	}
 
-	/// <summary>The keyboard (and mouse buttons as Mouse0..Mouse6), fed by the host between frames.</summary>
+	/// <summary>The keyboard, the mouse buttons (as Mouse0..Mouse6) and the pointer, fed by the host between frames.</summary>
 	public sealed class Input
 	{
 		static readonly List<KeyValuePair<KeyCode, bool>> s_queue = new List<KeyValuePair<KeyCode, bool>>();
 		internal static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_down = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_up = new HashSet<KeyCode>();
+		static Vector3 s_mouse, s_mouseNext, s_mouseDelta;
 
 		internal static void Queue(KeyCode key, bool down) { s_queue.Add(new KeyValuePair<KeyCode, bool>(key, down)); }
 
+		internal static void MoveMouse(Vector3 position) { s_mouseNext = position; }
+
 		internal static void BeginFrame()
 		{
+			s_mouseDelta = s_mouseNext - s_mouse;
+			s_mouse = s_mouseNext;
 			s_down.Clear();
 			s_up.Clear();
 			foreach (KeyValuePair<KeyCode, bool> k in s_queue)
@@ -322,11 +327,19 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-		/// <summary>Axes (mouse, joystick) have no device here and stay at 0.</summary>
-		public static float GetAxis(string axisName) { return 0f; }
+		/// <summary>
+		/// "Mouse X"/"Mouse Y" as the default input settings have them: the pointer's movement over this frame
+		/// times their sensitivity, 0.1; the other axes (joystick) have no device here and stay at 0.
+		/// </summary>
+		public static float GetAxis(string axisName)
+		{
+			if (axisName == "Mouse X")
+				return s_mouseDelta.x * 0.1f;
+			return axisName == "Mouse Y" ? s_mouseDelta.y * 0.1f : 0f;
+		}
 
-		/// <summary>There is no mouse: it stays at the bottom left corner.</summary>
-		public static Vector3 mousePosition { get { return new Vector3(0f, 0f, 0f); } }
+		/// <summary>The pointer in screen pixels, from the bottom left corner.</summary>
+		public static Vector3 mousePosition { get { return s_mouse; } }
 	}
 
 	public struct Resolution

@@ -86,8 +86,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// The engine's side for the start program and tests: levels, the frame loop, keys and the
-	/// object tree.
+	/// The engine's side for the start program and tests: levels, the frame loop, keys, the mouse
+	/// and the object tree.
 	/// </summary>
 	public static class Host
 	{
@@ -191,6 +191,18 @@ namespace UnityEngine
 		{
 			Input.Queue(key, down);
 			HostGUI.QueueKey(key, down);
+		}
+
+		/// <summary>
+		/// The pointer moved to (x, y) in screen pixels from the bottom left, then, when button is 0 or more,
+		/// that button pressed or released: seen by Input on the next frame, and by OnGUI in that frame.
+		/// </summary>
+		public static void Mouse(float x, float y, int button, bool down)
+		{
+			Input.MoveMouse(new Vector3(x, y, 0f));
+			if (button >= 0)
+				Input.Queue(KeyCode.Mouse0 + button, down);
+			HostGUI.QueueMouse(new Vector2(x, y), button, down);
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for the engine's GUI event loop: runs OnGUI each frame and records what it drew for the start's `screen`, `click` and `set` commands.
+// Stand-in for the engine's GUI event loop: runs OnGUI each frame for the keys, the mouse and the drawing, and records what it drew for the start's `screen`, `click` and `set` commands.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -183,28 +183,32 @@ namespace UnityEngine
 
 	public static class HostGUI
 	{
-		static readonly List<KeyValuePair<KeyCode, bool>> s_keys = new List<KeyValuePair<KeyCode, bool>>();
+		// The queued events; each carries the pointer as given (y up) until Pass turns it into the GUI's.
+		static readonly List<Event> s_events = new List<Event>();
 		static readonly HashSet<KeyCode> s_held = new HashSet<KeyCode>();
+		static readonly HashSet<int> s_buttons = new HashSet<int>();
+		static Vector2 s_mouse;
 		static readonly Dictionary<Type, bool> s_hasOnGUI = new Dictionary<Type, bool>();
 
-		// Once a frame: one KeyDown/KeyUp pass per queued key, then Layout, then Repaint; each pass
-		// calls OnGUI on every live behaviour that has one, with the GUI state reset before each.
+		// Once a frame: one pass per queued event (KeyDown/KeyUp, MouseDown/MouseDrag/MouseUp), then Layout,
+		// then Repaint; each pass calls OnGUI on every live behaviour that has one, with the GUI state reset
+		// before each.
 		public static void DoOnGUI()
 		{
-			List<KeyValuePair<KeyCode, bool>> keys = new List<KeyValuePair<KeyCode, bool>>(s_keys);
-			s_keys.Clear();
+			List<Event> events = new List<Event>(s_events);
+			s_events.Clear();
 			try
 			{
-				foreach (KeyValuePair<KeyCode, bool> k in keys)
+				foreach (Event q in events)
 				{
-					if (k.Value)
-						s_held.Add(k.Key);
-					else
-						s_held.Remove(k.Key);
-					Pass(k.Value ? EventType.KeyDown : EventType.KeyUp, k.Key);
+					if (q.m_type == EventType.KeyDown)
+						s_held.Add(q.m_keyCode);
+					else if (q.m_type == EventType.KeyUp)
+						s_held.Remove(q.m_keyCode);
+					Pass(q.m_type, q.m_keyCode, q.m_screenMouse);
 				}
-				Pass(EventType.Layout, KeyCode.None);
-				Pass(EventType.Repaint, KeyCode.None);
+				Pass(EventType.Layout, KeyCode.None, s_mouse);
+				Pass(EventType.Repaint, KeyCode.None, s_mouse);
 				GUIRecord.EndRepaint();
 			}
 			finally
@@ -215,14 +219,14 @@ namespace UnityEngine
 			}
 		}
 
-		static void Pass(EventType type, KeyCode key)
+		// mouse: the pointer in screen pixels from the bottom left; the GUI's y runs down from the top.
+		static void Pass(EventType type, KeyCode key, Vector2 mouse)
 		{
 			GUIRecord.BeginPass();
 			List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 			foreach (MonoBehaviour b in Host.LiveBehaviours())
 				if (b != null && HasOnGUI(b.GetType()))
 					behaviours.Add(b);
-			Vector3 mouse = Input.mousePosition;
 			foreach (MonoBehaviour b in behaviours)
 			{
 				// Each behaviour gets its own event, so a Use() in one does not hide it from the next.
@@ -264,7 +268,18 @@ namespace UnityEngine
 
 		public static void QueueKey(KeyCode key, bool down)
 		{
-			s_keys.Add(new KeyValuePair<KeyCode, bool>(key, down));
+			s_events.Add(new Event { m_type = down ? EventType.KeyDown : EventType.KeyUp, m_keyCode = key, m_screenMouse = s_mouse });
+		}
+
+		// A move with a button held is a MouseDrag; a button pressed or released a MouseDown or MouseUp, at the
+		// pointer's new place.
+		public static void QueueMouse(Vector2 position, int button, bool down)
+		{
+			if (position != s_mouse && s_buttons.Count > 0)
+				s_events.Add(new Event { m_type = EventType.MouseDrag, m_screenMouse = position });
+			s_mouse = position;
+			if (button >= 0 && (down ? s_buttons.Add(button) : s_buttons.Remove(button)))
+				s_events.Add(new Event { m_type = down ? EventType.MouseDown : EventType.MouseUp, m_screenMouse = position });
 		}
 
 		// What OnGUI drew in the last frame's Repaint pass, one control a line, every line numbered
