@@ -83,6 +83,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void AClickInTheViewPicksThroughTheUserCamera()
+		{
+			using (var run = new PlayerRun())
+			{
+				// The ray goes from the user camera, which carries the highlight camera and its blit; the stand-in's
+				// raycast hits nothing, so the click selects nothing.
+				string output = run.Run(Install(run), Commands("wait 40", Key("Escape"), "click Explorer", "wait 2",
+					"mouse 700 300 0 down", "wait 1", "mouse 700 300 0 up", "wait 1", "tree CAMERAS/UserCams/Camera", "quit"));
+				Assert.Matches(@"\nCamera \[[^\]]*HighLightBlit\][^\n]*\n  HighlightCam \[Camera, HighLight\]", output);
+				Assert.DoesNotContain("Transform Editor", output);
+				Assert.DoesNotContain("Exception", output);
+			}
+		}
+
+		[Fact]
 		public void TheTransformEditorMovesRotatesAndScalesUndoesAndSavesForTheNextLoad()
 		{
 			using (var run = new PlayerRun())

@@ -113,6 +113,8 @@ public class TableExplorer : MonoBehaviour
         m_colliderPhysicsEditor = this.gameObject.AddComponent<ColliderPhysicsEditor>();
         m_transformEditor = this.gameObject.AddComponent<TransformEditor>();
 
+        // Picks and highlights in the view of the user camera, the one the editor looks through.
+        SetCamera(GameObject.Find("CAMERAS/UserCams/Camera"));
         ToggleVisibility();
     }
 
