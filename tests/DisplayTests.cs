@@ -54,13 +54,24 @@ namespace Tests
 		public void SegmentQueueRunsItsEffectsOnTheDigits()
 		{
 			Assert.Contains("Script: digit 0 index 0, 18 batons, queue 2000/2050", m_out);
-			InOrder("Script: segment \"HELLO   \"",
+			InOrder(
+				// the first text wipes in from the right, one digit a step, over the blank digits
+				"Script: segment \"    O   \"", "\"   LO   \"", "\"HELLO   \"",
 				// scroll left: one digit a step from the next text
 				"\"ELLO   W\"", "\"LLO   WO\"", "\"   WORLD\"", "\"WORLD   \"",
 				// blink: blank and shown in turn, ending shown
 				"Script: segment \"        \"", "\"BLINK   \"", "Script: segment \"        \"", "\"BLINK   \"",
 				// scroll in from the text queued before
-				"\"SCORE   \"", "Script: segment queue empty");
+				"\"SCORE   \"",
+				// wipe left: one digit a step from the left
+				"\"RCORE   \"", "\"RIORE   \"", "\"RIDE    \"",
+				// scroll up by half a digit at a time ({mask} a shape that is no character): R's middle bar on top, its
+				// lower verticals as upper ones; then R's bottom (none) on top, a blank row, H's upper half below
+				"\"{8321}{1808}{1796}{897}    \"", "\"{88}{2817}{1}{1}    \"", "\"HI      \"",
+				// scroll down over: L's bottom bar over H's top, then L's lower half over H's upper half
+				"\"{973}I      \"", "\"{968}{2964}      \"", "\"LO      \"", "Script: segment queue empty");
+			// the first text's transition starts from the blank digits, not from a missing text
+			Assert.DoesNotContain("ArgumentOutOfRangeException", m_out);
 		}
 
 		[Fact]
@@ -116,9 +127,16 @@ namespace Tests
 				"trigger ball(Clone)(SphereCollider) / Trigger(BoxCollider)", "Script: switch 30 off", "Script: switch 31 on",
 				"Script: switch 31 off", "Script: switch 32 on", "Script: switch 32 off", "Script: switch 33 on",
 				"Ball kickout Kicker2", "Script: switch 33 off", "Script: 1 ball(s) on the table",
-				// second ball: diverter on, waits in Kicker3 for its solenoid
+				// second ball: diverter on, waits in Kicker3 for its solenoid to go off (ON_FAILING_EDGE)
 				"Script: switch 30 on", "Script: 0 ball(s) on the table", "Script: switch 32 off", "Script: switch 34 on",
-				"Ball kickout Kicker3", "Script: switch 34 off", "Script: 1 ball(s) on the table");
+				"Script: solenoid 13 on", "Script: solenoid 13 off", "Ball kickout Kicker3", "Script: switch 34 off", "Script: 1 ball(s) on the table");
+		}
+
+		[Fact]
+		public void BallStackTurnsOnTheSwitchUnderEachBall()
+		{
+			// the first ball waits in the exit kicker, the second at the end of the edge, the third behind it
+			InOrder("Script: switch 61 on", "Script: switch 62 on", "Script: switch 63 on");
 		}
 
 		[Fact]

@@ -110,9 +110,37 @@ public class BxSegment : BxBehaviour
             return s.mixed_buffer.Count < s.m_nbDigits;
         }
 
+        // Segments row by row from the top: the bars (left and right halves) and between them the
+        // verticals (left, centre, right, then the left and right diagonals).
+        static int[][] s_rows = { new int[] { 0, 0 }, new int[] { 7, 10, 2, 12, 13 }, new int[] { 8, 9 }, new int[] { 6, 11, 3, 14, 15 }, new int[] { 4, 4 } };
+
+        /// <summary>
+        /// Moves the texts by half a digit at a time, so that bars land on bars and verticals on
+        /// verticals: three steps over the 19 frames. Counted from the side the text leaves by, the
+        /// old text has rows 0 to 4, a blank row 5 follows and the new text has rows 6 to 10; with ov
+        /// the old text stays in place under the new one. Dots and commas show on the last frame.
+        /// </summary>
         private bool ScrollUpDown(bool up, bool ov)
         {
-            return over == 19;
+            for (int x = 0; x < s.m_nbDigits; x++)
+            {
+                bool[] d = new bool[18];
+                for (int r = 0; r < 5; r++)
+                {
+                    // a counts the digit's row r from the side the text leaves by; row t shows there.
+                    int a = up ? r : 4 - r;
+                    int t = a + 2 * (3 * over / 19);
+                    if (t == 5 && !ov)
+                        continue;
+                    bool[] c = t > 5 ? buffer_next[x] : buffer[x];
+                    int f = t > 5 ? t - 6 : (ov ? a : t);
+                    for (int i = 0; i < s_rows[r].Length; i++)
+                        d[s_rows[r][i]] |= c[s_rows[up ? f : 4 - f][i]];
+                }
+                s.mixed_buffer[x] = over < 19 ? d : buffer_next[x];
+            }
+            over++;
+            return over > 19;
         }
 
         /// <summary>
@@ -214,9 +242,15 @@ public class BxSegment : BxBehaviour
             return (over <= 0) && (visible == false);
         }
 
+        /// <summary>
+        /// Puts one digit of the new text a frame in place of the old one, from the left or the right.
+        /// </summary>
         private bool WipeLeftRight(bool left)
         {
-            return true;
+            int x = left ? over - 1 : s.m_nbDigits - over;
+            s.mixed_buffer[x] = buffer_next[x];
+            over++;
+            return over > s.m_nbDigits;
         }
 
         /// <summary>
@@ -246,13 +280,13 @@ public class BxSegment : BxBehaviour
                     z = ScrollUpDown(true, false);
                     break;
                 case BxSegmentEffect.seScrollUpOver:
-                    z = ScrollUpDown(true, false);
+                    z = ScrollUpDown(true, true);
                     break;
                 case BxSegmentEffect.seScrollDown:
-                    z = ScrollUpDown(true, false);
+                    z = ScrollUpDown(false, false);
                     break;
                 case BxSegmentEffect.seScrollDownOver:
-                    z = ScrollUpDown(true, false);
+                    z = ScrollUpDown(false, true);
                     break;
                 case BxSegmentEffect.seScrollIn:
                     z = ScrollInOut(true);
@@ -497,8 +531,7 @@ public class BxSegment : BxBehaviour
 
     /// <summary>
     /// Runs through Invoke. With an empty queue it calls EmptyCB and returns without rescheduling,
-    /// which stops the loop. A newly dequeued effect's buffer must hold at least m_nbDigits
-    /// entries.
+    /// which stops the loop. A transition with no text queued before it starts from the digits.
     /// </summary>
     void ProcessFrame()
     {
@@ -513,6 +546,8 @@ public class BxSegment : BxBehaviour
 
             }
             m_current = m_queue.Dequeue();
+            if (m_current.buffer.Count == 0)
+                m_current.buffer.AddRange(mixed_buffer);
             for (int x = 0; x < m_nbDigits; x++)
             {
                 mixed_buffer[x] = m_current.buffer[x];
@@ -698,6 +733,9 @@ public class BxSegment : BxBehaviour
         switch (effect)
         {
             case BxSegmentEffect.seScrollUp:
+            case BxSegmentEffect.seScrollUpOver:
+            case BxSegmentEffect.seScrollDown:
+            case BxSegmentEffect.seScrollDownOver:
                 int seScrollUpFrames = m_updateInterval * 19;
                 pause = TimeOn - seScrollUpFrames;
                 if (pause < 0)
@@ -737,7 +775,8 @@ public class BxSegment : BxBehaviour
                 break;
             case BxSegmentEffect.seScrollOut:
             case BxSegmentEffect.seScrollIn:
-            // Transitions start from the previously queued text. Without one, buffer stays empty.
+            // Transitions start from the previously queued text. Without one, ProcessFrame starts
+            // them from the digits.
             if (m_prev != null)
             {
                 AddToBuffer(newEff, m_prev.text_string, false);

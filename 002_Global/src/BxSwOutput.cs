@@ -66,9 +66,14 @@ public class BxSwOutput : BxKicker
         return true;
     }
 
+    /// <summary>
+    /// Kicks as the node's release type says: on any change for ON_EDGE, when the solenoid goes off
+    /// for ON_FAILING_EDGE, else when it goes on.
+    /// </summary>
     public void SolenoidCallBack(int slot, bool state)
     {
-        if (state)
+        BxSwNode.SolenoidReleaseType t = m_nodeOut.m_releaseType;
+        if (t == BxSwNode.SolenoidReleaseType.ON_EDGE || state != (t == BxSwNode.SolenoidReleaseType.ON_FAILING_EDGE))
         {
             KickOut();
         }

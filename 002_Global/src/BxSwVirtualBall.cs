@@ -48,6 +48,7 @@ public class BxSwVirtualBall
             if (m_edge.m_out.IsFull())
             {
                 m_pos = m_edge.m_length;
+                m_edge.CheckSwitches(prev, m_pos);
             }
             else
             {

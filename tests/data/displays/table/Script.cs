@@ -94,6 +94,7 @@ public class DisplayTable : BxTableManager
 {
 	public const int solMech = 10, solDiverter = 12, solExit = 13;
 	public const int swEntry = 30, swEdge = 31, swDiverter = 32, swExit2 = 33, swExit3 = 34, swMechHome = 50, swMechEnd = 51;
+	public const int swStack1 = 61, swStack2 = 62, swStack3 = 63;
 
 	ScriptDMD m_dmd;
 	BxSegment m_segment;
@@ -108,6 +109,8 @@ public class DisplayTable : BxTableManager
 	GameObject m_ball;
 	Vector3 m_ballVelocity;
 	int m_swallowed;
+	BxSwManager m_subway;
+	BxSwNode m_stack;
 
 	public void Setup()
 	{
@@ -117,7 +120,7 @@ public class DisplayTable : BxTableManager
 			BxActivable lamp = AddLamp("Lamp" + (i + 1), i + 1);
 			m_halos[i] = lamp.transform.FindChild("_Halo").light;
 		}
-		foreach (int sw in new int[] { swEntry, swEdge, swDiverter, swExit2, swExit3, swMechHome, swMechEnd }) {
+		foreach (int sw in new int[] { swEntry, swEdge, swDiverter, swExit2, swExit3, swMechHome, swMechEnd, swStack1, swStack2, swStack3 }) {
 			AddSwitchCallBack(sw, OnSwitch);
 		}
 
@@ -130,7 +133,7 @@ public class DisplayTable : BxTableManager
 			Debug.Log("Script: digit " + d.gameObject.name + " index " + d.index + ", " + d.batons.Length + " batons, queue " + d.renderer.material.renderQueue + "/" + d.batons[0].renderer.material.renderQueue);
 			break;
 		}
-		m_segment.QueueText("HELLO", BxSegmentEffect.seNone, 100);
+		m_segment.QueueText("HELLO", BxSegmentEffect.seWipeRight, 100);
 		m_segment.QueueText("WORLD", BxSegmentEffect.seScrollLeft, 100);
 		m_segment.QueueText("BLINK", BxSegmentEffect.seBlink, 300);
 
@@ -172,7 +175,8 @@ public class DisplayTable : BxTableManager
 		mech.AddSwitch(swMechHome, 0, 0);
 		mech.AddSwitch(swMechEnd, 9, 9);
 
-		// 6. Subway
+		// 6. Subway, and a stack of three balls
+		AddSolenoidCallBack(solExit, delegate(int slot, bool on) { Debug.Log("Script: solenoid " + slot + " " + (on ? "on" : "off")); });
 		InitSubwaySystem();
 
 		// 7. Ball: a speed cap, then an air ball off a rubber
@@ -201,12 +205,21 @@ public class DisplayTable : BxTableManager
 		div.m_solenoidSlot = solDiverter;
 		BxSwNode exit2 = sw.AddExit("Kicker2", -1, 0.25f, BxSwNode.SolenoidReleaseType.ON_RISING_EDGE, "");
 		exit2.m_switchSlot = swExit2;
-		BxSwNode exit3 = sw.AddExit("Kicker3", solExit, 0.25f, BxSwNode.SolenoidReleaseType.ON_RISING_EDGE, "");
+		BxSwNode exit3 = sw.AddExit("Kicker3", solExit, 0.25f, BxSwNode.SolenoidReleaseType.ON_FAILING_EDGE, "");
 		exit3.m_switchSlot = swExit3;
 		BxSwEdge e = sw.LinkNodes(entry, div, 0.5f, 100f);
 		e.AddSwitch(swEdge, 40f, 20f);
 		sw.LinkNodes(div, exit2, 0.25f, 50f);
 		sw.LinkNodes(div, exit3, 0.25f, 50f);
+		m_subway = sw;
+		// a stack of three balls: a node that holds one (switch 61) at the end of an edge whose switches 62 and 63 lie
+		// under the balls queued behind it; crossed in 0.26 s, a ball steps from before switch 62 past the end
+		m_stack = sw.AddNode("StackIn");
+		BxSwNode stackOut = sw.AddNode("StackOut");
+		stackOut.m_switchSlot = swStack1;
+		BxSwEdge stack = sw.LinkNodes(m_stack, stackOut, 0.26f, 300f);
+		stack.AddSwitch(swStack2, 290f, 20f);
+		stack.AddSwitch(swStack3, 260f, 20f);
 		sw.Build();
 		Debug.Log("Script: subway built, entry at " + entry.m_position + ", " + div.m_out.Count + " ways out of the diverter");
 	}
@@ -226,6 +239,9 @@ public class DisplayTable : BxTableManager
 
 		yield return new WaitForSeconds(0.4f * Time.timeScale);
 		m_segment.QueueText("SCORE", BxSegmentEffect.seScrollIn, 100);
+		m_segment.QueueText("RIDE", BxSegmentEffect.seWipeLeft, 100);
+		m_segment.QueueText("HI", BxSegmentEffect.seScrollUp, 100);
+		m_segment.QueueText("LO", BxSegmentEffect.seScrollDownOver, 100);
 		m_dmd.ShowText("HI 42");
 		yield return new WaitForSeconds(0.2f * Time.timeScale);
 		bool[] frame = new bool[128 * 32];
@@ -241,6 +257,11 @@ public class DisplayTable : BxTableManager
 		Debug.Log("Script: reel value " + m_reel.Value + ", reels " + Reels());
 		m_reel.SetValue(56);
 		Debug.Log("Script: reel set to " + m_reel.Value + ", reels " + Reels());
+
+		// three balls into the stack
+		for (int i = 0; i < 3; i++) {
+			m_subway.AddBallOnNode(m_stack);
+		}
 	}
 
 	void OnTimer()
@@ -312,7 +333,7 @@ public class DisplayTable : BxTableManager
 			for (int b = 0; b < 18; b++) {
 				if (d.batons[b].renderer.enabled) mask |= 1 << b;
 			}
-			s += shapes.ContainsKey(mask) ? shapes[mask] : '?';
+			s += shapes.ContainsKey(mask) ? shapes[mask].ToString() : "{" + mask + "}";
 		}
 		return s;
 	}
