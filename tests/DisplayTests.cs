@@ -1,17 +1,19 @@
 using System;
+using System.IO;
 using Xunit;
 
 namespace Tests
 {
 	/// <summary>
 	/// Issue 10: displays, effects, mechs and the subway, driven by the table script of tests/data/displays
-	/// (one Player run, shared by the tests; each reads the "Script:" lines of its job).
+	/// (one Player run, shared by the tests; each reads the "Script:" lines of its job), and issue 24: a ROM table's
+	/// displays on the same table (a second run).
 	/// </summary>
 	public class DisplayTests : IClassFixture<DisplayTests.Run>
 	{
 		public sealed class Run
 		{
-			public readonly string Output;
+			public readonly string Output, RomOutput;
 
 			public Run()
 			{
@@ -22,14 +24,21 @@ namespace Tests
 						"touch Kickers/Kicker1/Trigger", "wait 150", "touch Kickers/Kicker1/Trigger", "wait 150",
 						"tree TABLE/SUBWAY", "quit");
 				}
+				// the ROM table: tests/data/displays/rom/Script.cs on the same table
+				using (var r = new PlayerRun())
+				{
+					string fpt = r.InstallTable("displays", File.ReadAllText(CameraTests.Data("displays/rom/Script.cs")));
+					RomOutput = r.Run("\"" + fpt + "\" /verbose 10", "wait 60", "quit");
+				}
 			}
 		}
 
-		readonly string m_out;
+		readonly string m_out, m_rom;
 
 		public DisplayTests(Run run)
 		{
 			m_out = run.Output;
+			m_rom = run.RomOutput;
 		}
 
 		// Each line is found after the one before it.
@@ -48,6 +57,14 @@ namespace Tests
 		public void DmdShowsTheTextThenTheFrameItIsGiven()
 		{
 			InOrder("Script: DMD 128x32 lit 12, text \"HI 42\"", "Script: DMD 128x32 lit 2048,");
+		}
+
+		[Fact]
+		public void RomDisplaysShowTheControllersFrame()
+		{
+			// the first frame resizes the 10x10 textures to the controller's 128x32; every fifth dot is lit
+			Assert.Contains("Script: DMD 128x32 lit 820, Seg1 128x32 lit 820, Seg2 128x32 lit 820", m_rom);
+			Assert.DoesNotContain("InvalidOperationException", m_rom);
 		}
 
 		[Fact]
@@ -100,6 +117,8 @@ namespace Tests
 		public void StaFramesLoopFromTheRepeatFrameAndRotateToTheAngle()
 		{
 			InOrder("STA frame 0 angle 18", "STA frame 1 angle 36", "STA frame 2", "STA frame 1", "STA frame 2 angle 90", "STA frame 1 angle 90");
+			// a timed rotation ends at the angle asked for, clockwise and anticlockwise
+			InOrder("Script: STA at 50.0, z 50.0", "Script: STA at 350.0, z 350.0");
 		}
 
 		[Fact]

@@ -170,6 +170,7 @@ public class BxSTA : BxBehaviour
             }
         }
         m_timeToTake = timeTotake;
+        m_targetAngle = angle;
         m_travel = 0.0f;
         if(timeTotake>1)
             m_animating = true;
@@ -188,11 +189,13 @@ public class BxSTA : BxBehaviour
         float newTravel = ((m_travelAngle * Time.deltaTime) /Time.timeScale) / ((float)m_timeToTake * 0.001f);
         m_travel += newTravel;
 
-        // Once the accumulated travel passes the whole sweep, animation stops after this frame.
+        // Once the accumulated travel passes the whole sweep, the toy stands at its target and animation stops.
         if (Mathf.Abs(m_travel) > Mathf.Abs(m_travelAngle))
         {
+            m_currentAngle = m_targetAngle;
             transform.localRotation = Quaternion.Euler(0.0f, 0.0f, m_targetAngle);
             m_animating = false;
+            return;
         }
         m_currentAngle = m_startingAngle + m_travel;
 

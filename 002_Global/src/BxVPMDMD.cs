@@ -20,7 +20,8 @@ public class BxVPMDMD : BxBasicDMD
 			return;
 		
 		//pixmapping is normally defined on game startup so we need to update the arrays when they have changed
-		m_PixelsHandle.Free();
+		if (m_PixelsHandle.IsAllocated)
+			m_PixelsHandle.Free();
 		initTexture(m_Controller.DmdWidth, m_Controller.DmdHeight);
 		Utils.U3DP_Debug(Utils.DebugType.Log,"DMD Texture resized to " + m_W + " by " + m_H + " pixels.",10);
 	}

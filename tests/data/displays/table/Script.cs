@@ -262,6 +262,15 @@ public class DisplayTable : BxTableManager
 		for (int i = 0; i < 3; i++) {
 			m_subway.AddBallOnNode(m_stack);
 		}
+
+		// the STA from 0 to 50 in 275 ms, then anticlockwise to 350 in 200 ms
+		m_sta.MotorRotateTo(0f);
+		m_sta.MotorRotateTo(50f, 275);
+		yield return new WaitForSeconds(0.5f * Time.timeScale);
+		Debug.Log("Script: STA at " + m_sta.CurrentAngle.ToString("F1") + ", z " + m_sta.transform.localEulerAngles.z.ToString("F1"));
+		m_sta.MotorRotateTo(350f, 200, true);
+		yield return new WaitForSeconds(0.5f * Time.timeScale);
+		Debug.Log("Script: STA at " + m_sta.CurrentAngle.ToString("F1") + ", z " + m_sta.transform.localEulerAngles.z.ToString("F1"));
 	}
 
 	void OnTimer()
