@@ -140,7 +140,7 @@ public class BxActivable : BxBehaviour
         {
             // Save state and value before forcing off, because SetState(false) overwrites m_state
             // and reactivation must restore what was there.
-            m_savedState = m_state;
+            m_savedState = m_invertBehaviour ? !m_state : m_state;
             m_savedValue = m_value;
             SetState(false);
         }
@@ -207,7 +207,8 @@ public class BxActivable : BxBehaviour
     {
         // Each tick shows one character of the pattern; any character other than '1' counts as
         // off. With "10" and a 60 ms interval the object is on 60 ms, then off 60 ms.
-        SetState(m_blinkPattern[m_blinkpos] == '1' ? true : false);
+        if (m_CBactivated)
+            SetState(m_blinkPattern[m_blinkpos] == '1' ? true : false);
         // Wraps back to the start of the pattern. An empty pattern would fail at the index above
         // before reaching this line.
         m_blinkpos = (m_blinkpos + 1) % m_blinkPattern.Length;
