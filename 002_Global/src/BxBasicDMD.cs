@@ -252,7 +252,7 @@ public class BxBasicDMD : BxActivable {
 			}
 			
 	        if(Event.current.type.Equals (EventType.Repaint))
-				Graphics.DrawTexture(guiR, m_Texture, texR, 0, 0, 0, 0, renderer.material);
+				Graphics.DrawTexture(guiR, m_Texture, texR, 0, 0, 0, 0, renderer ? renderer.material : null);
 		}
 		
 		if (m)
