@@ -56,12 +56,15 @@ public class BxBasicLamp : BxActivable
 		if(fpImport == null)
 		{
 			// try to derive from halo color
-			HSBColor halo_color_hsb = HSBColor.FromColor(m_halo.color);
-			halo_color_hsb.b = 0.7f;
-			m_lit = halo_color_hsb.ToColor();
-			halo_color_hsb = HSBColor.FromColor(m_halo.color);
-			halo_color_hsb.b = 0.1f;
-			m_unlit = halo_color_hsb.ToColor();
+			if (m_halo != null)
+			{
+				HSBColor halo_color_hsb = HSBColor.FromColor(m_halo.color);
+				halo_color_hsb.b = 0.7f;
+				m_lit = halo_color_hsb.ToColor();
+				halo_color_hsb = HSBColor.FromColor(m_halo.color);
+				halo_color_hsb.b = 0.1f;
+				m_unlit = halo_color_hsb.ToColor();
+			}
 		}
 		else
 		{
@@ -155,6 +158,7 @@ public class BxBasicLamp : BxActivable
 	{
 		// Early aborts
 		if (!m_animate) return;
+		if (Time.timeScale == 0) return;
 
 		if (m_rt > m_r)
 		{
