@@ -43,7 +43,10 @@ public class BxDiverterDualSolenoid : BxDiverter
 
     void	SecondSolenoidCallback(int slot, bool state)
 	{
-        m_divState = state;
-        UpdateDivState(state);
+        if (state)
+        {
+            m_divState = false;
+            UpdateDivState(m_divState);
+        }
 	}
 }
