@@ -57,9 +57,9 @@ public class BxEMReel : BxBehaviour
             if (m_source.clip == null)
                 m_source.clip = Global.Sound.GetDefaultSound("EMReelSpin");
 
-            // Maps spin_speed so that 5 gives 0 and lower settings spin faster, e.g. spin_speed 3
-            // gives (5-3)/5 = 0.4; values above 5 give a negative speed.
-            m_spinSpeed = fpImport.spin_speed == 5 ? 0f : (5f - fpImport.spin_speed) / 5f;
+            // Maps spin_speed so that lower settings spin faster, e.g. spin_speed 3
+            // gives (5-3)/5 = 0.4; settings of 5 or more keep the default speed.
+            m_spinSpeed = fpImport.spin_speed < 5 ? (5f - fpImport.spin_speed) / 5f : m_spinSpeed;
         }
 
         // All the 3D reel items are parented below the faceplate
