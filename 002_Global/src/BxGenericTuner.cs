@@ -225,13 +225,6 @@ public class BxGenericTuner : MonoBehaviour {
 
         } else if (TypeName(info).Equals("UnityEngine.Vector2")) {
 
-            GUILayout.BeginHorizontal();
-
-            GUILayout.Label(info.Name, GUILayout.Width(300));
-            GUILayout.Label("", GUILayout.Width(80));
-
-            GUILayout.EndHorizontal();
-
             string[] st = v.Replace("(", "").Replace(")", "").Split(',');
 
             Vector2 vv = new Vector2(float.Parse(st[0]), float.Parse(st[1]));
