@@ -104,22 +104,21 @@ public class BxInputAction {
 	public void Check() {
 		// Keep track of the current state of this action so we can decide whether to notify on change or not later
 		float state = m_value;
-		// In binary mode (of a virtual axis) we only take the first activator input we find for value
+		// In binary mode (of a virtual axis) the action is on while any up activator is on
 		// In analog mode (of a virtual axis) we add the up and subtract the down (down might be null if we have an analog switch ie. mouse wheel)
-		float val = (m_type == ActionType.Binary) ? state : 0;
+		float val = 0;
 		
-		// Binary actions start from their previous value, so the value only changes when some up
-		// activator reports a change. Activators after the first changed one are not read in that
-		// pass.
+		// Binary actions start from zero and are set to one while any up activator is held.
+		// Every activator is read in each pass.
 		foreach (ActivatorCouple couple in m_activators) {		// run through all the up/down couples
 			if (m_type == ActionType.Binary) {
 				// Binary action - activator might have value between 0-1 but only act as digital
 				if (couple.up != null) {
 					// Read returns true only when the value moved by more than 1e-05, so a held
 					// key stops reporting once its ramp has reached 1.
-					if (couple.up.Read()) {
-						val = (couple.up.GetState()) ? 1 : 0;
-						break;
+					couple.up.Read();
+					if (couple.up.GetState()) {
+						val = 1;
 					}
 				}				
 			} else {
