@@ -333,12 +333,12 @@ public class BxInputActivator {
 				if (state == true) {
 					// With sensitivity 5, 0.1 s elapsed and timeScale 1, the value rises by 0.5.
 					// At timeScale 0.5 the same frame adds 1, which keeps the ramp in real time.
-					m_Value += (m_Sensitivity * additional)/Time.timeScale;		// Sensitivity for keys mapped to axis (press and press)
+					m_Value += (Time.timeScale > 0f) ? (m_Sensitivity * additional)/Time.timeScale : 0f;		// Sensitivity for keys mapped to axis (press and press)
 					if (m_Value > 1.0f) {
 						m_Value = 1f;
 					}
 				} else {
-					m_Value -= (m_Gravity * additional)/Time.timeScale;    // Timescale added for cross-compatibility with slomo and game timescale
+					m_Value -= (Time.timeScale > 0f) ? (m_Gravity * additional)/Time.timeScale : 0f;    // Timescale added for cross-compatibility with slomo and game timescale
 					if( m_Value < 0.0f ) {
 						m_Value = 0f;
 					}
@@ -380,12 +380,12 @@ public class BxInputActivator {
 				// Accumulate value so we ramp (in case of continous movement) - Same reading function as KeyMouseButton
 				float addit = Time.timeSinceLevelLoad - lastTime;
 				if (res == true) {
-					m_Value += (m_Sensitivity * addit)/Time.timeScale;		// Sensitivity for keys/POV mapped as switches and axis
+					m_Value += (Time.timeScale > 0f) ? (m_Sensitivity * addit)/Time.timeScale : 0f;		// Sensitivity for keys/POV mapped as switches and axis
 					if (m_Value > 1.0f) {
 						m_Value = 1f;
 					}
 				} else {
-					m_Value -= (m_Gravity * addit)/Time.timeScale;    // Timescale added for cross-compatibility with slomo and game timescale
+					m_Value -= (Time.timeScale > 0f) ? (m_Gravity * addit)/Time.timeScale : 0f;    // Timescale added for cross-compatibility with slomo and game timescale
 					if( m_Value < 0f ) {
 						m_Value = 0f;
 					}
@@ -661,7 +661,7 @@ public class BxInputActivator {
 				// Remapping
 				if (joyNum != i) {		// Already well mapped ? then job is done !
 					string initName = m_Name;
-					m_Name = "Joystick" + i + "Button" + nums[1];
+					m_Name = "Joystick" + (i + 1) + "Button" + nums[1];
 					m_Key = (KeyCode) System.Enum.Parse(typeof(KeyCode), m_Name);
 					Utils.U3DP_Debug(Utils.DebugType.Warning, "Joystick input button " + initName + " remapped to " + m_Name + ".", 5);
 				}
