@@ -224,7 +224,7 @@ public class BxInputEditor : MonoBehaviour
 
             BxInputActivator.InitActivatorListening();
             m_listening = true;
-            m_listenTimeStamp = Time.timeSinceLevelLoad;
+            m_listenTimeStamp = Time.realtimeSinceStartup;
             m_currentAc = ac;
             m_currentAcNum = i;
             m_currentAcDown = down;
@@ -263,9 +263,9 @@ public class BxInputEditor : MonoBehaviour
     /// </summary>
     private string Listen()
     {
-        // Dividing by timeScale turns scaled level time back into real seconds, so slow motion
-        // doesn't stretch the 4-second wait. A timeScale of 0 gives infinity or NaN here.
-        float dt = (Time.timeSinceLevelLoad - m_listenTimeStamp) / Time.timeScale;
+        // Unscaled real time is used, so slow motion or a paused game doesn't stretch the
+        // 4-second wait.
+        float dt = Time.realtimeSinceStartup - m_listenTimeStamp;
         string str = "Press Input " + Mathf.FloorToInt(m_listenTimeout - dt) + " s";
         BxInputActivator a = BxInputActivator.ListenToActivator(m_currentActivator);
         // The capture ends either on a detected input or on timeout. On timeout, a is null, so the
