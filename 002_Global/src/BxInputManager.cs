@@ -71,11 +71,11 @@ public class BxInputManager : MonoBehaviour
 		BxInputActivator downActivator = null;
 		// This is only a warning. The down binding is still dropped below, because only Analogic
 		// actions build a down activator.
-		if ( (type == BxInputAction.ActionType.Binary) && ( (keyDown != KeyCode.None) || !joyAxisDown.Equals(string.Empty) ) ) {
+		if ( (inputAction.m_type == BxInputAction.ActionType.Binary) && ( (keyDown != KeyCode.None) || !joyAxisDown.Equals(string.Empty) ) ) {
 			Utils.U3DP_Debug(Utils.DebugType.Warning, "Down key or down joy only needed for Analogic input. These will not be used.", 5);
 		}
 		// If neither down input is given, down stays null and the couple is up-only.
-		if (type == BxInputAction.ActionType.Analogic) {
+		if (inputAction.m_type == BxInputAction.ActionType.Analogic) {
 			if (!joyAxisDown.Equals (string.Empty)) {
 				downActivator = new BxInputActivator ();
 				downActivator.SetJoyAxisActivated (joyAxisDown);
@@ -301,14 +301,14 @@ public class BxInputManager : MonoBehaviour
 						string actionName = r.GetAttribute("name");
 						if (m_inputActions.ContainsKey (actionName)) {
 							ia = m_inputActions [actionName];
-							// Without additive, the old action is removed from the dictionary and
-							// from every speed list, then replaced by a new object.
+							// The old action is removed from the dictionary and from every speed
+							// list. Without additive, it is then replaced by a new object.
 							ia.m_activators.Clear ();
+							m_inputActions.Remove (actionName);
+							m_slowInputActions.Remove(ia);
+							m_mediumInputActions.Remove(ia);
+							m_fastInputActions.Remove(ia);
 							if (!additive) {
-								m_inputActions.Remove (actionName);
-								m_slowInputActions.Remove(ia);
-								m_mediumInputActions.Remove(ia);
-								m_fastInputActions.Remove(ia);
 								ia = new BxInputAction ();
 							}
 						} else {
