@@ -74,7 +74,7 @@ public class BxKicker : BxSolenoid
             ReleaseAnimation b = m_balls[i];
 
             // local time animation
-            float t = b.t + Time.deltaTime * m_strength / (m_releaseTime * Time.timeScale);
+            float t = Time.timeScale > 0.0f ? b.t + Time.deltaTime * m_strength / (m_releaseTime * Time.timeScale) : b.t;
             switch (m_type)
             {
                 case 0: // Horizontal kicker
