@@ -419,10 +419,10 @@ public class BxLightSequencer : BxBehaviour
         {
             // Here tail is reused as the number of random lights toggled per frame; the same light
             // can be picked twice and toggled back.
-            for (int n = 0; n < tail; ++n)
+            for (int n = 0; n < tail && s.m_list.Count > 0; ++n)
             {
                 // Random.Range with int arguments excludes the upper bound, so the index stays
-                // inside m_list; an empty list would make the index access fail.
+                // inside m_list; an empty list toggles nothing.
                 int i = UnityEngine.Random.Range(0, s.m_list.Count);
                 s.m_list[i].OverrideState(!s.m_list[i].GetState());
             }
