@@ -14,8 +14,8 @@ public class BxSpinDiskSolenoid : BxSolenoid {
     JointSpring spring;
 
     /// <summary>
-    /// Without FP_SpinDisk the joint is never fetched, and the SetState below then assigns a motor
-    /// to a null joint.
+    /// Without FP_SpinDisk the joint is never fetched, and SetState then leaves the motor
+    /// untouched.
     /// </summary>
     public override void Start () {
 
@@ -50,11 +50,11 @@ public class BxSpinDiskSolenoid : BxSolenoid {
         if ( b ) {
             // Turning on only raises the motor force; the target velocity set at Start stays.
             mot.force = Global.Physics.g_SpinDiskForceMultiplier*m_motorpower;
-            joint.motor = mot;
+            if (joint != null) joint.motor = mot;
         }
         else {
             mot.force = 0;
-            joint.motor = mot;
+            if (joint != null) joint.motor = mot;
         }
     }
 }
