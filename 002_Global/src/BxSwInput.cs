@@ -111,10 +111,12 @@ public class BxSwInput : MonoBehaviour
             GameObject o = obj;
             // Frozen and made kinematic so physics no longer moves it while it waits, hidden under
             // the virtual ball's control.
-            o.rigidbody.velocity = new Vector3(0f, 0f, 0f);
-            o.rigidbody.isKinematic = true;
-            TryInsertBall(obj);
-            o.transform.position = m_nodeIn.m_position;
+            if (TryInsertBall(obj))
+            {
+                o.rigidbody.velocity = new Vector3(0f, 0f, 0f);
+                o.rigidbody.isKinematic = true;
+                o.transform.position = m_nodeIn.m_position;
+            }
             
         }
     }
