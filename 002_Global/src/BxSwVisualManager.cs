@@ -187,13 +187,8 @@ public class BxSwVisualManager : BxSwManager
         }
         if (o.renderer)
         {
-            // Saved materials are overwritten on each call, so setting twice loses the first
-            // originals.
-            if (m_savedMats.ContainsKey(o))
-            {
-               m_savedMats[o] = o.renderer.materials; 
-            }
-            else
+            // Only the first saved materials are kept, so setting twice keeps the originals.
+            if (!m_savedMats.ContainsKey(o))
             {
                 m_savedMats.Add(o, o.renderer.materials);
             }
