@@ -121,7 +121,7 @@ public class BxTimer : BxBehaviour
 		if (cb != null)
 			cb();
 		// Re-arms after the callback, so a callback that disables the timer stops the repeat.
-		if (started)
+		if (started && !IsInvoking ("Expired"))
 			Invoke ("Expired", timer_interval * 0.001f * Time.timeScale);
 	}
 
