@@ -13,9 +13,9 @@ public class BxVPMSegments : BxVPMDMD {
 		{
 			m_Texture.SetPixels(m_Pixels,0);
 			m_Texture.Apply();	
-			// Starts at 1, so names[0] is skipped; every other name must exist in the scene or
+			// Every name must exist in the scene or
 			// Find returns null.
-			for(int i = 1; i < m_objects.Length; i++)
+			for(int i = 0; i < m_objects.Length; i++)
 			{
 				GameObject.Find(m_objects[i]).gameObject.renderer.material.mainTexture = m_Texture;
 			}
