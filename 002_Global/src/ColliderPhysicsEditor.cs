@@ -264,7 +264,7 @@ public class ColliderPhysicsEditor : MonoBehaviour {
 			if(!m_ball && m_c != cpct.m_c)
 				return false;
 
-			BxUndo.CopyTo(cpct.m_old,m_new);
+			BxUndo.CopyTo(m_new,cpct.m_new);
 
 			cpct.Do();
 
