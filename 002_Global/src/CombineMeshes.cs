@@ -29,7 +29,7 @@ public class CombineMeshes : MonoBehaviour {
 				
 				if (!mr) {
 					Utils.U3DP_Debug(Utils.DebugType.Error, "MeshFilter does not have a coresponding MeshRenderer.");
-				} else if (mr.materials.Length != mf.sharedMesh.subMeshCount) {
+				} else if (mr.sharedMaterials.Length != mf.sharedMesh.subMeshCount) {
 					Utils.U3DP_Debug(Utils.DebugType.Error, "Mismatch between material count and submesh count. Is this the correct MeshRenderer?");
 				} else {
 					for (int s = 0; s < mf.sharedMesh.subMeshCount; s++) {
