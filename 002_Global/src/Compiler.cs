@@ -115,8 +115,16 @@ public class Compiler
 			// The script must declare a class named Script in the global namespace with a public
 			// parameterless Init. Invoke passes no arguments.
 			o = a.CreateInstance("Script");
+			if (o == null) {
+				Utils.U3DP_Debug(Utils.DebugType.Error, "No public Script class found in " + @file);
+				return false;
+			}
 			tp = o.GetType();
 			test = tp.GetMethod("Init");
+			if (test == null) {
+				Utils.U3DP_Debug(Utils.DebugType.Error, "No public Init method found in Script class of " + @file);
+				return false;
+			}
 			test.Invoke (o, null);
 			return true;
 		}else {
