@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -145,9 +146,9 @@ public class CurveFunction : Function
             {
                 var node = m_nodes[i];
                 Vector2 np = node.p;
-                // Hit testing scales the normalized offset by screen size, so the 10 pixel radius
-                // stretches when the canvas is smaller than the screen.
-                Vector2 s = new Vector2((np.x - p.x)*Screen.width, (np.y - p.y)*Screen.height);
+                // Hit testing scales the normalized offset by canvas size, so the 10 pixel radius
+                // is measured in canvas pixels.
+                Vector2 s = new Vector2((np.x - p.x)*canvas.width, (np.y - p.y)*canvas.height);
                 if (s.magnitude < 10f)
                 {
                     if (i > 0 && i < m_nodes.Count - 1)
@@ -167,7 +168,7 @@ public class CurveFunction : Function
             foreach (var node in m_nodes)
             {
                 Vector2 np = node.p;
-                Vector2 s = new Vector2((np.x - p.x)*Screen.width, (np.y - p.y)*Screen.height);
+                Vector2 s = new Vector2((np.x - p.x)*canvas.width, (np.y - p.y)*canvas.height);
                 if (s.magnitude < 10f)
                 {
                     // Right click cycles Corner, Smooth, SmoothCorner and back to Corner.
@@ -188,7 +189,7 @@ public class CurveFunction : Function
             foreach (var node in m_nodes)
             {
                 Vector2 np = node.p;
-                Vector2 s = new Vector2((np.x - p.x)*Screen.width, (np.y - p.y)*Screen.height);
+                Vector2 s = new Vector2((np.x - p.x)*canvas.width, (np.y - p.y)*canvas.height);
                 if (s.magnitude < 10f)
                 {
                     selected = node;
@@ -296,18 +297,18 @@ public class CurveFunction : Function
             // pixels of it.
             Vector2 closest = new Vector2(p.x, m_c.Evaluate(p.x));
 
-            Vector2 s = new Vector2((closest.x - p.x)*Screen.width, (closest.y - p.y)*Screen.height);
+            Vector2 s = new Vector2((closest.x - p.x)*canvas.width, (closest.y - p.y)*canvas.height);
             if (s.magnitude < 30f)
             {
                 Node n = new Node();
                 n.p = closest;
                 const float delta = 0.01f;
                 const float dist = 0.2f;
-                // m1 and m2 normalize the sample positions themselves, not the difference between
-                // them, so the handle directions are not the curve's local slope.
-                Vector2 m1 = new Vector2(p.x - delta, m_c.Evaluate(p.x - delta)).normalized;
+                // m1 and m2 normalize the difference between neighbouring samples and the point,
+                // so the handle directions follow the curve's local slope.
+                Vector2 m1 = (n.p - new Vector2(p.x - delta, m_c.Evaluate(p.x - delta))).normalized;
                 n.ti = n.p - m1 * dist;
-                Vector2 m2 = new Vector2(p.x + delta, m_c.Evaluate(p.x + delta)).normalized;
+                Vector2 m2 = (new Vector2(p.x + delta, m_c.Evaluate(p.x + delta)) - n.p).normalized;
                 n.to = n.p + m2 * dist;
                 // Adding at the end is fine because Update re-sorts by x.
                 m_nodes.Add(n);
@@ -326,9 +327,9 @@ public class CurveFunction : Function
         {
             writer.WriteStartElement("node");
             writer.WriteAttributeString("type", node.t.ToString());
-            writer.WriteStartElement("pos"); writer.WriteValue("" + node.p.x + "," + node.p.y); writer.WriteEndElement();
-            writer.WriteStartElement("tin"); writer.WriteValue("" + node.ti.x + "," + node.ti.y); writer.WriteEndElement();
-            writer.WriteStartElement("tout"); writer.WriteValue("" + node.to.x + "," + node.to.y); writer.WriteEndElement();
+            writer.WriteStartElement("pos"); writer.WriteValue("" + node.p.x.ToString(CultureInfo.InvariantCulture) + "," + node.p.y.ToString(CultureInfo.InvariantCulture)); writer.WriteEndElement();
+            writer.WriteStartElement("tin"); writer.WriteValue("" + node.ti.x.ToString(CultureInfo.InvariantCulture) + "," + node.ti.y.ToString(CultureInfo.InvariantCulture)); writer.WriteEndElement();
+            writer.WriteStartElement("tout"); writer.WriteValue("" + node.to.x.ToString(CultureInfo.InvariantCulture) + "," + node.to.y.ToString(CultureInfo.InvariantCulture)); writer.WriteEndElement();
             writer.WriteEndElement();
         }
         writer.WriteEndElement();
@@ -348,8 +349,10 @@ public class CurveFunction : Function
     public override void ReadFromXmlSpecifics(XmlReader reader)
     {
         Node cur = null;
-        while (reader.Read())
+        bool advanced = false;
+        while (advanced || reader.Read())
         {
+            advanced = false;
             // Reading stops at the closing specifics element, leaving the reader positioned for
             // the caller.
             if (reader.NodeType == XmlNodeType.EndElement && reader.Name == "specifics")
@@ -369,10 +372,11 @@ public class CurveFunction : Function
                     try
                     {
                         // ReadElementString advances past the element, so values must be plain
-                        // "x,y"; float.Parse uses the current culture, matching how
+                        // "x,y"; float.Parse uses the invariant culture, matching how
                         // WriteToXmlSpecifics formats them.
                         var v = reader.ReadElementString().Split(',');
-                        cur.p = new Vector2(float.Parse(v[0]), float.Parse(v[1]));
+                        advanced = true;
+                        cur.p = new Vector2(float.Parse(v[0], CultureInfo.InvariantCulture), float.Parse(v[1], CultureInfo.InvariantCulture));
                     }
                     catch
                     {
@@ -384,7 +388,8 @@ public class CurveFunction : Function
                     try
                     {
                         var v = reader.ReadElementString().Split(',');
-                        cur.ti = new Vector2(float.Parse(v[0]), float.Parse(v[1]));
+                        advanced = true;
+                        cur.ti = new Vector2(float.Parse(v[0], CultureInfo.InvariantCulture), float.Parse(v[1], CultureInfo.InvariantCulture));
                     }
                     catch
                     {
@@ -396,7 +401,8 @@ public class CurveFunction : Function
                     try
                     {
                         var v = reader.ReadElementString().Split(',');
-                        cur.to = new Vector2(float.Parse(v[0]), float.Parse(v[1]));
+                        advanced = true;
+                        cur.to = new Vector2(float.Parse(v[0], CultureInfo.InvariantCulture), float.Parse(v[1], CultureInfo.InvariantCulture));
                     }
                     catch
                     {
