@@ -127,9 +127,11 @@ public class Diverter : pos_element
             sol_joint.motor = jointMotor;
             if (sound_str != string.Empty)
             {
-                // Find returns null for a sound name that is not under SOUNDS, and the chained
-                // GetComponent then throws.
-                solenoid_sound = (AudioSource)GameObject.Find("SOUNDS/" + sound_str).GetComponent("AudioSource");
+                // Find returns null for a sound name that is not under SOUNDS, and the sound is
+                // then left unset.
+                GameObject soundObject = GameObject.Find("SOUNDS/" + sound_str);
+                if (soundObject != null)
+                    solenoid_sound = (AudioSource)soundObject.GetComponent("AudioSource");
             }
             FP_Diverter controller = base.gameObject.AddComponent<FP_Diverter>();
             controller.Solenoid_sound = solenoid_sound;
