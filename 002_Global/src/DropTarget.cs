@@ -19,7 +19,7 @@ public class DropTarget : pos_element
 
     public GameObject ani;
 
-    private string when_hit_str;
+    private string when_hit_str = string.Empty;
 
     private string when_reset_str = string.Empty;
 
