@@ -147,7 +147,7 @@ public class EMkicker : pos_element
             // gives 13; this depends on position having run first.
             Material material = Global.Materials.AffectMaterial(renderer, color, base.name, 1f, false, this.texture, string.Empty, 2, Mathf.RoundToInt(base.transform.position.y * 10f),0f,-1);
             base.gameObject.layer = Utils.assign_layer(surface, false, false, reflected);
-            if (sound_str != string.Empty)
+            if (sound_str != string.Empty && GameObject.Find("SOUNDS/" + sound_str) != null)
             {
                 sound = (AudioSource)GameObject.Find("SOUNDS/" + sound_str).GetComponent("AudioSource");
             }
