@@ -185,8 +185,9 @@ public class Flipper : pos_element
         f.Up = fup;
         f.Down = fdown;
         f.Strength = strength;
-        // Type 0 when min exceeds max, otherwise 1; this reads the hinge and fails when the model
-        // was missing.
-        f.type = modl.GetComponent<HingeJoint>().limits.min > modl.GetComponent<HingeJoint>().limits.max ? 0 : 1;
+        // Type 0 when min exceeds max, otherwise 1; this reads the hinge and is skipped when the
+        // model was missing.
+        if (modl != null)
+            f.type = modl.GetComponent<HingeJoint>().limits.min > modl.GetComponent<HingeJoint>().limits.max ? 0 : 1;
     }
 }
