@@ -22,11 +22,10 @@ public class Fourier
             m_precomputed = new float[500];
 
             int k = 0;
-            // Accumulated float steps can land just past or short of 1, so the last slot may stay
-            // unfilled or the index may run past the array.
-            for (float f = 0f; f <= 1f; f += 1f / (float)(m_precomputed.Length - 1))
+            // Each sample's argument is derived from its index, so the last slot lands exactly on 1.
+            for (; k < m_precomputed.Length; k++)
             {
-                m_precomputed[k++] = ComputeValue(f);
+                m_precomputed[k] = ComputeValue((float)k / (float)(m_precomputed.Length - 1));
             }
         }
     }
