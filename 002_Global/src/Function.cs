@@ -131,8 +131,8 @@ public class Function
 	
 	public virtual void DrawGuiFunction(Rect rect,string name="Function")
 	{
-		// The bound text fields are filled from m_bounds only once. Later changes to m_bounds, for
-		// example from ReadFromXml after the first draw, do not show in the fields.
+		// The bound text fields are filled from m_bounds only once, and again after ReadFromXml.
+		// Other later changes to m_bounds made directly in code do not show in the fields.
 		if(!boundsInit)
 		{
 			xmin = "" + m_bounds.xMin;
@@ -416,28 +416,30 @@ public class Function
 			else
 			if(reader.Name == "description")
 			{
-				m_description = reader.ReadElementString();
+				m_description = reader.ReadString();
 			}
 			else
 			if(reader.Name == "xLabel")
 			{
-				m_xLabel= reader.ReadElementString();
+				m_xLabel= reader.ReadString();
 			}
 			else
 			if(reader.Name == "yLabel")
 			{
-				m_yLabel= reader.ReadElementString();
+				m_yLabel= reader.ReadString();
 			}
 			else
 			if(reader.Name == "params")
 			{
-				string[] al = reader.ReadElementString().Split(',');
+				string[] al = reader.ReadString().Split(',');
 				List<float> l = new List<float>();
 				foreach(string ax in al) { float f=0f; 
 				if(float.TryParse(ax,out f))
 					l.Add(f);
 				}
 				m_p = (l.Count>0?l.ToArray():null);
+				input = null;
+				Precompute(m_precomputeSamples,m_p);
 			}
 			else
 			if(reader.Name == "bounds")
@@ -450,6 +452,8 @@ public class Function
 				// Rect is stored as min plus size, so width and height are rebuilt from the max
 				// and min attributes.
 				m_bounds.Set(minBounds.x,minBounds.y,maxBounds.x-minBounds.x,maxBounds.y-minBounds.y);
+				boundsInit = false;
+				Precompute(m_precomputeSamples,m_p);
 			 	}      
         		catch
 				{
@@ -461,7 +465,7 @@ public class Function
 			{
 				// funName is only stepped over. The delegate is left as the subclass's constructor
 				// set it.
-				reader.ReadElementString();
+				reader.ReadString();
 			}
 			else
 			if(reader.Name == "specifics")
