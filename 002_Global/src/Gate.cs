@@ -131,12 +131,12 @@ public class Gate : pos_element
 
             hinge.useLimits = true;
             JointLimits limit = new JointLimits();
-            // With one way, min 130 and max 0 leave only one direction; both ways allows ±130
+            // With one way, min 0 and max 130 leave only one direction; both ways allows ±130
             // degrees.
             if (oneway)
             {
-                limit.max = 0;
-                limit.min = 130;
+                limit.max = 130;
+                limit.min = 0;
 
             }
             else
