@@ -61,6 +61,15 @@ namespace UnityEngine
 			if (m_width == 0 || m_height == 0) return new Color(0, 0, 0, 0);
 			return At((Wrap(y, m_height) * m_width + Wrap(x, m_width)) * 4);
 		}
+		// u and v from 0 to 1; the four nearest pixel centres are blended, wrapping as GetPixel does.
+		public Color GetPixelBilinear(float u, float v)
+		{
+			float fx = u * m_width - 0.5f, fy = v * m_height - 0.5f;
+			int x = Mathf.FloorToInt(fx), y = Mathf.FloorToInt(fy);
+			Color bottom = Color.Lerp(GetPixel(x, y), GetPixel(x + 1, y), fx - x);
+			Color top = Color.Lerp(GetPixel(x, y + 1), GetPixel(x + 1, y + 1), fx - x);
+			return Color.Lerp(bottom, top, fy - y);
+		}
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (m_width == 0 || m_height == 0) return;

@@ -112,16 +112,18 @@ namespace Global
 
 				if(sourceTexture!=null)
 				{
-					// Wide images are made square at their width so a cubemap face can be built.
+					// Wide images are cropped square at their height so a cubemap face can be built.
 					if ((sourceTexture.width > sourceTexture.height) && (sourceTexture.width != sourceTexture.height))//spheremap is 32bpp 4096x2048 or less (rarely), so we crop the height to the width to get a window of the equator
 					{
-                      	sourceTexture.Resize(sourceTexture.width, sourceTexture.width, sourceTexture.format, false);
+                      	Texture2D cropped = new Texture2D(sourceTexture.height, sourceTexture.height, TextureFormat.ARGB32, false);
+                      	cropped.SetPixels(sourceTexture.GetPixels((sourceTexture.width - sourceTexture.height) / 2, 0, sourceTexture.height, sourceTexture.height));
+                      	sourceTexture = cropped;
 					}
 					if(!Mathf.IsPowerOfTwo(sourceTexture.width))
 					{
 						// A width that is not a power of two is resized to the next power of two
 						// of the height, such as 1000 to 1024.
-						sourceTexture.Resize(Mathf.NextPowerOfTwo(sourceTexture.height), Mathf.NextPowerOfTwo(sourceTexture.height), sourceTexture.format, false);
+						sourceTexture = ScaleTexture(sourceTexture, Mathf.NextPowerOfTwo(sourceTexture.height));
 					}
 	                cubemap = new Cubemap(sourceTexture.width, TextureFormat.ARGB32, false);
 					cubemap.name = textureName;
@@ -145,6 +147,17 @@ namespace Global
 				Utils.U3DP_Debug(Utils.DebugType.Warning, "pbm text spheremap:" + textureName, 5);
 				return null;
 			}
+		}
+
+		private static Texture2D ScaleTexture(Texture2D src, int size)
+		{
+			Texture2D dst = new Texture2D(size, size, TextureFormat.ARGB32, false);
+			Color[] pixels = new Color[size * size];
+			for (int y = 0; y < size; y++)
+				for (int x = 0; x < size; x++)
+					pixels[y * size + x] = src.GetPixelBilinear((x + 0.5f) / size, (y + 0.5f) / size);
+			dst.SetPixels(pixels);
+			return dst;
 		}
 	}
 }
