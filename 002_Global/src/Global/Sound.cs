@@ -41,10 +41,14 @@ namespace Global
 			}
 			else
 			{
-				// The replaced clip is destroyed, so any source still holding it loses its audio.
-				// If the same clip is set again, the entry points to a destroyed object.
-				UnityEngine.Object.Destroy(s_defaultSounds[name]);
+				// The replaced clip is destroyed once no entry uses it, so any source still holding it loses its audio.
+				// If the same clip is set again, it is kept.
+				AudioClip oldClip = s_defaultSounds[name];
 				s_defaultSounds[name] = clip;
+				if(oldClip != clip && !s_defaultSounds.ContainsValue(oldClip))
+				{
+					UnityEngine.Object.Destroy(oldClip);
+				}
 			}
 			
 			return alreadyExists;
