@@ -126,12 +126,14 @@ public class Images : MonoBehaviour {
 			}
 			WWW www = new WWW ("file://" + source); 
 			www.threadPriority=ThreadPriority.High;
+			while (!www.isDone) { }
 			www.LoadImageIntoTexture(tex);    
 		
 		}
 		private void charge_jpg(string source, Texture2D tex) {			
 			WWW www = new WWW ("file://" + source); 
 			www.threadPriority=ThreadPriority.High;
+			while (!www.isDone) { }
 			www.LoadImageIntoTexture(tex);    
 
 		}
