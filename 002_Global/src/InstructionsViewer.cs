@@ -78,6 +78,7 @@ public class InstructionsViewer : MonoBehaviour
     Texture2D tex = new Texture2D(4, 4, TextureFormat.RGBA32, false);
     WWW www = new WWW("file://" + path);
     www.threadPriority = ThreadPriority.High;
+    while (!www.isDone) { }
     www.LoadImageIntoTexture(tex);
     
     // Add to list
