@@ -374,6 +374,7 @@ public static class LudoShapes
                         MeshCollider fmesh = (MeshCollider)obj.AddComponent<MeshCollider>();
                         fmesh.material = mesh.material;
                         fmesh.sharedMesh = mesh.sharedMesh;
+                        fmesh.convex = mesh.convex;
                         fmesh.isTrigger = mesh.isTrigger;
                     }
                 }
@@ -390,6 +391,8 @@ public static class LudoShapes
                     GameObject fchld = (GameObject)GameObject.Instantiate(GameObject.Find("SHAPES/" + model).transform.GetChild(i).gameObject);
                     fchld.transform.parent = obj.transform;
                     fchld.transform.localPosition = Vector3.zero;
+                    fchld.transform.localRotation = Quaternion.identity;
+                    fchld.transform.localScale = Vector3.one;
                 }
             }
         }
