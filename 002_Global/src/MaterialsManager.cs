@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -362,17 +363,17 @@ public class MaterialsManager : MonoBehaviour
             writer.WriteAttributeString("managed", string.Empty + managed);
             writer.WriteElementString("name", name);
             writer.WriteElementString("shaderName", shaderName);
-            writer.WriteElementString("color", string.Empty + color.r + "," + color.g + "," + color.b + "," + color.a);
-            writer.WriteElementString("specularColor", string.Empty + specularColor.r + "," + specularColor.g + "," + specularColor.b + "," + specularColor.a);
-            writer.WriteElementString("shininess", string.Empty + shininess);
+            writer.WriteElementString("color", string.Empty + color.r.ToString(CultureInfo.InvariantCulture) + "," + color.g.ToString(CultureInfo.InvariantCulture) + "," + color.b.ToString(CultureInfo.InvariantCulture) + "," + color.a.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("specularColor", string.Empty + specularColor.r.ToString(CultureInfo.InvariantCulture) + "," + specularColor.g.ToString(CultureInfo.InvariantCulture) + "," + specularColor.b.ToString(CultureInfo.InvariantCulture) + "," + specularColor.a.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("shininess", string.Empty + shininess.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("textureName", textureName);
-            writer.WriteElementString("textureOffset", string.Empty + textureOffset.x + "," + textureOffset.y);
-            writer.WriteElementString("textureScale", string.Empty + textureScale.x + "," + textureScale.y);
+            writer.WriteElementString("textureOffset", string.Empty + textureOffset.x.ToString(CultureInfo.InvariantCulture) + "," + textureOffset.y.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("textureScale", string.Empty + textureScale.x.ToString(CultureInfo.InvariantCulture) + "," + textureScale.y.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("reflectionTextureName", reflectionTextureName);
-            writer.WriteElementString("reflectionColor", string.Empty + reflectionColor.r + "," + reflectionColor.g + "," + reflectionColor.b + "," + reflectionColor.a);
-            writer.WriteElementString("backlighting", string.Empty + backlighting);
+            writer.WriteElementString("reflectionColor", string.Empty + reflectionColor.r.ToString(CultureInfo.InvariantCulture) + "," + reflectionColor.g.ToString(CultureInfo.InvariantCulture) + "," + reflectionColor.b.ToString(CultureInfo.InvariantCulture) + "," + reflectionColor.a.ToString(CultureInfo.InvariantCulture));
+            writer.WriteElementString("backlighting", string.Empty + backlighting.ToString(CultureInfo.InvariantCulture));
             writer.WriteElementString("renderQueue", string.Empty + renderQueue);
-            writer.WriteElementString("emission", string.Empty + emission);
+            writer.WriteElementString("emission", string.Empty + emission.ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
         }
 
@@ -468,7 +469,7 @@ public class MaterialsManager : MonoBehaviour
             return;
         }
 
-        m_modifiedMats.Add(curItem, m);
+        m_modifiedMats[curItem] = m;
     }
 
     /// <summary>
@@ -576,7 +577,7 @@ public class MaterialsManager : MonoBehaviour
                         try
                         {
                             string[] c = reader.ReadElementString().Split(',');
-                            co = new Color(float.Parse(c[0]), float.Parse(c[1]), float.Parse(c[2]), float.Parse(c[3]));
+                            co = new Color(float.Parse(c[0], CultureInfo.InvariantCulture), float.Parse(c[1], CultureInfo.InvariantCulture), float.Parse(c[2], CultureInfo.InvariantCulture), float.Parse(c[3], CultureInfo.InvariantCulture));
                         }
                         catch
                         {
@@ -590,7 +591,7 @@ public class MaterialsManager : MonoBehaviour
                         try
                         {
                             string[] c = reader.ReadElementString().Split(',');
-                            co = new Color(float.Parse(c[0]), float.Parse(c[1]), float.Parse(c[2]), float.Parse(c[3]));
+                            co = new Color(float.Parse(c[0], CultureInfo.InvariantCulture), float.Parse(c[1], CultureInfo.InvariantCulture), float.Parse(c[2], CultureInfo.InvariantCulture), float.Parse(c[3], CultureInfo.InvariantCulture));
                         }
                         catch
                         {
@@ -601,7 +602,7 @@ public class MaterialsManager : MonoBehaviour
                     else if (reader.Name == "shininess")
                     {
                         // The TryParse calls write 0 into the field when parsing fails.
-                        float.TryParse(reader.ReadElementString(), out curMat.shininess);
+                        float.TryParse(reader.ReadElementString(), NumberStyles.Float, CultureInfo.InvariantCulture, out curMat.shininess);
                     }
                     else if (reader.Name == "textureName")
                     {
@@ -615,7 +616,7 @@ public class MaterialsManager : MonoBehaviour
                         try
                         {
                             string[] c = reader.ReadElementString().Split(',');
-                            v.Set(float.Parse(c[0]), float.Parse(c[1]));
+                            v.Set(float.Parse(c[0], CultureInfo.InvariantCulture), float.Parse(c[1], CultureInfo.InvariantCulture));
                         }
                         catch
                         {
@@ -629,7 +630,7 @@ public class MaterialsManager : MonoBehaviour
                         try
                         {
                             string[] c = reader.ReadElementString().Split(',');
-                            v.Set(float.Parse(c[0]), float.Parse(c[1]));
+                            v.Set(float.Parse(c[0], CultureInfo.InvariantCulture), float.Parse(c[1], CultureInfo.InvariantCulture));
                         }
                         catch
                         {
@@ -647,7 +648,7 @@ public class MaterialsManager : MonoBehaviour
                         try
                         {
                             string[] c = reader.ReadElementString().Split(',');
-                            co = new Color(float.Parse(c[0]), float.Parse(c[1]), float.Parse(c[2]), float.Parse(c[3]));
+                            co = new Color(float.Parse(c[0], CultureInfo.InvariantCulture), float.Parse(c[1], CultureInfo.InvariantCulture), float.Parse(c[2], CultureInfo.InvariantCulture), float.Parse(c[3], CultureInfo.InvariantCulture));
                         }
                         catch
                         {
@@ -657,7 +658,7 @@ public class MaterialsManager : MonoBehaviour
                     }
                     else if (reader.Name == "backlighting")
                     {
-                        float.TryParse(reader.ReadElementString(), out curMat.backlighting);
+                        float.TryParse(reader.ReadElementString(), NumberStyles.Float, CultureInfo.InvariantCulture, out curMat.backlighting);
                     }
                     else if (reader.Name == "renderQueue")
                     {
@@ -665,7 +666,7 @@ public class MaterialsManager : MonoBehaviour
                     }
                     else if (reader.Name == "emission")
                     {
-                        float.TryParse(reader.ReadElementString(), out curMat.emission);
+                        float.TryParse(reader.ReadElementString(), NumberStyles.Float, CultureInfo.InvariantCulture, out curMat.emission);
                     }
                     else if (reader.Name == "managed")
                     {
