@@ -119,9 +119,8 @@ public class MusicPlayer : MonoBehaviour
 			return;
 		}
 
-		// Dividing by timeScale makes fades run in real time. If timeScale is 0, this gives
-		// infinity and the fade ends at once.
-		m_animationElapsed += Time.deltaTime / Time.timeScale;
+		// Dividing by timeScale makes fades run in real time. While timeScale is 0 the fade waits.
+		m_animationElapsed += (Time.timeScale > 0f) ? Time.deltaTime / Time.timeScale : 0f;
 
 		// A linear blend; for example, going from 1 to 0 over 2 s gives 0.75 after 0.5 s.
 		float value = m_startingVolume + (m_targetVolume-m_startingVolume) * m_animationElapsed/m_animationTime;
