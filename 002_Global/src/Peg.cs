@@ -92,9 +92,12 @@ public class Peg : pos_element
 			UnityEngine.Object.Destroy(this.modl);
 
 			if(sndhitstr != string.Empty) {
-				// A named sound that is not under SOUNDS makes Find return null and this line
-				// throws.
-				srchit = (AudioSource)GameObject.Find("SOUNDS/" + sndhitstr).GetComponent("AudioSource");
+				// A named sound that is not under SOUNDS makes Find return null and leaves
+				// srchit unset.
+				GameObject sndhit = GameObject.Find("SOUNDS/" + sndhitstr);
+				if(sndhit != null) {
+					srchit = (AudioSource)sndhit.GetComponent("AudioSource");
+				}
 			}
 
 			// Unlike ornaments, the marker is added only when the model was found.
