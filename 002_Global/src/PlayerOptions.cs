@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 
@@ -127,10 +128,9 @@ public class PlayerOptions : QtUiBuilder
 
         writer.WriteStartElement("nudge");
         writer.WriteStartElement("center");
-        // Saved as "x,y" using the current culture's number format; the loader splits on the
-        // comma, so a culture whose decimal mark is a comma would yield extra parts and misread
-        // the value.
-        writer.WriteValue(string.Empty + BxNudge.s_center.x + "," + BxNudge.s_center.y);
+        // Saved as "x,y" using the invariant number format, so the comma the loader splits on
+        // only separates the two values.
+        writer.WriteValue(string.Empty + BxNudge.s_center.x.ToString(CultureInfo.InvariantCulture) + "," + BxNudge.s_center.y.ToString(CultureInfo.InvariantCulture));
         writer.WriteEndElement();
         writer.WriteEndElement();
     }
@@ -168,7 +168,7 @@ public class PlayerOptions : QtUiBuilder
                 string[] ctr = reader.ReadElementString().Split(',');
                 // A missing part or a non-numeric value throws, which the catch below turns into a
                 // warning and leaves the centre unchanged.
-                BxNudge.s_center.Set(float.Parse(ctr[0]), float.Parse(ctr[1]));
+                BxNudge.s_center.Set(float.Parse(ctr[0], CultureInfo.InvariantCulture), float.Parse(ctr[1], CultureInfo.InvariantCulture));
             }
             catch
             {
