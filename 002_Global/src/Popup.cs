@@ -96,7 +96,10 @@ public class Popup : pos_element {
 			UnityEngine.Object.Destroy(this.modl);
 
 			if(solsoundstr != string.Empty) {
-				this.Solenoidsound = (AudioSource)GameObject.Find("SOUNDS/" + solsoundstr).GetComponent("AudioSource");
+				GameObject solsound = GameObject.Find("SOUNDS/" + solsoundstr);
+				if(solsound != null) {
+					this.Solenoidsound = (AudioSource)solsound.GetComponent("AudioSource");
+				}
 			}
 
 			FP_Popup fp= this.gameObject.AddComponent<FP_Popup>();
