@@ -4,6 +4,7 @@ using UnityEngine;
 using System.Xml.Linq;
 using System.IO;
 using System.Xml;
+using System.Globalization;
 
 
 // This script reads a Qt5 ".ui" config file and parses it to build an UI with simple controls directly with Unity (no native Unity UI)
@@ -155,9 +156,9 @@ public class QtUiBuilder : MonoBehaviour
             {
                 writer.WriteStartElement("color");
                 writer.WriteAttributeString("name", kvp.Key);
-                // Colours are written as "r,g,b,a" using the default float-to-string conversion.
+                // Colours are written as "r,g,b,a" using the invariant-culture float-to-string conversion.
                 // For example, opaque red is written as "1,0,0,1".
-                writer.WriteValue(string.Empty + kvp.Value.r + "," + kvp.Value.g + "," + kvp.Value.b + "," + kvp.Value.a);
+                writer.WriteValue(kvp.Value.r.ToString(CultureInfo.InvariantCulture) + "," + kvp.Value.g.ToString(CultureInfo.InvariantCulture) + "," + kvp.Value.b.ToString(CultureInfo.InvariantCulture) + "," + kvp.Value.a.ToString(CultureInfo.InvariantCulture));
                 writer.WriteEndElement();
             }
             writer.WriteEndElement();
@@ -215,11 +216,9 @@ public class QtUiBuilder : MonoBehaviour
                     else if (reader.Name == "slider")
                     {
                         string name = reader.GetAttribute("name");
-                        // float.Parse and int.Parse use the current culture, while XmlWriter
-                        // writes values in invariant form. Under a culture that uses a decimal
-                        // comma, "0.5" either fails or is misread. The exception ends the whole
-                        // load at this point.
-                        float v = float.Parse(reader.ReadElementString());
+                        // XmlWriter writes values in invariant form, so the slider value is
+                        // parsed back with the invariant culture.
+                        float v = float.Parse(reader.ReadElementString(), CultureInfo.InvariantCulture);
                         if (m_sliders.ContainsKey(name))
                         {
                             if (m_sliders[name] != v)
@@ -286,10 +285,9 @@ public class QtUiBuilder : MonoBehaviour
                     {
                         string name = reader.GetAttribute("name");
                         // Colours are stored as four comma-separated floats in r,g,b,a order.
-                        // Culture-dependent float formatting on save can produce extra commas,
-                        // which breaks this split.
+                        // The floats are written and read with the invariant culture.
                         string[] temp = (reader.ReadElementString()).Split(',');
-                        Color c = new Color(float.Parse(temp[0]), float.Parse(temp[1]), float.Parse(temp[2]), float.Parse(temp[3]));
+                        Color c = new Color(float.Parse(temp[0], CultureInfo.InvariantCulture), float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture), float.Parse(temp[3], CultureInfo.InvariantCulture));
                         if (m_colors.ContainsKey(name))
                         {
                             if (m_colors[name] != c)
@@ -722,12 +720,12 @@ public class QtUiBuilder : MonoBehaviour
         if (dynamic)
         {
             AddDynamicComboItems(name, itemsCombo);
-            // If a dynamic list ends up with no items, nothing is drawn. This avoids indexing
-            // itemsCombo[selected] on an empty list.
-            if (itemsCombo.Count == 0)
-            {
-                return;
-            }
+        }
+        // If the list ends up with no items, nothing is drawn. This avoids indexing
+        // itemsCombo[selected] on an empty list.
+        if (itemsCombo.Count == 0)
+        {
+            return;
         }
         if (!m_combos.ContainsKey(name))
         {
@@ -810,13 +808,14 @@ public class QtUiBuilder : MonoBehaviour
         int endTag = 0;
         string name = GetAttribute(e, "name");
         // A container whose name maps to false in m_visible is skipped entirely, together with its
-        // whole subtree. A name that is missing from the map counts as visible.
-        if (m_visible.ContainsKey(name))
+        // whole subtree. A name that is missing from the map is added as visible.
+        if (!m_visible.ContainsKey(name))
         {
-            if (!m_visible[name])
-            {
-                return;
-            }
+            m_visible.Add(name, true);
+        }
+        if (!m_visible[name])
+        {
+            return;
         }
         bool StillVisible = true;
         if (c == "QHBoxLayout")
