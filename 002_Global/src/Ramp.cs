@@ -169,10 +169,10 @@ public class Ramp : MonoBehaviour
 				x.Trim();
 				y.Trim();
 
-				// float.Parse uses the current culture, so a comma-decimal locale misreads values
-				// such as "12.5".
-				float xpos = float.Parse(x);
-				float ypos = float.Parse(y);
+				// float.Parse uses the invariant culture, so values such as "12.5" read the same
+				// under any locale.
+				float xpos = float.Parse(x, System.Globalization.CultureInfo.InvariantCulture);
+				float ypos = float.Parse(y, System.Globalization.CultureInfo.InvariantCulture);
 				float zpos = 0;	
 				
 				Dragpoint newpt = new Dragpoint();
