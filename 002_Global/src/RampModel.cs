@@ -91,9 +91,10 @@ public class RampModel : pos_element
 
 		}
 		
-		// GameObject.Find returns null for a missing prefab, and Instantiate throws on null before
-		// the null check below can log anything.
-		modl = (GameObject) Instantiate(GameObject.Find("MODELS/" + modl_str));
+		// GameObject.Find returns null for a missing prefab, so the prefab is only cloned when it
+		// exists and the null check below can log anything.
+		GameObject prefab = GameObject.Find("MODELS/" + modl_str);
+		modl = prefab == null ? null : (GameObject) Instantiate(prefab);
         if (modl == null)
         {
             Utils.U3DP_Debug(Utils.DebugType.Log, modl_str + " est introuvable", 10);
