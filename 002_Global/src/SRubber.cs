@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Table_Outliner_3D;
@@ -113,10 +114,10 @@ public class SRubber : MonoBehaviour
                 xPosition_string.Trim();
                 yPosition_string.Trim();
 
-                // float.Parse uses the current culture, so a locale with a comma decimal separator
-                // misreads these values.
-                float xPosition = float.Parse(xPosition_string);
-                float yPosition = float.Parse(yPosition_string);
+                // float.Parse uses the invariant culture, so the file's dot decimal separator is
+                // read the same under any locale.
+                float xPosition = float.Parse(xPosition_string, CultureInfo.InvariantCulture);
+                float yPosition = float.Parse(yPosition_string, CultureInfo.InvariantCulture);
 
                 double zPosition = 0;
                 this.drag.Add(new Dragpoint(false, xPosition, yPosition, (float)zPosition, false, false, false, false, false, false, 0));
