@@ -356,7 +356,7 @@ public class Surface : pos_element
 		float nSpeedLimit = m_importerParams.GetFloat( "SpeedZoneLimit", -1.0f );
 		// A positive speed limit makes the collider a trigger zone. This needs a collider to
 		// exist, which here only happens when the surface is collidable.
-		if( nSpeedLimit>0.0f ) {
+		if( nSpeedLimit>0.0f && collider != null ) {
 			BxSpeedLimitZone zone = gameObject.AddComponent<BxSpeedLimitZone>(	);
 			zone.SpeedLimit = nSpeedLimit;
 			collider.isTrigger = true;
