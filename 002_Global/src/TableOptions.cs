@@ -181,10 +181,10 @@ public class TableOptions : QtUiBuilder
 	void SetPlayfieldBackLighting(bool b) {
 		try {
 			Material m = GameObject.Find("TABLE/Playfield").renderer.material;
-			// The first call only records the playfield's original shader and changes nothing; a
-			// later call with b true restores it, false swaps in Alpha-Glossy.
+			// The first call records the playfield's original shader; then b true restores it,
+			// false swaps in Alpha-Glossy.
 			if(pfShader == null) pfShader = m.shader;
-			else if(b) {
+			if(b) {
 				m.shader = pfShader;
 			} else {
 				m.shader = Resources.Load("Shaders/Alpha-Glossy") as Shader;
