@@ -115,12 +115,11 @@ namespace Table_Outliner_3D {
                     this.reflected = elem_params.get_boolean(key, "int reflects_off_playfield=");
                 }
                 if(key.Contains("int transparency=")) {
-                    // Reads the digits that follow the first character after the key, stopping at
-                    // the next space. If there is no space, the index runs past the end and
-                    // throws.
-                    key = key.Replace("int transparency=", string.Empty);
+                    // Reads the digits that follow the key, stopping at the next space or at the
+                    // end of the line.
+                    key = key.Replace("int transparency=", string.Empty).Trim();
                     string temptif = string.Empty;
-                    for(int indc = 1; key.ToCharArray()[indc] != ' '; indc++) {
+                    for(int indc = 0; indc < key.Length && key.ToCharArray()[indc] != ' '; indc++) {
                         temptif += key.ToCharArray()[indc];
                     }
                     transparency = int.Parse(temptif.Trim());
