@@ -201,6 +201,8 @@ namespace Table_Outliner_3D {
                 }
                 if(myline.Contains("string model="))
                     modl_str = elem_params.get_string(myline, "\t\tstring model=");
+                if(myline.Contains("string surface="))
+                    surface = elem_params.get_string(myline, "\t\tstring surface=");
                 if(myline.Contains("string texture=")) {
                     texture = elem_params.get_string(myline, "\t\tstring texture=");
                 }
