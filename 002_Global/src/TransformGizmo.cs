@@ -467,7 +467,7 @@ public class TransformGizmo : MonoBehaviour {
 
     GameObject RayCastMouse()
     {
-        Camera cam = Camera.current;
+        Camera cam = Utils.GetActiveCamera();
         if (cam == null)
             return null;
        
