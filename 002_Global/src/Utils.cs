@@ -452,8 +452,8 @@ public static class Utils
         {
             if (!is_primary)
             {
-                fpm_path = tablepath + get_fpl(model_path + "/" + mesh.name + ".fpm");
-                model_path = tablepath + get_fpl(model_path + "/" + mesh.name + ".fpm.grab/" + mesh.name + ".ms3d");
+                fpm_path = tablepath + get_fpl(model_path) + "/" + mesh.name + ".fpm";
+                model_path = tablepath + get_fpl(model_path) + "/" + mesh.name + ".fpm.grab/" + mesh.name + ".ms3d";
                 mask_path = model_path.Replace(".ms3d", "_mask.ms3d");
                 if (File.Exists(mask_path))
                 {
@@ -1599,7 +1599,7 @@ public static class Utils
             else
             {
                 Vector3 dir = listpts[j - 1].ToVector3() - listpts[j].ToVector3();
-                Quaternion q = Quaternion.LookRotation(dir, new Vector3(0, 0, 1));
+                Quaternion q = Quaternion.LookRotation(new Vector3(dir.x, dir.y, 0), new Vector3(0, 0, 1));
                 lastrot = q;
                 pointMatrices.Add(transform * Matrix4x4.TRS(listpts[j].ToVector3(), q, Vector3.one));
             }
@@ -1961,7 +1961,7 @@ public static class Utils
         go.name = o.name + "_pivot";
         go.transform.localPosition = mean;
 
-        Utils.CenterPivot(o, mean);
+        Utils.CenterPivot(o, o.transform.localPosition + mean);
     }
 
     public static void RepositionMS3D(Transform t, MeshFilter mf, SkinnedMeshRenderer skmr)
