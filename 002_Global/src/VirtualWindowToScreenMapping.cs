@@ -98,8 +98,8 @@ public class VirtualWindowToScreenMapping : MonoBehaviour {
 		if(m_virtualWindow == null) {
 			return;
 		}
-		Vector3 X = m_vwPoint[1].transform.position - m_vwPoint[0].transform.position;
-		Vector3 Y = m_vwPoint[1].transform.position - m_vwPoint[2].transform.position;
+		Vector3 X = m_vwPoint[0].transform.position - m_vwPoint[1].transform.position;
+		Vector3 Y = m_vwPoint[2].transform.position - m_vwPoint[1].transform.position;
 		float real_w = X.magnitude;
 		// Dividing by zero length gives NaN if two calibration points coincide.
 		X /= real_w;
