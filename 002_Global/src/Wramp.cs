@@ -192,7 +192,8 @@ public class Wramp : MonoBehaviour {
 					} else 
 						j = redragpoint.Count;
 				}
-				arraydragpoint.Add(redragpoint[i]);
+				if (i < redragpoint.Count)
+					arraydragpoint.Add(redragpoint[i]);
 				//connect rod
 				if (arraydragpoint.Count > 1) {
 					rot = new Quaternion();
@@ -217,7 +218,8 @@ public class Wramp : MonoBehaviour {
 					} else 
 						j = redragpoint.Count;
 				}
-				arraydragpoint.Add(redragpoint[i]);
+				if (i < redragpoint.Count)
+					arraydragpoint.Add(redragpoint[i]);
 				if (arraydragpoint.Count > 1) {
 					rot = new Quaternion();
 					invrot = new Quaternion();
@@ -241,7 +243,8 @@ public class Wramp : MonoBehaviour {
 					} else 
 						j = redragpoint.Count;
 				}
-				arraydragpoint.Add(redragpoint[i]);
+				if (i < redragpoint.Count)
+					arraydragpoint.Add(redragpoint[i]);
 				if (arraydragpoint.Count > 1) {
 					rot = new Quaternion();
 					invrot = new Quaternion();
@@ -265,7 +268,8 @@ public class Wramp : MonoBehaviour {
 					} else 
 						j = redragpoint.Count;
 				}
-				arraydragpoint.Add(redragpoint[i]);
+				if (i < redragpoint.Count)
+					arraydragpoint.Add(redragpoint[i]);
 				if (arraydragpoint.Count > 1) {
 					rot = new Quaternion();
 					invrot = new Quaternion();
@@ -278,18 +282,19 @@ public class Wramp : MonoBehaviour {
 		// TOP 
 		Utils.create_circle_ramp(1.5f, 0f, 30f, ref section, ref normal);
 		for (int i=0; i<redragpoint.Count; i++) {
-			if (redragpoint[i].right_upper_guide) {
+			if (redragpoint[i].top_guide) {
 				int j = i;
 				arraydragpoint = new List<Dragpoint>();
 				while (j < redragpoint.Count) {
-					if (redragpoint[i].right_upper_guide) {
+					if (redragpoint[i].top_guide) {
 						arraydragpoint.Add(redragpoint[i]);	
 						j++;
 						i++;
 					} else 
 						j = redragpoint.Count;
 				}
-				arraydragpoint.Add(redragpoint[i]);
+				if (i < redragpoint.Count)
+					arraydragpoint.Add(redragpoint[i]);
 				if (arraydragpoint.Count > 1) {
 					rot = new Quaternion();
 					invrot = new Quaternion();
@@ -395,7 +400,8 @@ public class Wramp : MonoBehaviour {
 		if (modlS != string.Empty) {
 			// End models are copied from preloaded objects under MODELS. When no such object
 			// exists, only a log line is written.
-			start = (GameObject)Instantiate(GameObject.Find("MODELS/" + modlS));
+			GameObject modelS = GameObject.Find("MODELS/" + modlS);
+			start = modelS != null ? (GameObject)Instantiate(modelS) : null;
 			if (start != null) {
 				start.name = "start";
 				start.layer = Utils.assign_layer(pf,true,false,reflected);
@@ -424,7 +430,8 @@ public class Wramp : MonoBehaviour {
 		}
 
 		if (modlE != string.Empty) {
-			end = (GameObject)Instantiate(GameObject.Find("MODELS/" + modlE));
+			GameObject modelE = GameObject.Find("MODELS/" + modlE);
+			end = modelE != null ? (GameObject)Instantiate(modelE) : null;
 			if (end != null) {
 				end.name = "end";
 				end.layer = Utils.assign_layer(pf,true,false,reflected);
