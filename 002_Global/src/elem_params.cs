@@ -126,7 +126,7 @@ public static class elem_params
 	#region GET FLOAT
 	public static float get_float(string text, string cherche){
 		text = text.Replace(cherche, string.Empty).Trim();
-		return float.Parse(text.Trim());
+		return float.Parse(text.Trim(), System.Globalization.CultureInfo.InvariantCulture);
 	}
 	#endregion
 	
