@@ -126,7 +126,7 @@ public class BxEMReel : BxBehaviour
             else
             {
                 // Rotate
-                float rotation = m_spinSpeed * 0.9f * Time.deltaTime / Time.timeScale;
+                float rotation = (Time.timeScale > 0f) ? m_spinSpeed * 0.9f * Time.deltaTime / Time.timeScale : 0f;
                 m_angles[i] -= rotation;
 
                 // Clamp to avoid negative angles

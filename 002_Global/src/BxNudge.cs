@@ -158,7 +158,7 @@ public class BxNudge : BxBehaviour {
 	void Update() {
 		// Dividing by timeScale keeps the nudge response tied to real time when the game is slowed
 		// down or sped up.
-		DoPhysics(Time.deltaTime/Time.timeScale);
+		if (Time.timeScale > 0f) DoPhysics(Time.deltaTime/Time.timeScale);
 	}
 
 	void OnGUI() {

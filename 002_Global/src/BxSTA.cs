@@ -186,7 +186,7 @@ public class BxSTA : BxBehaviour
         if (!m_animating) return;
         // The sweep is spread over timeToTake. Example: 90 degrees over 500 ms with deltaTime 0.02
         // at timeScale 1 gives 3.6 degrees per frame, so about 25 frames.
-        float newTravel = ((m_travelAngle * Time.deltaTime) /Time.timeScale) / ((float)m_timeToTake * 0.001f);
+        float newTravel = (Time.timeScale > 0f) ? ((m_travelAngle * Time.deltaTime) /Time.timeScale) / ((float)m_timeToTake * 0.001f) : 0f;
         m_travel += newTravel;
 
         // Once the accumulated travel passes the whole sweep, the toy stands at its target and animation stops.

@@ -190,7 +190,7 @@ public class InstructionsViewer : MonoBehaviour
     float scrollY = m_scroll.y;
     // Dividing by timeScale keeps the scroll rate at 400 pixels per real second whatever the game
     // speed.
-    scrollY += Time.deltaTime * m_scrollSpeed / Time.timeScale;
+    if (Time.timeScale > 0f) scrollY += Time.deltaTime * m_scrollSpeed / Time.timeScale;
     m_scroll.Set(m_scroll.x, scrollY);
   }
   

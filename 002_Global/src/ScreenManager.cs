@@ -42,8 +42,8 @@ public class ScreenManager : MonoBehaviour
         {
             // Schedules the mode switch about four frames from now, divided by timeScale so it
             // stays four frames at any game speed; Invoke counts scaled time. A timeScale of zero
-            // would make the delay infinite or undefined.
-            Invoke("SetWaitingDisplayMode", Time.deltaTime * 4f / Time.timeScale);
+            // gives no delay.
+            Invoke("SetWaitingDisplayMode", (Time.timeScale > 0f) ? Time.deltaTime * 4f / Time.timeScale : 0f);
         }
     }
 
@@ -249,7 +249,7 @@ public class ScreenManager : MonoBehaviour
     public void RefreshDisplay()
     {
         m_toSet = m_lastMode;
-        Invoke("SetWaitingDisplayMode", Time.deltaTime * 4f / Time.timeScale);
+        Invoke("SetWaitingDisplayMode", (Time.timeScale > 0f) ? Time.deltaTime * 4f / Time.timeScale : 0f);
     }
 
 
