@@ -198,11 +198,11 @@ public class DropTarget : pos_element
                     gameObject.transform.parent = base.gameObject.transform.parent;
                 }
             }
-            if (when_hit_str != string.Empty)
+            if (when_hit_str != string.Empty && GameObject.Find("SOUNDS/" + when_hit_str) != null)
             {
                 When_Hit = (AudioSource)GameObject.Find("SOUNDS/" + when_hit_str).GetComponent("AudioSource");
             }
-            if (when_reset_str != string.Empty)
+            if (when_reset_str != string.Empty && GameObject.Find("SOUNDS/" + when_reset_str) != null)
             {
                 When_Reset = (AudioSource)GameObject.Find("SOUNDS/" + when_reset_str).GetComponent("AudioSource");
             }

@@ -15,7 +15,7 @@ public class Flipper : pos_element
     public int switchN;
     public float elasticity;
 
-    public string upstr;
+    public string upstr = string.Empty;
     public string downstr = string.Empty;
 
     public AudioSource fup;
@@ -169,13 +169,13 @@ public class Flipper : pos_element
             hinge.rigidbody.useGravity = false;
         }
 
-        if (upstr != string.Empty)
+        if (upstr != string.Empty && GameObject.Find("SOUNDS/" + upstr) != null)
         {
-            // A sound name not found under SOUNDS makes Find return null and this line throws.
+            // A sound name not found under SOUNDS leaves the sound unset.
             fup = (AudioSource)GameObject.Find("SOUNDS/" + upstr).GetComponent("AudioSource");
         }
 
-        if (downstr != string.Empty)
+        if (downstr != string.Empty && GameObject.Find("SOUNDS/" + downstr) != null)
         {
             fdown = (AudioSource)GameObject.Find("SOUNDS/" + downstr).GetComponent("AudioSource");
         }
