@@ -21,12 +21,15 @@ public class BxBumperLamp : BxBasicLamp
 		if(fpImportB == null)
 		{
 			// try to derive from halo color
-			HSBColor halo_color_hsb = HSBColor.FromColor(m_halo.color);
-			halo_color_hsb.b = 0.7f;
-			m_lit = halo_color_hsb.ToColor();
-			halo_color_hsb = HSBColor.FromColor(m_halo.color);
-			halo_color_hsb.b = 0.1f;
-			m_unlit = halo_color_hsb.ToColor();
+			if (m_halo != null)
+			{
+				HSBColor halo_color_hsb = HSBColor.FromColor(m_halo.color);
+				halo_color_hsb.b = 0.7f;
+				m_lit = halo_color_hsb.ToColor();
+				halo_color_hsb = HSBColor.FromColor(m_halo.color);
+				halo_color_hsb.b = 0.1f;
+				m_unlit = halo_color_hsb.ToColor();
+			}
 		}
 		else
 		{

@@ -40,7 +40,7 @@ public class BxDiverter : BxSolenoid
 		}
 		
 		m_soundOn = null;
-		m_soundOn = (fpImport.Solenoid_sound == null) ? null : fpImport.Solenoid_sound.clip;
+		m_soundOn = (fpImport == null || fpImport.Solenoid_sound == null) ? null : fpImport.Solenoid_sound.clip;
 
 		if(m_soundOn == null)
 		{
