@@ -160,6 +160,7 @@ public class MinimalLauncher : MonoBehaviour
 
                         WWW imageWWW = new WWW(@"file://" + tableThumb);
                         imageWWW.threadPriority = ThreadPriority.Low;
+                        while (!imageWWW.isDone) { }
                         imageWWW.LoadImageIntoTexture(thumb);
 
                         if (!String.IsNullOrEmpty(imageWWW.error))
@@ -220,6 +221,7 @@ public class MinimalLauncher : MonoBehaviour
 
                             WWW imageWWW = new WWW(@"file://" + tableCapture);
                             imageWWW.threadPriority = ThreadPriority.Low;
+                            while (!imageWWW.isDone) { }
                             imageWWW.LoadImageIntoTexture(capture);
 
                             if (!String.IsNullOrEmpty(imageWWW.error))
