@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Xml.Schema;
 using System;
@@ -344,9 +345,8 @@ public class Function
 	
 	
 	/// <summary>
-	/// Writes floats through default string conversion. ReadFromXml uses float.Parse/TryParse with
-	/// the same culture, so files may not carry over between cultures with different decimal
-	/// separators.
+	/// Writes floats in the invariant culture, which ReadFromXml also reads, so files carry over
+	/// between cultures with different decimal separators.
 	/// </summary>
 	public virtual void WriteToXml(XmlWriter writer){
 		writer.WriteStartElement("function");
@@ -369,16 +369,16 @@ public class Function
 		
 		string allParams = "";
 		if(m_p!=null)
-			foreach(float a in m_p) allParams += ""+ a+",";
+			foreach(float a in m_p) allParams += a.ToString(CultureInfo.InvariantCulture)+",";
 		writer.WriteStartElement("params");
 		writer.WriteValue(allParams);
 		writer.WriteEndElement();
 		
 		writer.WriteStartElement("bounds");
-		writer.WriteAttributeString("xmin",m_bounds.xMin+"");
-		writer.WriteAttributeString("xmax",m_bounds.xMax+"");
-		writer.WriteAttributeString("ymin",m_bounds.yMin+"");
-		writer.WriteAttributeString("ymax",m_bounds.yMax+"");
+		writer.WriteAttributeString("xmin",m_bounds.xMin.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("xmax",m_bounds.xMax.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("ymin",m_bounds.yMin.ToString(CultureInfo.InvariantCulture));
+		writer.WriteAttributeString("ymax",m_bounds.yMax.ToString(CultureInfo.InvariantCulture));
 		writer.WriteEndElement();
 		
 		// This condition only guards the start of funName. The value and end-element calls below
@@ -434,7 +434,7 @@ public class Function
 				string[] al = reader.ReadString().Split(',');
 				List<float> l = new List<float>();
 				foreach(string ax in al) { float f=0f; 
-				if(float.TryParse(ax,out f))
+				if(float.TryParse(ax,NumberStyles.Float,CultureInfo.InvariantCulture,out f))
 					l.Add(f);
 				}
 				m_p = (l.Count>0?l.ToArray():null);
@@ -445,10 +445,10 @@ public class Function
 			if(reader.Name == "bounds")
 			{
 			 	try {
-				Vector2 minBounds = new Vector2(float.Parse(reader.GetAttribute("xmin")),
-												float.Parse(reader.GetAttribute("ymin")));
-				Vector2 maxBounds = new Vector2(float.Parse(reader.GetAttribute("xmax")),
-												float.Parse(reader.GetAttribute("ymax")));
+				Vector2 minBounds = new Vector2(float.Parse(reader.GetAttribute("xmin"),CultureInfo.InvariantCulture),
+												float.Parse(reader.GetAttribute("ymin"),CultureInfo.InvariantCulture));
+				Vector2 maxBounds = new Vector2(float.Parse(reader.GetAttribute("xmax"),CultureInfo.InvariantCulture),
+												float.Parse(reader.GetAttribute("ymax"),CultureInfo.InvariantCulture));
 				// Rect is stored as min plus size, so width and height are rebuilt from the max
 				// and min attributes.
 				m_bounds.Set(minBounds.x,minBounds.y,maxBounds.x-minBounds.x,maxBounds.y-minBounds.y);

@@ -191,8 +191,8 @@ public class Surface : pos_element
                 posx.Trim();
                 posy.Trim();
 
-                float x = float.Parse(posx);
-                float y = float.Parse(posy);
+                float x = float.Parse(posx, System.Globalization.CultureInfo.InvariantCulture);
+                float y = float.Parse(posy, System.Globalization.CultureInfo.InvariantCulture);
                 float z = 0;
 
                 // The point is stored as a Vector2, so z is dropped.

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 
 /// <summary>
@@ -52,7 +53,7 @@ public class TableOptions : QtUiBuilder
 		writer.WriteAttributeString("flipv",""+BxBasicDMD.flipv.ToString());
 		// Rect is written as "x,y,width,height" text; LoadAdditionnalElements splits on commas and
 		// expects exactly this order.
-		writer.WriteValue(""+BxBasicDMD.m_additionnalGui.x+","+BxBasicDMD.m_additionnalGui.y+","+BxBasicDMD.m_additionnalGui.width+","+BxBasicDMD.m_additionnalGui.height);
+		writer.WriteValue(BxBasicDMD.m_additionnalGui.x.ToString(CultureInfo.InvariantCulture)+","+BxBasicDMD.m_additionnalGui.y.ToString(CultureInfo.InvariantCulture)+","+BxBasicDMD.m_additionnalGui.width.ToString(CultureInfo.InvariantCulture)+","+BxBasicDMD.m_additionnalGui.height.ToString(CultureInfo.InvariantCulture));
 		writer.WriteEndElement();
 		
 		if(m_tuner) {
@@ -85,10 +86,10 @@ public class TableOptions : QtUiBuilder
 				// Fewer than four fields or a bad number lands in the catch and leaves the rect
 				// unchanged.
 				BxBasicDMD.m_additionnalGui.Set(
-				   float.Parse(ss[0]),
-				   float.Parse(ss[1]),
-				   float.Parse(ss[2]),
-				   float.Parse(ss[3]));
+				   float.Parse(ss[0], CultureInfo.InvariantCulture),
+				   float.Parse(ss[1], CultureInfo.InvariantCulture),
+				   float.Parse(ss[2], CultureInfo.InvariantCulture),
+				   float.Parse(ss[3], CultureInfo.InvariantCulture));
 			} catch {
 				Utils.U3DP_Debug(Utils.DebugType.Error, "Unable to read Additionnal Gui DMD rect", 1);
 			}

@@ -30,8 +30,8 @@ public static class elem_params
 			n2 += text.ToCharArray()[i];
 		n1.Trim();
 		n2.Trim();
-		float x = float.Parse(n1);
-		float y = float.Parse(n2);
+		float x = float.Parse(n1, System.Globalization.CultureInfo.InvariantCulture);
+		float y = float.Parse(n2, System.Globalization.CultureInfo.InvariantCulture);
 		float z = 0;
 
 		return new Vector3(x,y,z);
