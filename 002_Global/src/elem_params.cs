@@ -110,14 +110,14 @@ public static class elem_params
 
 	#region GET INT
 	/// <summary>
-	/// The digits are read from index 1 up to the next space. Example: " 15 " gives 15. Without a
-	/// trailing space the read runs past the end and throws.
+	/// The digits that follow the key are read up to the next space or the end of the line.
+	/// Example: " 15 " gives 15.
 	/// </summary>
 	public static int get_int(string t, string cherche) {
 		//text ="int layer=15"; string finalstring =  Convert.ToString(text.ToCharArray()[16]); "15" recupère le numeral 1 et 5 dans un même String
-		t = t.Replace(cherche, string.Empty);
+		t = t.Replace(cherche, string.Empty).Trim();
 		string v = string.Empty;
-		for (int i = 1; t.ToCharArray()[i] != ' '; i++)
+		for (int i = 0; i < t.Length && t.ToCharArray()[i] != ' '; i++)
 			v += t.ToCharArray()[i];
 		return int.Parse(v.Trim());		
 	}
