@@ -89,6 +89,40 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// table2 with sounds and a start model that it does not hold, guides on every point of the wire ramp up to its
+		/// last, a speed limit on a surface that is not collidable, and VariTarget1 on surface Upper: each element is
+		/// built without what is missing and the import goes on to the end.
+		/// </summary>
+		[Fact]
+		public void ImportGoesOnPastMissingSoundsAndModelsAndPlacesEachElementOnItsSurface()
+		{
+			using (var r = new PlayerRun())
+			{
+				string fpt = r.InstallTable("table2");
+				string dump = File.ReadAllText(r.Path2("tmp/table.txt"));
+				int ramp = dump.IndexOf("name=WireRamp1"), rampEnd = dump.IndexOf("chunklist table_element", ramp);
+				dump = dump.Substring(0, ramp) + dump.Substring(ramp, rampEnd - ramp).Replace("\t\tint ring_type=",
+					"\t\tint left_guide=1 (0x00000001)\n\t\tint top_wire=1 (0x00000001)\n\t\tint ring_type=") + dump.Substring(rampEnd);
+				foreach (string[] e in new[] {
+					new[] { "name=Diverter1\n", "\t\tstring solenoid_sound=nosnd\n" }, new[] { "name=Peg1\n", "\t\tstring sound_when_hit=nosnd\n" },
+					new[] { "name=Popup1\n", "\t\tstring solenoid=nosnd\n" }, new[] { "name=EMkicker1\n", "\t\tstring solenoid=nosnd\n" },
+					new[] { "name=LeftFlipper\n", "\t\tstring flipper_up_sound=nosnd\n" }, new[] { "name=DropTarget1\n", "\t\tstring when_hit_sound=nosnd\n" },
+					new[] { "name=WireRamp1\n", "\t\tstring start_model=nomodel\n" }, new[] { "name=VariTarget1\n", "\t\tstring surface=Upper\n" } })
+					dump = dump.Replace(e[0], e[0] + e[1]);
+				dump = dump.Replace("SpeedZoneLimit=5\n\t\tfloat top_height=0.000000\n\t\tint collidable=1", "SpeedZoneLimit=5\n\t\tfloat top_height=0.000000\n\t\tint collidable=0");
+				File.WriteAllText(r.Path2("tmp/table.txt"), dump);
+				string output = r.Run("\"" + fpt + "\" /verbose 10", "wait 180", "tree TABLE", "quit");
+				Assert.Contains("Table loading finished.", output);
+				var tree = Tree(output);
+				string pf = "TABLE/Playfield/";
+				foreach (string p in new[] { pf + "Pegs/Peg1", pf + "Wramps/WireRamp1", pf + "Diverters/Diverter1", pf + "DropTargets/DropTarget1-1",
+					pf + "Flippers/LeftFlipper", pf + "Popups/Popup1", pf + "Emkickers/EMkicker1", "TABLE/Surfaces/Upper/VariTargets/VariTarget1" })
+					Assert.True(tree.ContainsKey(p), p + " missing");
+				Assert.DoesNotContain("BxSpeedLimitZone", tree["TABLE/Surfaces/Zone"]);
+			}
+		}
+
+		/// <summary>
 		/// Wall B stands on wall A (listed after it) on surface S (top 30, five corners), C on a base that does not
 		/// exist; kicker K1 is on the playfield, K2 on S and K3 on the three-corner surface U; an unknown type code is
 		/// skipped. A table script reports the heights and the triangle counts of the cut playfield and of S's and
