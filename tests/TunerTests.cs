@@ -113,6 +113,23 @@ namespace Tests
 			}
 		}
 
+		/// <summary>
+		/// A time scale of 0 (line 77) pauses the game; once it is set back, the flipper key holds its switch and Esc
+		/// hides the menu again.
+		/// </summary>
+		[Fact]
+		public void PhysicsTunerPausesWithTimeScaleZeroAndTheKeysActAfterTheResume()
+		{
+			using (var run = new PlayerRun())
+			{
+				string output = run.Run(Install(run), AfterImport(Open("Physics"), "screen", "set 77 0", "wait 2", "set 77 200", "wait 2",
+					"key LeftShift down", "wait 3", Key("Escape"), "screen"));
+				string resumed = output.Substring(output.IndexOf("g_TimeScale set to 0"));
+				Assert.Matches("g_TimeScale set to 200\n(.*\n)*.*Switch 84 turned ON", resumed);
+				Assert.Equal("(nothing drawn)", Screens(output)[1]);
+			}
+		}
+
 		[Fact]
 		public void SlotExplorerShowsTheLiveSlotsAndListsTheLampsWithoutASlot()
 		{
