@@ -122,15 +122,16 @@ namespace Tests
 		}
 
 		/// <summary>
-		/// bindings.xml: the left flipper on J, the plunger at sensitivity 1, NudgeX on K/L with sensitivity
+		/// bindings.xml: the left flipper on J and G, the plunger at sensitivity 1, NudgeX on K/L with sensitivity
 		/// 2, gravity 2 and a dead zone of 0.5, and the test actions of the rules. The keys are held 12 frames,
-		/// then 30, then let go for 2 and 8.
+		/// then 30, then let go for 2 and 8. Last, G is pressed and let go while J is held.
 		/// </summary>
 		static readonly Lazy<string[]> s_bindings = new Lazy<string[]>(() => Screens(RunInputTable("bindings.xml",
 			new[] { "key LeftShift down", "wait 2", "screen", "key LeftShift up", "key J down", "wait 2", "screen", "key J up",
 				"key Return down", "key K down", "key U down", "key V down", "key N down", "key Y down", "wait 12", "screen",
 				"wait 18", "screen",
-				"key Return up", "key K up", "key U up", "key V up", "key N up", "key Y up", "wait 2", "screen", "wait 6", "screen" })[0]));
+				"key Return up", "key K up", "key U up", "key V up", "key N up", "key Y up", "wait 2", "screen", "wait 6", "screen",
+				"key J down", "wait 2", "key G down", "wait 2", "key G up", "wait 2", "screen", "key J up" })[0]));
 
 		[Fact]
 		public void ReboundKeysAndAnalogOptionsAct()
@@ -138,6 +139,7 @@ namespace Tests
 			string[] s = s_bindings.Value;
 			Assert.Contains("\"flipper LeftFlipper: type 0 on False\"", s[1]);
 			Assert.Contains("\"flipper LeftFlipper: type 0 on True\"", s[2]);
+			Assert.Contains("\"flipper LeftFlipper: type 0 on True\"", s[7]);
 			Assert.Contains("\"action Plunger: value 0.20", s[3]);
 			Assert.Contains("\"action Plunger: value 0.50", s[4]);
 			Assert.Contains("\"action NudgeX: value 0.00 state False up 0.40\"", s[3]);
