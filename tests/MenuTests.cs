@@ -278,8 +278,9 @@ namespace Tests
 					Key("Escape", 1), "screen", "click A", "set 5 7.5", "wait 2", "screen", "click -", "wait 2", "screen",
 					"click Save Options", "wait 2"));
 				List<string> s = Screens(output);
-				// A button without text reads "Button"; a <bool> property sets a check box; a group box draws its
-				// title and a -/+ button; explorerButton is hidden by MainMenu out of editor mode.
+				// A button without text reads "Button"; a <bool> property sets a check box; a combo without items draws
+				// nothing; a group box draws its title and a -/+ button; explorerButton is hidden by MainMenu out of
+				// editor mode.
 				Assert.Equal("1. Box \"Main Menu\"\n2. Toggle \"A\" = off\n3. Button \"Button\"\n4. TextField = \"c\"\n" +
 					"5. HorizontalSlider = 3 (0..10)\n6. Label \"3.00\"\n7. Label \"label\"\n8. Button \"+\"\n9. Button \"x\"\n" +
 					"10. Box \"Group\"\n11. Button \"-\"\n12. Toggle \"R\" = on\n13. Button \"Save Options\"", s[0]);
