@@ -191,8 +191,8 @@ public class Surface : pos_element
                 posx.Trim();
                 posy.Trim();
 
-                float x = float.Parse(posx);
-                float y = float.Parse(posy);
+                float x = float.Parse(posx, System.Globalization.CultureInfo.InvariantCulture);
+                float y = float.Parse(posy, System.Globalization.CultureInfo.InvariantCulture);
                 float z = 0;
 
                 // The point is stored as a Vector2, so z is dropped.
@@ -356,7 +356,7 @@ public class Surface : pos_element
 		float nSpeedLimit = m_importerParams.GetFloat( "SpeedZoneLimit", -1.0f );
 		// A positive speed limit makes the collider a trigger zone. This needs a collider to
 		// exist, which here only happens when the surface is collidable.
-		if( nSpeedLimit>0.0f ) {
+		if( nSpeedLimit>0.0f && collider != null ) {
 			BxSpeedLimitZone zone = gameObject.AddComponent<BxSpeedLimitZone>(	);
 			zone.SpeedLimit = nSpeedLimit;
 			collider.isTrigger = true;

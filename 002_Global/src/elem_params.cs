@@ -30,8 +30,8 @@ public static class elem_params
 			n2 += text.ToCharArray()[i];
 		n1.Trim();
 		n2.Trim();
-		float x = float.Parse(n1);
-		float y = float.Parse(n2);
+		float x = float.Parse(n1, System.Globalization.CultureInfo.InvariantCulture);
+		float y = float.Parse(n2, System.Globalization.CultureInfo.InvariantCulture);
 		float z = 0;
 
 		return new Vector3(x,y,z);
@@ -110,14 +110,14 @@ public static class elem_params
 
 	#region GET INT
 	/// <summary>
-	/// The digits are read from index 1 up to the next space. Example: " 15 " gives 15. Without a
-	/// trailing space the read runs past the end and throws.
+	/// The digits that follow the key are read up to the next space or the end of the line.
+	/// Example: " 15 " gives 15.
 	/// </summary>
 	public static int get_int(string t, string cherche) {
 		//text ="int layer=15"; string finalstring =  Convert.ToString(text.ToCharArray()[16]); "15" recupère le numeral 1 et 5 dans un même String
-		t = t.Replace(cherche, string.Empty);
+		t = t.Replace(cherche, string.Empty).Trim();
 		string v = string.Empty;
-		for (int i = 1; t.ToCharArray()[i] != ' '; i++)
+		for (int i = 0; i < t.Length && t.ToCharArray()[i] != ' '; i++)
 			v += t.ToCharArray()[i];
 		return int.Parse(v.Trim());		
 	}
@@ -126,7 +126,7 @@ public static class elem_params
 	#region GET FLOAT
 	public static float get_float(string text, string cherche){
 		text = text.Replace(cherche, string.Empty).Trim();
-		return float.Parse(text.Trim());
+		return float.Parse(text.Trim(), System.Globalization.CultureInfo.InvariantCulture);
 	}
 	#endregion
 	
