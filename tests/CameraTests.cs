@@ -5,7 +5,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 12: the cameras of an imported table (tests/data/table1 with the script tests/data/cameras/Script.cs).
+	/// The cameras of an imported table (tests/data/table1 with the script tests/data/cameras/Script.cs).
 	/// </summary>
 	public class CameraTests
 	{

@@ -5,8 +5,8 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 10: displays, effects, mechs and the subway, driven by the table script of tests/data/displays
-	/// (one Player run, shared by the tests; each reads the "Script:" lines of its job), and issue 24: a ROM table's
+	/// Displays, effects, mechs and the subway, driven by the table script of tests/data/displays
+	/// (one Player run, shared by the tests; each reads the "Script:" lines of its job), and a ROM table's
 	/// displays on the same table (a second run).
 	/// </summary>
 	public class DisplayTests : IClassFixture<DisplayTests.Run>

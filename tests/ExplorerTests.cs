@@ -8,7 +8,7 @@ using static Tests.PlayerRun;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 13, jobs 1-3: the table explorer, the transform editor and the materials editor of /editor, after an
+	/// The table explorer, the transform editor and the materials editor of /editor, after an
 	/// import of table1; the undo rules of BxUndo as the panels use them, and the save/load rules of
 	/// modified_trafos.xml and modified_materials.xml.
 	/// </summary>

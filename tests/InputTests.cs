@@ -7,7 +7,7 @@ using static Tests.PlayerRun;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 15: the input editor, bindings from Config/input.xml, joysticks and the serial axis device, on
+	/// The input editor, bindings from Config/input.xml, joysticks and the serial axis device, on
 	/// the sample table imported with the left flipper dump and table script of tests/data/input (the script
 	/// draws the flipper's state and the actions' values).
 	/// </summary>

@@ -6,7 +6,7 @@ using static Tests.PlayerRun;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 7: the minimal launcher (/minimalLauncher). The code's default bindings drive it: LeftShift and
+	/// The minimal launcher (/minimalLauncher). The code's default bindings drive it: LeftShift and
 	/// RightShift are the flipper actions, Alpha1 is start, Escape is ShowMainMenu.
 	/// </summary>
 	public class LauncherTests

@@ -11,7 +11,7 @@ using static Tests.PlayerRun;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 11: the menus and options after an import of table1 with a script (tests/data/menus/Script.cs, which
+	/// The menus and options after an import of table1 with a script (tests/data/menus/Script.cs, which
 	/// prints a "probe ..." line each time something that the options change has changed), and the parsing and
 	/// saving rules of QtUiBuilder.
 	/// </summary>

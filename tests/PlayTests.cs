@@ -1,4 +1,4 @@
-// Issue 9, table script and play: the sample table tests/data/play1 with the table scripts of tests/data/script1,
+// Table script and play: the sample table tests/data/play1 with the table scripts of tests/data/script1,
 // through Player.exe.
 using System;
 using System.IO;

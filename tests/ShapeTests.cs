@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 3: the shapes and models the import builds (Splines, Triangulator, MeshExtrusion, msModel), read back
+	/// The shapes and models the import builds (Splines, Triangulator, MeshExtrusion, msModel), read back
 	/// by the table script of tests/data/shapes (one Player run, shared by the tests) from the built MeshFilters.
 	/// Holes through Poly2Tri and the .tga to .png conversion are in ImportTests.
 	/// </summary>

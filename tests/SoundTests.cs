@@ -7,7 +7,7 @@ using static Tests.PlayerRun;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 14: table sounds, element sounds, default sounds and music, on the sample table imported with
+	/// Table sounds, element sounds, default sounds and music, on the sample table imported with
 	/// the sound dump and table script of tests/data/sound (the script draws what the audio sources hold).
 	/// </summary>
 	public class SoundTests

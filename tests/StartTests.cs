@@ -4,7 +4,7 @@ using Xunit;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 6: Player.exe runs the player from scene 0.
+	/// Player.exe runs the player from scene 0.
 	/// </summary>
 	public class StartTests
 	{

@@ -1,4 +1,4 @@
-// Issue 13, jobs 4-8: the editor tools (/editor) for physics, slots, curves and debugging, on the sample
+// The editor tools (/editor) for physics, slots, curves and debugging, on the sample
 // table play1 with the script tests/data/tuner/Script.cs (its "Probe:" lines give the left flipper's force).
 using System;
 using System.Collections.Generic;
