@@ -268,8 +268,8 @@ namespace UnityEngine
 		/// </summary>
 		static void CopyFields(Component src, Component dst, Dictionary<object, object> map)
 		{
-			Type asm = typeof(Object);
-			for (Type t = src.GetType(); t != null && t.Assembly != asm.Assembly; t = t.BaseType)
+			Assembly engine = typeof(Object).Assembly;
+			for (Type t = src.GetType(); t != null && t.Assembly != engine; t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{

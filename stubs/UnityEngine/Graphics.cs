@@ -39,7 +39,7 @@ namespace UnityEngine
 		internal static Vector3 Normalize(Vector3 v)
 		{
 			float l = (float)Math.Sqrt(v.x * v.x + v.y * v.y + v.z * v.z);
-			return l > 1e-5f ? new Vector3(v.x / l, v.y / l, v.z / l) : new Vector3(0, 0, 0);
+			return l > Vector3.kEpsilon ? new Vector3(v.x / l, v.y / l, v.z / l) : new Vector3(0, 0, 0);
 		}
 		internal static Bounds FromMinMax(Vector3 min, Vector3 max)
 		{
