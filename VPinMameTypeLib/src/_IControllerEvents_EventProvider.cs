@@ -27,7 +27,7 @@ internal sealed partial class _IControllerEvents_EventProvider : _IControllerEve
         // container exposes.
         Guid riid = new([0xC7, 0x0E, 0xE8, 0x2C, 0x05, 0xAC, 0x87, 0x40, 0x83, 0xE7, 0x41, 0x4D, 0xE4, 0xF0, 0xF5, 0x45]);
         ((IConnectionPointContainer)m_wkConnectionPointContainer.Target).FindConnectionPoint(ref riid, out ppCP);
-        m_ConnectionPoint = (IConnectionPoint)ppCP;
+        m_ConnectionPoint = ppCP;
         m_aEventSinkHelpers = new ArrayList();
     }
 
