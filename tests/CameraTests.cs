@@ -55,8 +55,8 @@ namespace Tests
 				Assert.StartsWith("at (-250, 350, 1200)", views[0]);		// Fixed, the standard file's lastcamera
 				Assert.StartsWith("at (-250, 500, 1000)", views[1]);		// Table View, from the table's file
 				Assert.Contains("Label \"Table View\"", output);
-				Assert.Contains("<lastcamera>Table View</lastcamera>", File.ReadAllText(run.Path2("tables/table1/CustomCams.xml")));
-				Assert.Contains("<lastcamera>Scroll</lastcamera>", File.ReadAllText(run.Path2("Config/StandardCams.xml")));
+				Assert.Contains("<lastcamera>Table View</lastcamera>", File.ReadAllText(run.AppPath("tables/table1/CustomCams.xml")));
+				Assert.Contains("<lastcamera>Scroll</lastcamera>", File.ReadAllText(run.AppPath("Config/StandardCams.xml")));
 				// The next start opens on it, though the table's file holds a freecam element (as Save writes it).
 				Assert.StartsWith("at (-250, 500, 1000)", Views(run.Run(args, "wait 40", Cam, "quit"))[0]);
 			}
@@ -122,9 +122,9 @@ namespace Tests
 				Assert.Contains("Button \"Follow\"", output);
 				Assert.Contains("35. HorizontalSlider = 350", output);
 				Assert.StartsWith("at (-250, 600, 1200)", Views(output)[0]);
-				Assert.Contains("<posy>600</posy>", File.ReadAllText(run.Path2("Config/StandardCams.xml")));
+				Assert.Contains("<posy>600</posy>", File.ReadAllText(run.AppPath("Config/StandardCams.xml")));
 				// No custom preset left: Save Custom deletes the table's file.
-				Assert.False(File.Exists(run.Path2("tables/table1/CustomCams.xml")));
+				Assert.False(File.Exists(run.AppPath("tables/table1/CustomCams.xml")));
 			}
 		}
 			/// <summary>
@@ -132,7 +132,7 @@ namespace Tests
 		/// </summary>
 		static void Options(PlayerRun run, string name, params string[] replace)
 		{
-			string text = File.ReadAllText(run.Path2("Config/options.ui.puo"));
+			string text = File.ReadAllText(run.AppPath("Config/options.ui.puo"));
 			for (int i = 0; i < replace.Length; i += 2)
 				text = text.Replace(replace[i], replace[i + 1]);
 			run.Write(name, text);
@@ -167,7 +167,7 @@ namespace Tests
 		/// </summary>
 		static string[] CabOptions(PlayerRun run, out string args)
 		{
-			args = Install(run) + " /config \"" + run.Path2("cab.puo") + "\"";
+			args = Install(run) + " /config \"" + run.AppPath("cab.puo") + "\"";
 			Options(run, "cab.puo", "name=\"camCabinetRB\">false", "name=\"camCabinetRB\">true");
 			return new[] { "wait 40", "key Escape down", "wait 2", "key Escape up", "wait 2", "click Options", "wait 2" };
 		}
@@ -195,7 +195,7 @@ namespace Tests
 				Assert.Contains("74. TextField = \"600\"", output);
 				Assert.Contains("81. Label \"BOTTOM\\nRIGHT\"", output);
 				Assert.Equal(4, Regex.Matches(output, "TextField").Count);		// none drawn once left
-				string file = File.ReadAllText(run.Path2("Config/CabCalibration.xml"));
+				string file = File.ReadAllText(run.AppPath("Config/CabCalibration.xml"));
 				Assert.Contains("<vw2smapping name=\"Cabinet\" cam=\"CameraCAB\">", file);
 				Assert.Contains("<screenpos>256,192</screenpos>", file);
 				Assert.Contains("<realsize>900,1200</realsize>", file);
@@ -219,7 +219,7 @@ namespace Tests
 				Assert.Contains("CameraCAB [Camera, BloomAndLensFlares, AsymetricFrustrum] at (0, 0, 0) angles (281.71, 0, 0) rect (0, 536, 296, 232)", output);
 				Assert.Contains("SelectionGrid [[stretch_full] | [stretch_fill] | [stretch_stretch] | [stretch_real]] = 0", output);
 				Assert.Matches(@"name=""Cabinet""[\s\S]*<screenpos>296,232</screenpos>\s*</bottomright>\s*<realsize>600,1200</realsize>\s*<stretch>Stretched</stretch>",
-					File.ReadAllText(run.Path2("Config/CabCalibration.xml")));
+					File.ReadAllText(run.AppPath("Config/CabCalibration.xml")));
 			}
 		}
 
@@ -246,7 +246,7 @@ namespace Tests
 			{
 				Options(run, "display.puo", "name=\"CBVSync\">false", "name=\"CBVSync\">true", "name=\"AAoff\">true", "name=\"AAoff\">false",
 					"name=\"AA2x\">false", "name=\"AA2x\">true", "name=\"displayModeCB\">0", "name=\"displayModeCB\">3");
-				string output = run.Run(Install(run) + " /config \"" + run.Path2("display.puo") + "\"", "wait 40", "quit");
+				string output = run.Run(Install(run) + " /config \"" + run.AppPath("display.puo") + "\"", "wait 40", "quit");
 				Assert.Contains("Early V-Sync set to 1", output);
 				Assert.Contains("Early antiAliasing set to 2", output);
 				Assert.DoesNotContain("Early antiAliasing set to 0", output);

@@ -6,7 +6,7 @@ namespace Tests
 {
 	/// <summary>
 	/// Displays, effects, mechs and the subway, driven by the table script of tests/data/displays
-	/// (one Player run, shared by the tests; each reads the "Script:" lines of its job), and a ROM table's
+	/// (one Player run, shared by the tests; each reads the "Script:" lines of its part of the script), and a ROM table's
 	/// displays on the same table (a second run).
 	/// </summary>
 	public class DisplayTests : IClassFixture<DisplayTests.Run>

@@ -120,7 +120,7 @@ namespace Tests
 				Assert.Contains(Sx + "\"1\"", s[2]);
 				Assert.Equal(s[1].Substring(s[1].IndexOf("41.")), s[3].Substring(s[3].IndexOf("41.")));
 				Assert.Contains(Z + "\"400\"", s[4]);
-				string saved = File.ReadAllText(run.Path2(Trafos));
+				string saved = File.ReadAllText(run.AppPath(Trafos));
 				Assert.Contains("<transform path=\"/TABLE/Playfield/Bumpers/Bumper1/base\">", saved);
 				Assert.Contains("<position>-250,-52.2642", saved);
 				Assert.Contains(",400</position>", saved);
@@ -150,7 +150,7 @@ namespace Tests
 				Assert.Contains(Shininess + "\"0.3\"", s[2]);
 				Assert.Contains(Emission + "\"0.5\"", s[2]);
 				// Only the two edited materials are saved.
-				string saved = File.ReadAllText(run.Path2(Materials));
+				string saved = File.ReadAllText(run.AppPath(Materials));
 				Assert.Equal(2, saved.Split(new[] { "<material " }, StringSplitOptions.None).Length - 1);
 				Assert.Contains("objectPath=\"/TABLE/Playfield/Bumpers/Bumper1/base\" materialNumber=\"0\"", saved);
 				Assert.Contains("objectPath=\"/TABLE/Playfield/Flippers/LeftFlipper/LeftFlipper\" materialNumber=\"0\"", saved);
@@ -212,7 +212,7 @@ namespace Tests
 				Assert.Contains(Z + "\"450\"", s);
 				Assert.Contains(RotY + "\"90", s);
 				Assert.Contains(Sx + "\"1\"", s);										// the default
-				string saved = File.ReadAllText(run.Path2(Trafos));
+				string saved = File.ReadAllText(run.AppPath(Trafos));
 				Assert.Contains("<transform path=\"/TABLE/Nothing\">\n    <position>1,2,3</position>\n    <rotation>1,0,0,0</rotation>", saved.Replace("\r", ""));
 				Assert.Contains("<position>-240,-50,450</position>", saved);
 				Assert.Contains("<rotation>0.7071068,0,0.7071068,0</rotation>", saved);
@@ -236,7 +236,7 @@ namespace Tests
 				Assert.Contains(Name + "\"LeftFlipper\"", s);							// what the file doesn't hold is kept
 				Assert.Contains(Shininess + "\"0.25\"", s);
 				Assert.Contains("69. TextField = \"2001\"", s);
-				string saved = File.ReadAllText(run.Path2(Materials));
+				string saved = File.ReadAllText(run.AppPath(Materials));
 				Assert.DoesNotContain("Nothing", saved);
 				Assert.Contains("<color>1,1,1,1</color>", saved);						// white, for the bad one
 				Assert.Contains("<shininess>0.25</shininess>", saved);

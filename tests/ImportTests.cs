@@ -81,7 +81,7 @@ namespace Tests
 				// Resources: png, jpg and tga (made into a png by FreeImage), the sound, the image and light lists.
 				foreach (string i in new[] { "img_png", "img_jpg", "img_tga" })
 					Assert.Contains("Images", tree["IMAGES/" + i]);
-				Assert.True(File.Exists(r.Path2("tmp/table.grab/img_tga.png")));
+				Assert.True(File.Exists(r.AppPath("tmp/table.grab/img_tga.png")));
 				Assert.Contains("FP_Sound", tree["SOUNDS/snd1"]);
 				Assert.Contains("ImageList", tree["IMAGELISTS/ilist"]);
 				Assert.Contains("LightList", tree["LIGHTLISTS/llist"]);
@@ -99,7 +99,7 @@ namespace Tests
 			using (var r = new PlayerRun())
 			{
 				string fpt = r.InstallTable("table2");
-				string dump = File.ReadAllText(r.Path2("tmp/table.txt"));
+				string dump = File.ReadAllText(r.AppPath("tmp/table.txt"));
 				int ramp = dump.IndexOf("name=WireRamp1"), rampEnd = dump.IndexOf("chunklist table_element", ramp);
 				dump = dump.Substring(0, ramp) + dump.Substring(ramp, rampEnd - ramp).Replace("\t\tint ring_type=",
 					"\t\tint left_guide=1 (0x00000001)\n\t\tint top_wire=1 (0x00000001)\n\t\tint ring_type=") + dump.Substring(rampEnd);
@@ -110,7 +110,7 @@ namespace Tests
 					new[] { "name=WireRamp1\n", "\t\tstring start_model=nomodel\n" }, new[] { "name=VariTarget1\n", "\t\tstring surface=Upper\n" } })
 					dump = dump.Replace(e[0], e[0] + e[1]);
 				dump = dump.Replace("SpeedZoneLimit=5\n\t\tfloat top_height=0.000000\n\t\tint collidable=1", "SpeedZoneLimit=5\n\t\tfloat top_height=0.000000\n\t\tint collidable=0");
-				File.WriteAllText(r.Path2("tmp/table.txt"), dump);
+				File.WriteAllText(r.AppPath("tmp/table.txt"), dump);
 				string output = r.Run("\"" + fpt + "\" /verbose 10", "wait 180", "tree TABLE", "quit");
 				Assert.Contains("Table loading finished.", output);
 				var tree = Tree(output);

@@ -27,15 +27,15 @@ namespace Tests
 			{
 				string fpt = run.InstallTable("table1");
 				foreach (string f in new[] { "table.txt", "infos.txt" })
-					File.Copy(Path.Combine(s_data, f), run.Path2("tmp/" + f), true);
-				File.Copy(Path.Combine(s_data, "Script.cs"), run.Path2("tables/table1/Script.cs"), true);
+					File.Copy(Path.Combine(s_data, f), run.AppPath("tmp/" + f), true);
+				File.Copy(Path.Combine(s_data, "Script.cs"), run.AppPath("tables/table1/Script.cs"), true);
 				if (inputXml != null)
-					File.Copy(Path.Combine(s_data, inputXml), run.Path2("Config/input.xml"), true);
+					File.Copy(Path.Combine(s_data, inputXml), run.AppPath("Config/input.xml"), true);
 				var outputs = new List<string>();
 				foreach (string[] commands in runs)
 					outputs.Add(run.Run("\"" + fpt + "\" /verbose 10", AfterImport(commands)));
-				if (File.Exists(run.Path2("Config/input.xml")))
-					outputs.Add(File.ReadAllText(run.Path2("Config/input.xml")));
+				if (File.Exists(run.AppPath("Config/input.xml")))
+					outputs.Add(File.ReadAllText(run.AppPath("Config/input.xml")));
 				return outputs.ToArray();
 			}
 		}

@@ -21,7 +21,7 @@ namespace Tests
 		static string Table(PlayerRun run, string relative)
 		{
 			run.Write(relative, "");
-			return run.Path2(relative);
+			return run.AppPath(relative);
 		}
 
 		static void Thumb(PlayerRun run, string table, string base64)
@@ -37,7 +37,7 @@ namespace Tests
 				"</pref><pref name=\"Last Launched\" type=\"string\">" + launched + "</pref></PlayerPrefs>");
 		}
 
-		static string PrefsFile(PlayerRun run) => File.ReadAllText(run.Path2("PlayerPrefs.xml"));
+		static string PrefsFile(PlayerRun run) => File.ReadAllText(run.AppPath("PlayerPrefs.xml"));
 
 		[Fact]
 		public void RecentTablesAreListedWithThumbnailsFlippersSelectAndStartLaunches()

@@ -79,7 +79,7 @@ namespace Tests
 		static List<string> RunAndKillRelaunches(PlayerRun run, string args, string[] commands, out string output)
 		{
 			int self = Process.GetCurrentProcess().Id;
-			string exe = run.Path2("Player.exe");
+			string exe = run.AppPath("Player.exe");
 			var relaunched = new List<string>();
 			bool done = false;
 			Task watcher = Task.Run(() =>
@@ -145,7 +145,7 @@ namespace Tests
 		{
 			using (var run = new PlayerRun())
 			{
-				string defaults = File.ReadAllText(run.Path2("Config/options.ui.puo"));
+				string defaults = File.ReadAllText(run.AppPath("Config/options.ui.puo"));
 				string table = Table(run);
 				string output = run.Run(table, AfterImport(
 					Key("O", 1), "screen", "set 42 0.25", "wait 2",
@@ -156,23 +156,23 @@ namespace Tests
 				Assert.Contains("\n42. HorizontalSlider = 1 (0..1)\n", Screens(output)[0]);
 				Assert.Contains("probe lamp=True solenoid=True gi=True pfRefl=True fgRefl=True cam=Camera cab=False trail=True volume=1 dof=False nudgeDebug=False complex=True ", output);
 				Assert.StartsWith("probe lamp=False solenoid=False gi=False pfRefl=False fgRefl=False cam=CameraCAB cab=True trail=False volume=0.25 dof=True nudgeDebug=True complex=False ", LastProbe(output));
-				string saved = File.ReadAllText(run.Path2("Config/options.ui.puo"));
+				string saved = File.ReadAllText(run.AppPath("Config/options.ui.puo"));
 				foreach (string e in new[] { "<checkbox name=\"lampsCB\">false</checkbox>", "<checkbox name=\"camStandardRB\">false</checkbox>",
 					"<checkbox name=\"camCabinetRB\">true</checkbox>", "<checkbox name=\"dofCB\">true</checkbox>",
 					"<slider name=\"mechsMainVolumeSlider\">0.25</slider>", "<center>0,0</center>" })
 					Assert.Contains(e, saved);
 
 				// The next start, with that file as /config: it reads it back, and Save Options writes it there.
-				File.WriteAllText(run.Path2("my.puo"), saved);
-				File.WriteAllText(run.Path2("Config/options.ui.puo"), defaults);
-				output = run.Run(table + " /config \"" + run.Path2("my.puo") + "\"", AfterImport(
+				File.WriteAllText(run.AppPath("my.puo"), saved);
+				File.WriteAllText(run.AppPath("Config/options.ui.puo"), defaults);
+				output = run.Run(table + " /config \"" + run.AppPath("my.puo") + "\"", AfterImport(
 					Key("O", 1), "screen", "click FPS", "wait 2", "click Save Options", "wait 2"));
 				string screen = Screens(output)[0];
 				Assert.Contains("2. Toggle \"Lamps\" = off", screen);
 				Assert.Contains("7. Toggle \"Cabinet\" = on", screen);
 				Assert.Contains("cam=CameraCAB cab=True trail=False volume=0.25 dof=True nudgeDebug=True", LastProbe(output));
-				Assert.Contains("<checkbox name=\"fpsCB\">true</checkbox>", File.ReadAllText(run.Path2("my.puo")));
-				Assert.Equal(defaults, File.ReadAllText(run.Path2("Config/options.ui.puo")));
+				Assert.Contains("<checkbox name=\"fpsCB\">true</checkbox>", File.ReadAllText(run.AppPath("my.puo")));
+				Assert.Equal(defaults, File.ReadAllText(run.AppPath("Config/options.ui.puo")));
 			}
 		}
 
@@ -195,12 +195,12 @@ namespace Tests
 				Assert.Contains("\n51. HorizontalSlider = 5 (0..10)\n", screen);
 				Assert.Contains("backlight=6 mainLight=1 dmd=RGBA(1.000, 0.227, 0.125, 1.000) lampX=0", output);
 				Assert.EndsWith("backlight=0.7 mainLight=0.8 dmd=RGBA(0.500, 0.227, 0.125, 1.000) lampX=-50", LastProbe(output).TrimEnd('\r'));
-				string saved = File.ReadAllText(run.Path2("tables/table1/table_options.ui.puo"));
+				string saved = File.ReadAllText(run.AppPath("tables/table1/table_options.ui.puo"));
 				foreach (string e in new[] { "<slider name=\"pfBacklitSlider\">0.7</slider>", "<slider name=\"MLIslider\">8</slider>",
 					"<slider name=\"DifficultySlider\">10</slider>", "<color name=\"dmdColorPicker\">0.5,0.227,0.125,1</color>",
 					"<additionnalGuiDMD stretchMode=\"StretchToFill\" rotation=\"0\" fliph=\"False\" flipv=\"False\">10,10,256,64</additionnalGuiDMD>" })
 					Assert.Contains(e, saved);
-				Assert.Contains("<ballWeight>2.5</ballWeight>", File.ReadAllText(run.Path2("tables/table1/specifics.xml")));
+				Assert.Contains("<ballWeight>2.5</ballWeight>", File.ReadAllText(run.AppPath("tables/table1/specifics.xml")));
 			}
 		}
 
@@ -211,7 +211,7 @@ namespace Tests
 			{
 				string args = Table(run);
 				run.Write("tables/table1/instructions/a.txt", "[T1]Rules\nline one\n");
-				File.WriteAllBytes(run.Path2("tables/table1/instructions/b.png"), Convert.FromBase64String(
+				File.WriteAllBytes(run.AppPath("tables/table1/instructions/b.png"), Convert.FromBase64String(
 					"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
 				string output = run.Run(args, AfterImport(
 					Key("Escape", 1), "click Instructions", "wait 2", "screen", Key("Escape", 1),
@@ -253,11 +253,11 @@ namespace Tests
 			{
 				string table = Table(run);
 				run.Run(table, AfterImport(Key("Escape", 1), "click Save Options", "wait 2"));
-				string saved = File.ReadAllText(run.Path2("Config/MainMenu.ui.puo"));
+				string saved = File.ReadAllText(run.AppPath("Config/MainMenu.ui.puo"));
 				Assert.Contains("<text name=\"labelAdd\">SVN ", saved);
 				Assert.Contains("<text name=\"quitButton\">Quit</text>", saved);
 
-				File.WriteAllText(run.Path2("Config/MainMenu.ui.puo"), saved.Replace("<text name=\"quitButton\">Quit</text>", "<text name=\"quitButton\">Leave</text>"));
+				File.WriteAllText(run.AppPath("Config/MainMenu.ui.puo"), saved.Replace("<text name=\"quitButton\">Quit</text>", "<text name=\"quitButton\">Leave</text>"));
 				string output = run.Run(table, AfterImport(Key("Escape", 1), "screen"));
 				Assert.Contains("7. Button \"Leave\"\n", Screens(output)[0]);
 			}
@@ -291,7 +291,7 @@ namespace Tests
 					"9. Button \"+\"\n10. Button \"x\"\n11. Box \"Group\"\n12. Button \"-\"\n13. Toggle \"R\" = on\n14. Button \"Save Options\"", s[1]);
 				// A collapsed group box draws only its header.
 				Assert.Contains("11. Box \"Group\"\n12. Button \"+\"\n13. Button \"Save Options\"", s[2]);
-				string saved = File.ReadAllText(run.Path2("Config/MainMenu.ui.puo"));
+				string saved = File.ReadAllText(run.AppPath("Config/MainMenu.ui.puo"));
 				foreach (string e in new[] { "<CheckBoxes>\n    <checkbox name=\"boxA\">true</checkbox>\n    <checkbox name=\"radio\">true</checkbox>\n  </CheckBoxes>",
 					"<Sliders>\n    <slider name=\"sl\">7.5</slider>\n  </Sliders>", "<text name=\"lbl\">7.5</text>", "<text name=\"plainButton\">Button</text>",
 					"<Combos>\n    <combo name=\"cb\">0</combo>\n  </Combos>", "<GroupBoxes>\n    <groupbox name=\"GB_Group_TABLE\">false</groupbox>\n  </GroupBoxes>",

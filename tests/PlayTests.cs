@@ -192,13 +192,13 @@ namespace Tests
 			using (var r = new PlayerRun())
 			{
 				string fpt = r.InstallTable("play1");
-				File.WriteAllText(r.Path2("Config/options.ui.puo"), File.ReadAllText(r.Path2("Config/options.ui.puo"))
+				File.WriteAllText(r.AppPath("Config/options.ui.puo"), File.ReadAllText(r.AppPath("Config/options.ui.puo"))
 					.Replace("<CheckBoxes>", "<CheckBoxes><checkbox name=\"dofCB\">true</checkbox>"));
 				r.Write("tables/play1/Script.cs", Sample);
 				string output = r.Run("\"" + fpt + "\" /verbose 10", Commands("wait 40", Key("Alpha1"), "wait 30",
 					"touch TABLE/Playfield/Triggers/Trigger1", "wait 5", "quit"));
 				Assert.Contains("DOF True", output);
-				InOrder(File.ReadAllText(r.Path2("DirectOutput.log")), "Init config=", "Data W16=1", "Data S1=1", "Data W16=0",
+				InOrder(File.ReadAllText(r.AppPath("DirectOutput.log")), "Init config=", "Data W16=1", "Data S1=1", "Data W16=0",
 					"Data W20=1", "Data L1=1", "Data G0=4", "Log finished");
 			}
 		}

@@ -27,12 +27,12 @@ namespace Tests
 				Copy(d, Path.Combine(to, Path.GetFileName(d)));
 		}
 
-		public string Path2(string relative) => Path.Combine(App, relative);
+		public string AppPath(string relative) => Path.Combine(App, relative);
 
 		public void Write(string relative, string text)
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(Path2(relative)));
-			File.WriteAllText(Path2(relative), text);
+			Directory.CreateDirectory(Path.GetDirectoryName(AppPath(relative)));
+			File.WriteAllText(AppPath(relative), text);
 		}
 
 		/// <summary>
@@ -40,7 +40,7 @@ namespace Tests
 		/// </summary>
 		public string Run(string args, params string[] commands)
 		{
-			var psi = new ProcessStartInfo("mono", "\"" + Path2("Player.exe") + "\" " + args)
+			var psi = new ProcessStartInfo("mono", "\"" + AppPath("Player.exe") + "\" " + args)
 			{
 				UseShellExecute = false,
 				RedirectStandardInput = true,
@@ -72,8 +72,8 @@ namespace Tests
 		public string InstallTable(string name)
 		{
 			string data = Path.Combine(s_app, "../tests/data", name);
-			Copy(Path.Combine(data, "tmp"), Path2("tmp"));
-			string table = Path2(Path.Combine("tables", name));
+			Copy(Path.Combine(data, "tmp"), AppPath("tmp"));
+			string table = AppPath(Path.Combine("tables", name));
 			Copy(Path.Combine(data, "table"), table);
 			return Path.Combine(table, name + ".fpt");
 		}

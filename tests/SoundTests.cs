@@ -35,8 +35,8 @@ namespace Tests
 
 		static void Copy(string name, string to, PlayerRun run)
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(run.Path2(to)));
-			File.Copy(Path.Combine(s_data, name), run.Path2(to), true);
+			Directory.CreateDirectory(Path.GetDirectoryName(run.AppPath(to)));
+			File.Copy(Path.Combine(s_data, name), run.AppPath(to), true);
 		}
 
 		static string[] Press(string key, int after = 0)

@@ -63,7 +63,7 @@ namespace Tests
 				Assert.Contains("41. Box \"Collider Physics Editor (2)\"", s[1]);
 				Assert.Contains("48. Label \"Multiply\"", s[1]);
 				Assert.Contains("60. HorizontalSlider = 0.7 (0..1)", s[1]);
-				string file = File.ReadAllText(run.Path2("tables/play1/modified_physics.xml"));
+				string file = File.ReadAllText(run.AppPath("tables/play1/modified_physics.xml"));
 				Assert.Matches(@"path=""/TABLE/Playfield/Flippers/LeftFlipper/LeftFlipper"">\s*<name>Rubber\(Clone\)\(Clone\)</name>\s*"
 					+ @"<bounciness>0.8</bounciness>\s*<bounceCombine>Multiply</bounceCombine>", file);
 				Assert.Matches(@"path=""\*BALL\*"">\s*<name>[^<]*</name>\s*<bounciness>0.7</bounciness>[\s\S]*<staticFriction>5</staticFriction>", file);
@@ -89,7 +89,7 @@ namespace Tests
 			using (var run = new PlayerRun())
 			{
 				string args = Install(run);
-				string config = File.ReadAllText(run.Path2("Config/GlobalPhysics.xml"));
+				string config = File.ReadAllText(run.AppPath("Config/GlobalPhysics.xml"));
 				run.Write("tables/play1/GlobalPhysics.xml", "<GlobalPhysics>\n  <g_FlipperForceMultiplier>1500</g_FlipperForceMultiplier>\n"
 					+ "  <g_Unknown>3</g_Unknown>\n</GlobalPhysics>\n");
 				// Line 25: g_FlipperForceMultiplier, 69: g_BallMass, 77: g_TimeScale.
@@ -105,11 +105,11 @@ namespace Tests
 				// At rest the force is strength 5 x the multiplier, then x 5 x 0.5 (the flat curves) each physics
 				// step; the edit reaches the flipper at its next press.
 				Assert.Equal(new[] { "7500", "18750", "15000" }, Forces(output));
-				string saved = File.ReadAllText(run.Path2("tables/play1/GlobalPhysics.xml"));
+				string saved = File.ReadAllText(run.AppPath("tables/play1/GlobalPhysics.xml"));
 				Assert.Contains("<g_FlipperForceMultiplier>1200</g_FlipperForceMultiplier>", saved);
 				Assert.Contains("<g_BallMass>2</g_BallMass>", saved);
 				Assert.DoesNotContain("g_Unknown", saved);
-				Assert.Equal(config, File.ReadAllText(run.Path2("Config/GlobalPhysics.xml")));
+				Assert.Equal(config, File.ReadAllText(run.AppPath("Config/GlobalPhysics.xml")));
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace Tests
 				// flipper keeps the curve objects it took at its start.
 				Assert.Equal(new[] { "5000", "12500", "6250", "25000" }, Forces(output));
 				Assert.Contains("Label \"0.5\"", s[1]);
-				string saved = File.ReadAllText(run.Path2("Config/StandardFunctions.xml"));
+				string saved = File.ReadAllText(run.AppPath("Config/StandardFunctions.xml"));
 				Assert.Matches(@"name=""Flipper Force/Stroke""[^>]*>[\s\S]*?<bounds xmin=""0"" xmax=""1"" ymin=""0"" ymax=""0.5"" />", saved);
 				Assert.Equal(4, Regex.Matches(saved, "<function ").Count);
 
@@ -188,7 +188,7 @@ namespace Tests
 					"mouse 632 387 0 down", "wait 1", "mouse 632 327", "wait 1", "mouse 632 327 0 up", "wait 1", "click Save", "wait 2"));
 				Assert.Equal(new[] { "5000", "12500", "6250" }, Forces(output));
 				Assert.Matches(@"name=""Flipper Force/Stroke""[^>]*>[\s\S]*?<nodes>\s*<node type=""SmoothCorner"">\s*<pos>0,0.5</pos>",
-					File.ReadAllText(run.Path2("Config/StandardFunctions.xml")));
+					File.ReadAllText(run.AppPath("Config/StandardFunctions.xml")));
 			}
 		}
 

@@ -1,5 +1,5 @@
 // Minimal table script (test data): Script.Init puts a BxTableManager on TABLE and runs Init, InitArrays
-// and PostInit, which register the input actions (C, Tab, F, Esc...) that the camera jobs need.
+// and PostInit, which register the input actions (C, Tab, F, Esc...) that the camera tests need.
 using UnityEngine;
 
 public class Script

@@ -8,8 +8,7 @@ public class Script
 {
 	public void Init()
 	{
-		SampleTable t = GameObject.Find("TABLE").AddComponent<SampleTable>();
-		t.Setup();
+		GameObject.Find("TABLE").AddComponent<SampleTable>().Setup();
 	}
 }
 
