@@ -242,12 +242,12 @@ public class BxBall : MonoBehaviour
         // does not keep playing impact sounds.
         m_collisionTime[other.collider]	= Time.timeSinceLevelLoad;
                
-        float dickity	= this.rigidbody.velocity.magnitude;
+        float ballSpeed	= this.rigidbody.velocity.magnitude;
 
 	    if (rolling.isPlaying)
 	    {
-            rolling.volume	= dickity * 0.1f;
-            float t_pitch	= dickity * 0.02f;
+            rolling.volume	= ballSpeed * 0.1f;
+            float t_pitch	= ballSpeed * 0.02f;
 			
             // Pitch is kept between 0.5 and 1, e.g. a speed of 10 gives 0.2, clamped up to 0.5.
             t_pitch	= t_pitch > 1 ? 1 : t_pitch;

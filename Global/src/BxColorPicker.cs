@@ -22,10 +22,10 @@ public class BxColorPicker {
 
                     if(j<colorPickerHue.width-30) {
                         float h = j/(float)(colorPickerHue.width-30);
-                        float br = (i>colorPickerHue.height*0.5f) ? 1.0f-((i-colorPickerHue.height*0.5f)/(colorPickerHue.height*0.5f)) : 1.0f-((colorPickerHue.height*0.5f -i)/(colorPickerHue.height*0.5f));
+                        float sat = (i>colorPickerHue.height*0.5f) ? 1.0f-((i-colorPickerHue.height*0.5f)/(colorPickerHue.height*0.5f)) : 1.0f-((colorPickerHue.height*0.5f -i)/(colorPickerHue.height*0.5f));
 
-                        float sa = (i>colorPickerHue.height*0.5f) ? 1.0f : (i/(colorPickerHue.height*0.5f));
-                        HSBColor c = new HSBColor(h, br, sa);
+                        float bright = (i>colorPickerHue.height*0.5f) ? 1.0f : (i/(colorPickerHue.height*0.5f));
+                        HSBColor c = new HSBColor(h, sat, bright);
                         colorPickerHue.SetPixel(j, i, c.ToColor());
                     
                     } else {

@@ -49,16 +49,16 @@ public class BxComplexFlip : MonoBehaviour
 		computedNormal.Normalize();
 
         // Closing speed along that normal; its sign only picks which way the extra push goes.
-        float issueForce = Vector3.Dot(other.relativeVelocity, computedNormal);
+        float closingSpeed = Vector3.Dot(other.relativeVelocity, computedNormal);
 
         // Both branches push along +normal scaled by the absolute closing speed.
-        if (issueForce > 0)
+        if (closingSpeed > 0)
         {
-            other.rigidbody.AddForceAtPosition(computedNormal * issueForce * Global.Physics.g_GeneralForceMultiplier * Global.Physics.g_AdditionalFlipperReboundMultiplier, computedContact);
+            other.rigidbody.AddForceAtPosition(computedNormal * closingSpeed * Global.Physics.g_GeneralForceMultiplier * Global.Physics.g_AdditionalFlipperReboundMultiplier, computedContact);
         }
         else
         {
-            other.rigidbody.AddForceAtPosition(-computedNormal * issueForce * Global.Physics.g_GeneralForceMultiplier * Global.Physics.g_AdditionalFlipperReboundMultiplier, computedContact);
+            other.rigidbody.AddForceAtPosition(-computedNormal * closingSpeed * Global.Physics.g_GeneralForceMultiplier * Global.Physics.g_AdditionalFlipperReboundMultiplier, computedContact);
         }
     }
 }

@@ -240,10 +240,10 @@ public class BxEMReel : BxBehaviour
         if (obj == null)
             return null;
 
-        BxEMReel lamp = obj.GetComponent<BxEMReel>();
+        BxEMReel reel = obj.GetComponent<BxEMReel>();
         // With create set, a found object always gets a reel behaviour attached if it had none.
-        if (create && lamp == null)
-            lamp = obj.AddComponent<BxEMReel>();
-        return lamp;
+        if (create && reel == null)
+            reel = obj.AddComponent<BxEMReel>();
+        return reel;
     }
 }

@@ -75,8 +75,7 @@ public class BxNudge : BxBehaviour {
 		//look through all children first
 		for (int i=0; i<o.transform.childCount; i++)
 		{
-			GameObject currentDB = o.transform.GetChild(i).gameObject;
-			RecursiveSetRB( currentDB );
+			RecursiveSetRB( o.transform.GetChild(i).gameObject );
 		}
 		
 		// add rigidbody if this is a collider
@@ -104,7 +103,7 @@ public class BxNudge : BxBehaviour {
 		
 		rigidbody.isKinematic = true;
 		
-		BoxCollider b = (BoxCollider) gameObject.AddComponent<BoxCollider>();
+		BoxCollider b = gameObject.AddComponent<BoxCollider>();
 		b.isTrigger = true;
 		
 		gameObject.rigidbody.mass = 10000f;
@@ -207,8 +206,6 @@ public class BxNudge : BxBehaviour {
 		    (Mathf.Abs(m_lastY) > s_tiltThreshold && Mathf.Abs(y) <= s_tiltThreshold))
 			BxTableManager.s_TableManager.GenerateAction("Tilt",false);  //tilt now off
 		
-		float dx = x;
-		float dy = y;
 		
 		
 		
@@ -220,7 +217,7 @@ public class BxNudge : BxBehaviour {
 		if (m_type == Type.Ball || m_type == Type.TableKinematics) {
 			// The Z (Y input) axis is scaled 40 against 16 for X, so pushes along the table move
 			// it 2.5 times as strongly.
-			Vector3 D = new Vector3(dx*16f, 0f, dy*40f) * 0.9f;
+			Vector3 D = new Vector3(x*16f, 0f, y*40f) * 0.9f;
 			D.x *= Global.Physics.g_NudgeForceMultiplierX*Global.Physics.g_GeneralForceMultiplier;
 			D.z *= Global.Physics.g_NudgeForceMultiplierY*Global.Physics.g_GeneralForceMultiplier;
 
@@ -292,24 +289,24 @@ public class BxNudge : BxBehaviour {
 			// overwritten again in this mode.
 			Vector3 currD = gameObject.transform.position - initPos; //estimate
 			
-			Vector3 currD11 = new Vector3(dx * 16, 0f, dy * 40f) * 0.9f;
-			currD11.x *= Global.Physics.g_NudgeForceMultiplierX*Global.Physics.g_GeneralForceMultiplier;
-			currD11.z *= Global.Physics.g_NudgeForceMultiplierY*Global.Physics.g_GeneralForceMultiplier;
+			Vector3 nudgeForce = new Vector3(x * 16, 0f, y * 40f) * 0.9f;
+			nudgeForce.x *= Global.Physics.g_NudgeForceMultiplierX*Global.Physics.g_GeneralForceMultiplier;
+			nudgeForce.z *= Global.Physics.g_NudgeForceMultiplierY*Global.Physics.g_GeneralForceMultiplier;
 			
 			//Simulate by positioning. (like a torque motor?)
-			currD11 -= currD * c_stiffness;
-			currD11 -= (currD - lastD) * dt * (c_damping / (dt * 60f));
+			nudgeForce -= currD * c_stiffness;
+			nudgeForce -= (currD - lastD) * dt * (c_damping / (dt * 60f));
 			
 			lastD = currD;
 			
-			acc += currD11 * dt * dt;
-			speed += currD11 * dt;
+			acc += nudgeForce * dt * dt;
+			speed += nudgeForce * dt;
 			gameObject.transform.position += speed;
 		}
 
 		if (m_type == Type.TablePhysics) {
 			//Apply some force to table
-	      		Vector3 baseD = new Vector3(dx*160f, 0f, dy*400f) * 30000f;
+	      		Vector3 baseD = new Vector3(x*160f, 0f, y*400f) * 30000f;
 			baseD.x *= Global.Physics.g_NudgeForceMultiplierX*Global.Physics.g_GeneralForceMultiplier;
 			baseD.z *= Global.Physics.g_NudgeForceMultiplierY*Global.Physics.g_GeneralForceMultiplier;
 			gameObject.rigidbody.AddForce(baseD);

@@ -258,64 +258,64 @@ public class BxSegment : BxBehaviour
         /// </summary>
         public bool ProcessFrame()
         {
-            bool z = false;
+            bool finished = false;
             switch (e)
             {
                 case BxSegmentEffect.seNone:
-                    z = NoScroll();
+                    finished = NoScroll();
                     break;
                 case BxSegmentEffect.seScrollLeft:
-                    z = ScrollLeftRight(true, false);
+                    finished = ScrollLeftRight(true, false);
                     break;
                 case BxSegmentEffect.seScrollLeftOver:
-                    z = ScrollLeftRight(true, true);
+                    finished = ScrollLeftRight(true, true);
                     break;
                 case BxSegmentEffect.seScrollRight:
-                    z = ScrollLeftRight(false, false);
+                    finished = ScrollLeftRight(false, false);
                     break;
                 case BxSegmentEffect.seScrollRightOver:
-                    z = ScrollLeftRight(false, true);
+                    finished = ScrollLeftRight(false, true);
                     break;
                 case BxSegmentEffect.seScrollUp:
-                    z = ScrollUpDown(true, false);
+                    finished = ScrollUpDown(true, false);
                     break;
                 case BxSegmentEffect.seScrollUpOver:
-                    z = ScrollUpDown(true, true);
+                    finished = ScrollUpDown(true, true);
                     break;
                 case BxSegmentEffect.seScrollDown:
-                    z = ScrollUpDown(false, false);
+                    finished = ScrollUpDown(false, false);
                     break;
                 case BxSegmentEffect.seScrollDownOver:
-                    z = ScrollUpDown(false, true);
+                    finished = ScrollUpDown(false, true);
                     break;
                 case BxSegmentEffect.seScrollIn:
-                    z = ScrollInOut(true);
+                    finished = ScrollInOut(true);
                     break;
                 case BxSegmentEffect.seScrollOut:
-                    z = ScrollInOut(false);
+                    finished = ScrollInOut(false);
                     break;
                 case BxSegmentEffect.seBlink:
                 case BxSegmentEffect.seBlinkFast:
-                    z = Blink(false);
+                    finished = Blink(false);
                     break;
                 case BxSegmentEffect.seBlinkMask:
                 case BxSegmentEffect.seBlinkMaskFast:
-                    z = Blink(true);
+                    finished = Blink(true);
                     break;
                 case BxSegmentEffect.seWipeLeft:
-                    z = WipeLeftRight(true);
+                    finished = WipeLeftRight(true);
                     break;
                 case BxSegmentEffect.seWipeRight:
-                    z = WipeLeftRight(false);
+                    finished = WipeLeftRight(false);
                     break;
                 default:
                     Utils.U3DP_Debug(Utils.DebugType.Warning, "Segment Effect " + e + " is not yet implemented", 5);
-                    z = true;
+                    finished = true;
                     break;
             }
             frame++;
 
-            return z;
+            return finished;
         }
 
     };
@@ -373,12 +373,12 @@ public class BxSegment : BxBehaviour
 
         Create_ASCII();
 
-        Transform digitGameObj = null;
+        Transform digitTransform = null;
         for (int i = 0; i < m_nbDigits; i++)
         {
             // Each digit needs a child named "faceplate/i".
-            digitGameObj = transform.FindChild("faceplate/" + i);
-            BxDigit nd = digitGameObj.gameObject.AddComponent<BxDigit>();
+            digitTransform = transform.FindChild("faceplate/" + i);
+            BxDigit nd = digitTransform.gameObject.AddComponent<BxDigit>();
             nd.Create(i, m_texture_width/4, m_lit_color, m_material, m_segments_textures);
             DigitList.Add(nd);
         }
@@ -736,21 +736,18 @@ public class BxSegment : BxBehaviour
             case BxSegmentEffect.seScrollUpOver:
             case BxSegmentEffect.seScrollDown:
             case BxSegmentEffect.seScrollDownOver:
-                int seScrollUpFrames = m_updateInterval * 19;
-                pause = TimeOn - seScrollUpFrames;
+                pause = TimeOn - m_updateInterval * 19;
                 if (pause < 0)
                     pause = 0;
                 break;
             case BxSegmentEffect.seScrollIn:
             case BxSegmentEffect.seScrollOut:
-                int seScrollInOutFrames = m_updateInterval * (m_nbDigits / 2);
-                pause = TimeOn - seScrollInOutFrames;
+                pause = TimeOn - m_updateInterval * (m_nbDigits / 2);
                 if (pause < 0)
                     pause = 0;
                 break;
             default:
-                int totalFrames = m_updateInterval * m_nbDigits;
-                pause = TimeOn - totalFrames;
+                pause = TimeOn - m_updateInterval * m_nbDigits;
                 if (pause < 0)
                     pause = 0;
                 break;

@@ -54,12 +54,12 @@ public class BxVertexAttractor : MonoBehaviour
 			return;
 		// World movement is converted to the linked object's local direction, so the captured
 		// vertices follow this transform.
-		Vector3 vert = m_linkedObject.transform.InverseTransformDirection(transform.position - m_lastPos);
+		Vector3 delta = m_linkedObject.transform.InverseTransformDirection(transform.position - m_lastPos);
 		m_lastPos = transform.position;
 		Vector3[] vertices = m_mesh.vertices;
 		foreach(int i in m_verticesToDisplace)
 		{
-			vertices[i] += vert;
+			vertices[i] += delta;
 		}
 		m_mesh.vertices = vertices;
 		m_mesh.RecalculateBounds();
