@@ -87,7 +87,7 @@ public class BxBasicFlip : BxSolenoid
         m_flip.rigidbody.collisionDetectionMode = CollisionDetectionMode.ContinuousDynamic;
 
         m_flip.GetComponent<MeshCollider>().smoothSphereCollisions = true;
-        BxComplexFlip f = m_flip.gameObject.AddComponent<BxComplexFlip>();
+        m_flip.gameObject.AddComponent<BxComplexFlip>();
         m_flip.rigidbody.useConeFriction = true;
     }
 

@@ -459,7 +459,7 @@ public class BxInputActivator {
 		foreach (ComPortDevice device in coms) {
 			// Five axes per port are recorded; ListenComAxis reads the same five keys and needs
 			// them present.
-			for (int axisNum = 0; axisNum < 5; axisNum++) {
+			for (int axisNum = 0; axisNum < c_NumberOfJoysticksAxes; axisNum++) {
 				string key = device.sp.PortName + "-Axis" + axisNum;
 				float val = device.GetValue(axisNum);		// To get -1 to 1 (without any dead zone)
 				if (!m_initJoyVal.ContainsKey(key)) {
@@ -587,7 +587,7 @@ public class BxInputActivator {
 		ComPortDevice[] coms = GameObject.Find("TABLE").GetComponentsInChildren<ComPortDevice>();
 		
 		foreach (ComPortDevice device in coms) {
-			for (int axisNum = 0; axisNum < 5; axisNum++) {
+			for (int axisNum = 0; axisNum < c_NumberOfJoysticksAxes; axisNum++) {
 				string key = device.sp.PortName + "-Axis" + axisNum;
 				// Also needs the baselines from InitActivatorListening for this port.
 				float val = device.GetValue(axisNum) - m_initJoyVal[key]; 

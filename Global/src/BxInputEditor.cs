@@ -123,8 +123,7 @@ public class BxInputEditor : MonoBehaviour
 
                 GUILayout.BeginHorizontal();
                 GUILayout.Box(pair.Key, opt);
-                string typ = pair.Value.m_type.ToString();
-                GUILayout.Box(typ, GUILayout.Width(60.0f));
+                GUILayout.Box(pair.Value.m_type.ToString(), GUILayout.Width(60.0f));
 
                 for (int i = 0; i <= nbCols; ++i)
                 {

@@ -108,14 +108,13 @@ public class BxSwInput : MonoBehaviour
         }
         else
         {
-            GameObject o = obj;
             // Frozen and made kinematic so physics no longer moves it while it waits, hidden under
             // the virtual ball's control.
             if (TryInsertBall(obj))
             {
-                o.rigidbody.velocity = new Vector3(0f, 0f, 0f);
-                o.rigidbody.isKinematic = true;
-                o.transform.position = m_nodeIn.m_position;
+                obj.rigidbody.velocity = new Vector3(0f, 0f, 0f);
+                obj.rigidbody.isKinematic = true;
+                obj.transform.position = m_nodeIn.m_position;
             }
             
         }

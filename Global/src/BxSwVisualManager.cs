@@ -200,8 +200,7 @@ public class BxSwVisualManager : BxSwManager
         {
             for (int i = 0; i < o.transform.childCount; i++)
             {
-                GameObject c = o.transform.GetChild(i).gameObject;
-                RecursiveSetMaterial(c, m);
+                RecursiveSetMaterial(o.transform.GetChild(i).gameObject, m);
             }
         }
     }
@@ -220,8 +219,7 @@ public class BxSwVisualManager : BxSwManager
         {
             for (int i = 0; i < o.transform.childCount; i++)
             {
-                GameObject c = o.transform.GetChild(i).gameObject;
-                RecursiveResetMaterial(c);
+                RecursiveResetMaterial(o.transform.GetChild(i).gameObject);
             }
         }
     }

@@ -310,7 +310,7 @@ public class BxTableManager : BxBehaviour
 		);
 
 		// Create input editor
-		BxInputEditor ie = (BxInputEditor)(gameObject.AddComponent("BxInputEditor"));
+		gameObject.AddComponent("BxInputEditor");
 
 	}
 
@@ -529,19 +529,19 @@ public class BxTableManager : BxBehaviour
 		foreach (GameObject ga in glist) {
 			// A name found in m_assignedLamps counts as handled whatever its status, including
 			// lamps recorded as not found.
-			bool led = m_assignedLamps.ContainsKey(ga.name); 
-			if (!led) { // Lamp has been asssigned to a slot
+			bool assigned = m_assignedLamps.ContainsKey(ga.name); 
+			if (!assigned) { // Lamp has not yet been assigned to a slot
 				// Maybe this is a solenoid, so ...scan all existing solenoids
 				foreach (List<BxActivable> lli in m_Solenoids) {
 					foreach (BxActivable ba in lli) {
 						if (ba.gameObject == ga) {
-							led = true;
+							assigned = true;
 							break;
 						}
 					}
 				}
 			} 
-			if (!led) {
+			if (!assigned) {
 				lst.Add(ga);
 				Utils.U3DP_Debug(Utils.DebugType.Warning, "Unassigned Lamp " + ga.name, 5);
 			}
@@ -704,7 +704,7 @@ public class BxTableManager : BxBehaviour
 		}
 		if (go == null) {
 			Utils.U3DP_Debug(Utils.DebugType.Warning, "Solenoid \"" + name + "\" Not Found...", 5);
-			return (BxActivable)null;
+			return null;
 		}
 		
 		// Add requested behaviour
@@ -782,7 +782,7 @@ public class BxTableManager : BxBehaviour
 		if (go == null) {
 			m_assignedLamps.Add(name, la);
 			Utils.U3DP_Debug(Utils.DebugType.Warning, "GI \"" + name + "\" Not Found...", 5);
-			return (BxActivable)null;
+			return null;
 		}
 		
 		// Add requested behaviour
@@ -885,7 +885,7 @@ public class BxTableManager : BxBehaviour
 		}
 		if (go == null) { 
 			Utils.U3DP_Debug(Utils.DebugType.Warning, "Switch \"" + name + "\" Not Found...", 5);
-			return (BxBasicSwitch)null;
+			return null;
 		}
 		
 		// Add requested behaviour
@@ -902,7 +902,7 @@ public class BxTableManager : BxBehaviour
 			if (!m_Switches.ContainsKey(switchSlot)) {
 				m_Switches.Add(switchSlot, new List<BxActivable>());
 			}
-			m_Switches[switchSlot].Add((BxActivable)comp);
+			m_Switches[switchSlot].Add(comp);
 			if (isBumper && BxBumperKick.s_AutoKickBumperMode) {
 				// Each bumper found on a skirt or base gets a kick behaviour registered on
 				// solenoid slot 0 and linked to this switch, so at least one solenoid slot must be
@@ -974,7 +974,7 @@ public class BxTableManager : BxBehaviour
 		// m_LampsArray.
 		for (int i=0; i<m_nbChangedLamps*2; i+=2) {
 			int num =  m_ChangedLampsArray[i];
-			int v =  (int)m_ChangedLampsArray[i+1];
+			int v =  m_ChangedLampsArray[i+1];
 			if (num >= m_LampsCB.Length) {
 				Utils.U3DP_Debug(Utils.DebugType.Error, "Rom asked for a lamp number " + num + ". Need to increase array size?", 1);
 				continue;
@@ -1007,7 +1007,7 @@ public class BxTableManager : BxBehaviour
 		// m_nbSolenoids.
 		for (int i=0; i<m_nbChangedSolenoids*2; i+=2) {
 			int num =  m_ChangedSolenoidsArray[i];
-			int v =  (int)m_ChangedSolenoidsArray[i+1];
+			int v =  m_ChangedSolenoidsArray[i+1];
 			// As with lamps, the callback sees the old stored state because m_SolenoidsArray is
 			// written afterwards.
 			if (m_SolenoidsCB[num] != null) {
@@ -1033,7 +1033,7 @@ public class BxTableManager : BxBehaviour
 		// receive the full level the ROM reported.
 		for (int i=0; i<m_nbChangedGIs*2; i+=2) {
 			int num =  m_ChangedGIsArray[i];
-			int v =  (int)m_ChangedGIsArray[i+1];
+			int v =  m_ChangedGIsArray[i+1];
 			Utils.U3DP_Debug(Utils.DebugType.Log, "GI String num:" + num + " Value:" + v, 10);
 			// GI slots are used without a bounds check here, so every queued slot must be below
 			// m_nbGIs.

@@ -31,7 +31,7 @@ public class BxVPMMech:BxMech
 		m_controller.set_Mech(2, m_Sol2);
 		m_controller.set_Mech(3, m_Length);
 		m_controller.set_Mech(4, m_Steps);
-		m_controller.set_Mech(5, (int)m_MType);
+		m_controller.set_Mech(5, m_MType);
 		m_controller.set_Mech(6, m_Acc);
 		m_controller.set_Mech(7, m_Retardation);
 		int i = 10;

@@ -185,13 +185,13 @@ public class BxVPMTableManager : BxTableManager
 	
 	public override void LampsCallBack()
 	{
-		int nColumns = m_Controller.get_LampsState(m_LampsHandle.AddrOfPinnedObject());
+		m_Controller.get_LampsState(m_LampsHandle.AddrOfPinnedObject());
 		base.LampsCallBack ();
 	}
 	
 	public override void SolenoidsCallBack()
 	{
-		int nColumns = m_Controller.get_SolenoidsState(m_SolenoidsHandle.AddrOfPinnedObject());
+		m_Controller.get_SolenoidsState(m_SolenoidsHandle.AddrOfPinnedObject());
 		base.SolenoidsCallBack ();
 	}
 
