@@ -121,12 +121,12 @@ public class Cabinet : MonoBehaviour
 
         // msModel only parses the file. Its mesh is handed to a MeshFilter, and the component is
         // then destroyed, so the GameObject keeps only the mesh.
-        msModel lkm = lockdownbar.AddComponent<msModel>();
-        lkm.creation(modelspath + model, "lockdownbar", lockdownbar);
+        msModel modelLoader = lockdownbar.AddComponent<msModel>();
+        modelLoader.creation(modelspath + model, "lockdownbar", lockdownbar);
         // mflock is kept because its bounds size the glass offset, the lockbar scale and point d.
-        mflock = (MeshFilter)lockdownbar.AddComponent<MeshFilter>();
-        mflock.mesh = lkm.mesh;
-        UnityEngine.Object.Destroy(lkm);
+        mflock = lockdownbar.AddComponent<MeshFilter>();
+        mflock.mesh = modelLoader.mesh;
+        UnityEngine.Object.Destroy(modelLoader);
         lockdownbar.AddComponent<MeshRenderer>();
         switch (Globals.machine_type)
         {
@@ -185,16 +185,16 @@ public class Cabinet : MonoBehaviour
                 break;
         }
 
-        lkm = railleft.AddComponent<msModel>();
+        modelLoader = railleft.AddComponent<msModel>();
         msModel rrm = railright.AddComponent<msModel>();
-        lkm.creation(modelspath + model, "railleft", railleft);
+        modelLoader.creation(modelspath + model, "railleft", railleft);
         rrm.creation(modelspath + model1, "railright", railright);
-        mfrleft = (MeshFilter)railleft.AddComponent<MeshFilter>();
-        mfrright = (MeshFilter)railright.AddComponent<MeshFilter>();
+        mfrleft = railleft.AddComponent<MeshFilter>();
+        mfrright = railright.AddComponent<MeshFilter>();
         // Rails assign sharedMesh, while the lockbar and coin door assign mesh. Later code reads
         // both through .mesh.
-        mfrleft.sharedMesh = lkm.mesh;
-        UnityEngine.Object.Destroy(lkm);
+        mfrleft.sharedMesh = modelLoader.mesh;
+        UnityEngine.Object.Destroy(modelLoader);
         mfrright.sharedMesh = rrm.mesh;
         UnityEngine.Object.Destroy(rrm);
 
@@ -254,7 +254,7 @@ public class Cabinet : MonoBehaviour
         msModel cdm = coindoor.AddComponent<msModel>();
         cdm.creation(modelspath + model, "coindoor", coindoor);
 
-        mfcd = (MeshFilter)coindoor.AddComponent<MeshFilter>();
+        mfcd = coindoor.AddComponent<MeshFilter>();
         mfcd.mesh = cdm.mesh;
         UnityEngine.Object.Destroy(cdm);
         coindoor.AddComponent<MeshRenderer>();
@@ -307,14 +307,14 @@ public class Cabinet : MonoBehaviour
                 break;
         }
 
-        lkm = leg1.AddComponent<msModel>();
-        lkm.creation(modelspath + model, "leg1", leg1);
+        modelLoader = leg1.AddComponent<msModel>();
+        modelLoader.creation(modelspath + model, "leg1", leg1);
 
         // All four legs are cloned from leg1, so mflegs holds the one mesh whose bounds place
         // every leg.
-        mflegs = (MeshFilter)leg1.AddComponent<MeshFilter>();
-        mflegs.sharedMesh = lkm.mesh;
-        UnityEngine.Object.Destroy(lkm);
+        mflegs = leg1.AddComponent<MeshFilter>();
+        mflegs.sharedMesh = modelLoader.mesh;
+        UnityEngine.Object.Destroy(modelLoader);
         leg1.AddComponent<MeshRenderer>();
         switch (Globals.machine_type)
         {
@@ -344,12 +344,12 @@ public class Cabinet : MonoBehaviour
         model = "flipperbutton.fpm.grab/flipperbutton.ms3d";
 
 
-        lkm = buttonL.AddComponent<msModel>();
-        lkm.creation(modelspath + model, "buttonL", buttonL);
+        modelLoader = buttonL.AddComponent<msModel>();
+        modelLoader.creation(modelspath + model, "buttonL", buttonL);
 
-        mfbtn = (MeshFilter)buttonL.AddComponent<MeshFilter>();
-        mfbtn.sharedMesh = lkm.mesh;
-        UnityEngine.Object.Destroy(lkm);
+        mfbtn = buttonL.AddComponent<MeshFilter>();
+        mfbtn.sharedMesh = modelLoader.mesh;
+        UnityEngine.Object.Destroy(modelLoader);
         buttonL.AddComponent<MeshRenderer>();
 
         Global.Materials.AffectMaterial(buttonL.renderer, Globals.buttoncolor, "buttonL", 1f, false, String.Empty, String.Empty, 2,0, 0);
@@ -667,7 +667,7 @@ public class Cabinet : MonoBehaviour
         // Each inner wall gets a BoxCollider and its own layer, which is where the ball collides
         // with the cabinet.
         left_inside.layer = Utils.assign_layer(String.Empty, true, false, true);
-        BoxCollider left_inside_box_collider = left_inside.AddComponent<BoxCollider>();
+        left_inside.AddComponent<BoxCollider>();
         left_inside.transform.parent = this.transform;
 
 
@@ -717,8 +717,7 @@ public class Cabinet : MonoBehaviour
         // The right inner wall sits table_width across from the left inner wall, and the outer
         // right wall sits one wood thickness further out.
         right_inside.transform.Translate(new Vector3(0, 0, Globals.table_width));
-        // The collider reference is reused for the right wall. Only the AddComponent call matters.
-        left_inside_box_collider = right_inside.AddComponent<BoxCollider>();
+        right_inside.AddComponent<BoxCollider>();
         right_inside.transform.parent = this.transform;
         right_inside.layer = Utils.assign_layer(String.Empty, true, false, true);
 
@@ -882,17 +881,17 @@ public class Cabinet : MonoBehaviour
 
         //rails
 
-        MeshFilter lfmr = (MeshFilter)railleft.GetComponent("MeshFilter");
+        MeshFilter railFilter = (MeshFilter)railleft.GetComponent("MeshFilter");
 
         railleft.transform.parent = d.transform;
         // Each rail is stretched so its length matches the d-to-a distance. The rails then sit one
         // unit outside each wall.
-        railleft.transform.localScale = new Vector3(1, 1, Vector3.Distance(a.transform.position, d.transform.position) / lfmr.mesh.bounds.size.z);
+        railleft.transform.localScale = new Vector3(1, 1, Vector3.Distance(a.transform.position, d.transform.position) / railFilter.mesh.bounds.size.z);
         railleft.transform.localPosition = new Vector3(Globals.tr_wood_size + 1, -glass_tickness, 0);
         railleft.transform.Rotate(new Vector3(-Vector3.Angle(a.transform.position - d.transform.position, railleft.transform.forward), 0, 0));
-        lfmr = (MeshFilter)railright.GetComponent("MeshFilter");
+        railFilter = (MeshFilter)railright.GetComponent("MeshFilter");
         railright.transform.parent = d.transform;
-        railright.transform.localScale = new Vector3(1, 1, Vector3.Distance(a.transform.position, d.transform.position) / lfmr.mesh.bounds.size.z);
+        railright.transform.localScale = new Vector3(1, 1, Vector3.Distance(a.transform.position, d.transform.position) / railFilter.mesh.bounds.size.z);
         railright.transform.localPosition = new Vector3(-Globals.table_width - Globals.tr_wood_size - 1, -glass_tickness, 0);
         railright.transform.Rotate(new Vector3(-Vector3.Angle(a.transform.position - d.transform.position, railright.transform.forward), 0, 0));
 
@@ -1102,7 +1101,7 @@ public class Cabinet : MonoBehaviour
 
 
             // The border depends on lfm1, so it must run after the left inner panel is built.
-            MeshExtrusion.ExtrudeMesh(lfm1.mesh, trans_left_side_border_mesh_filter.mesh, matrix_array, true, false, -1, (string)(gameObject.name));
+            MeshExtrusion.ExtrudeMesh(lfm1.mesh, trans_left_side_border_mesh_filter.mesh, matrix_array, true, false, -1, gameObject.name);
             trans_left_side_border.AddComponent<MeshRenderer>();
             trans_left_side_border.renderer.material = Globals.cab_material;
 
@@ -1191,7 +1190,7 @@ public class Cabinet : MonoBehaviour
             matrix_array[0] = world_to_local * Matrix4x4.TRS(new Vector3(0, 0, 0), rot, Vector3.one);
             matrix_array[1] = world_to_local * Matrix4x4.TRS(new Vector3(0, 0, Globals.tr_wood_size + 1), rot, Vector3.one);
 
-            MeshExtrusion.ExtrudeMesh(lfm1.mesh, trans_right_side_border_mesh_filter.mesh, matrix_array, true, false, -1, (string)(gameObject.name));
+            MeshExtrusion.ExtrudeMesh(lfm1.mesh, trans_right_side_border_mesh_filter.mesh, matrix_array, true, false, -1, gameObject.name);
             trans_right_side_border.AddComponent<MeshRenderer>();
             trans_right_side_border.renderer.material = Globals.cab_material;
 
@@ -1238,8 +1237,6 @@ public class Cabinet : MonoBehaviour
     /// </summary>
     public Mesh move_vertex_wedge_side(Mesh mesh, float x, bool right_border)
     {
-        Mesh temp_mesh = mesh;
-
         Vector3[] vertices = mesh.vertices;
         // Extruded meshes with more than four vertices use indices 11 and 12 for the right border
         // or 3 and 4 for the left. A flat quad shifts vertices 0 and 3. All of this depends on the
@@ -1263,12 +1260,12 @@ public class Cabinet : MonoBehaviour
             vertices[0].z = vertices[0].z + x;
             vertices[3].z = vertices[3].z + x;
         }
-        temp_mesh.vertices = vertices;
+        mesh.vertices = vertices;
         // Bounds and normals are recalculated because moved vertices would otherwise keep stale
         // culling bounds and lighting.
-        temp_mesh.RecalculateBounds();
-        temp_mesh.RecalculateNormals();
-        return temp_mesh;
+        mesh.RecalculateBounds();
+        mesh.RecalculateNormals();
+        return mesh;
     }
 
 }

@@ -394,12 +394,12 @@ public class CameraManager : MonoBehaviour {
             // is not overwritten before the transition starts.
             if (!Transition && !m_camKeyjustPressed) {
                 if (CamType == "updown" || CamType == "scroll") {
-                    GameObject plunger = GetLowerBall();
+                    GameObject lowestBall = GetLowerBall();
                     PrevPos = Pos;
                     PrevTargetPos = TargetPos;
 
-                    if (plunger != null) {
-                        AddLatestTargetPos(plunger.transform.position.z);
+                    if (lowestBall != null) {
+                        AddLatestTargetPos(lowestBall.transform.position.z);
                         TargetPos = new Vector3(TargetPos.x, TargetMaxPos.y, GetSmoothedLatestTargetPos());
                         Target.localPosition = TargetPos;
                     }

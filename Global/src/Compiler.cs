@@ -403,18 +403,18 @@ public class Compiler
                         cctor.Invoke(null, null);
 
                         // We pick the field up here
-                        var altMcsPath = (string)mcsField.GetValue(null);
+                        var altPath = (string)mcsField.GetValue(null);
 
-                        if (File.Exists(@altMcsPath))
+                        if (File.Exists(@altPath))
                         {
-                            mcsPath = altMcsPath;
+                            mcsPath = altPath;
                         }
 
-                        altMcsPath = (string)monoField.GetValue(null);
+                        altPath = (string)monoField.GetValue(null);
 
-                        if (File.Exists(@altMcsPath))
+                        if (File.Exists(@altPath))
                         {
-                            monoPath = altMcsPath;
+                            monoPath = altPath;
                         }
                     }
                 }

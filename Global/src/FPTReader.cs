@@ -491,9 +491,9 @@ public class FPTReader : MonoBehaviour
 				if(tex.Contains("(0x00000007)"))
 				{
 					GameObject go=new GameObject();
-					Flipper lt=(Flipper)go.AddComponent("Flipper");
-					lt.transform.parent=GameObject.Find("TABLE/Flippers").transform;
-					lt.read(reader);
+					Flipper fl=(Flipper)go.AddComponent("Flipper");
+					fl.transform.parent=GameObject.Find("TABLE/Flippers").transform;
+					fl.read(reader);
 					nbelem+=1;
 					progress+=1;
 				}
@@ -671,9 +671,9 @@ public class FPTReader : MonoBehaviour
 				if(tex.Contains("(0x0000002C)"))
 				{
 					GameObject go=new GameObject();
-					STA em=(STA)go.AddComponent("STA");
-					em.transform.parent=GameObject.Find("TABLE/STAs").transform;
-					em.read(reader);
+					STA sta=(STA)go.AddComponent("STA");
+					sta.transform.parent=GameObject.Find("TABLE/STAs").transform;
+					sta.read(reader);
 					nbelem+=1;
 					progress+=1;
 				}
@@ -757,7 +757,7 @@ public class FPTReader : MonoBehaviour
 		GC.Collect();
 		// Strips the import-only components and moves each element onto its target surface before
 		// the cabinet is built, because the cabinet work depends on where the table ends up.
-		conchita();
+		AttachElementsAndRemoveImporters();
 
 		//Cabinet--------------------------------
 		Utils.U3DP_Debug(Utils.DebugType.Log,"cab texture:"+Globals.cabinet_tex,10);
@@ -945,7 +945,7 @@ public class FPTReader : MonoBehaviour
 	/// now-empty group node is destroyed. Every group path must exist, because a missing one
 	/// throws.
 	/// </summary>
-	private void conchita()
+	private void AttachElementsAndRemoveImporters()
 	{
 		Surface[] ssurf=GameObject.Find("TABLE/Surfaces").GetComponentsInChildren<Surface>();
 		foreach(Surface ss in ssurf)
@@ -976,16 +976,16 @@ public class FPTReader : MonoBehaviour
 		}
 		Destroy(GameObject.Find("TABLE/Pegs"));
 		//Bulbs
-		Bulb[] sfields=GameObject.Find("TABLE/Bulbs").GetComponentsInChildren<Bulb>();
-		foreach(Bulb ws in sfields)
+		Bulb[] sbulbs=GameObject.Find("TABLE/Bulbs").GetComponentsInChildren<Bulb>();
+		foreach(Bulb ws in sbulbs)
 		{
 			Utils.attach_to(ws.surface,ws.gameObject,"Bulb",ws.onTranslite);
 			Destroy(ws);
 		}
 		Destroy(GameObject.Find("TABLE/Bulbs"));
 		//Translite Bulbs
-		sfields=GameObject.Find("TABLE/TRANSLITE/Bulbs").GetComponentsInChildren<Bulb>();
-		foreach(Bulb ws in sfields)
+		sbulbs=GameObject.Find("TABLE/TRANSLITE/Bulbs").GetComponentsInChildren<Bulb>();
+		foreach(Bulb ws in sbulbs)
 		{
 			Destroy(ws);
 		}
@@ -1355,9 +1355,9 @@ public class FPTReader : MonoBehaviour
 
 		//Destroy FPM_Special_Value
 		FPM_Special_Value[] special_value_components = GameObject.Find("TABLE").GetComponentsInChildren<FPM_Special_Value>();
-		foreach(FPM_Special_Value stas in special_value_components)
+		foreach(FPM_Special_Value special in special_value_components)
 		{
-			Destroy(stas);
+			Destroy(special);
 		}
 
 		// The calibration component is removed from the windows manager once loading is done, and

@@ -83,7 +83,7 @@ public class Function
 			// Picks the lower of the two nearest samples with no interpolation. The clamps below
 			// keep x outside [0,1] on the first or last sample. With 500 samples, x=0.5 gives
 			// floor(249.5) = 249.
-			int sample = (int) Mathf.FloorToInt((m_precomputed.Length-1)*x);
+			int sample = Mathf.FloorToInt((m_precomputed.Length-1)*x);
 			if(sample < 0)
 				sample = 0;
 			if(sample >= m_precomputed.Length)

@@ -144,7 +144,7 @@ public static class Globals
 		E_EDITOR_MODE_GFX = 2
 	}
 
-	public static int g_EditorMode = 0;
+	public static int g_EditorMode = (int)EditorMode.E_EDITOR_MODE_OFF;
 	
 	private static GUISkin s_dotSkin = null;
 	public static bool g_dofActivated = false;
