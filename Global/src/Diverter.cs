@@ -39,9 +39,8 @@ public class Diverter : pos_element
         string sd;
         while (true)
         {
-            string str = reader.ReadLine();
-            sd = str;
-            if (str.Contains("tag end"))
+            sd = reader.ReadLine();
+            if (sd.Contains("tag end"))
                 break;
 
             if (sd.Contains("wstring name="))
@@ -92,8 +91,7 @@ public class Diverter : pos_element
         else
         {
             gameObject1.name = base.name;
-            bool flag = reflected;
-            gameObject1.layer = Utils.assign_layer(surface, true, false, flag);
+            gameObject1.layer = Utils.assign_layer(surface, true, false, reflected);
             gameObject1.renderer.enabled = true;
             gameObject1.transform.parent = base.transform;
             LudoShapes.AffectLudoShapes(gameObject1, modl_str);

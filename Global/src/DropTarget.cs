@@ -38,9 +38,8 @@ public class DropTarget : pos_element
         string s;
         while (true)
         {
-            string str = reader.ReadLine();
-            s = str;
-            if (str.Contains("tag end"))
+            s = reader.ReadLine();
+            if (s.Contains("tag end"))
             {
                 break;
             }
@@ -69,14 +68,12 @@ public class DropTarget : pos_element
                 reflected = elem_params.get_boolean(s, "int reflects_off_playfield=");
                 // Bank settings are taken only from the lines just after reflects_off_playfield,
                 // so their order in the file matters.
-                str = reader.ReadLine();
-                s = str;
-                if (str.Contains("int bank_count="))
+                s = reader.ReadLine();
+                if (s.Contains("int bank_count="))
                 {
                     bank_count = elem_params.get_int(s, "int bank_count=");
-                    str = reader.ReadLine();
-                    s = str;
-                    if (str.Contains("int bank_spacing="))
+                    s = reader.ReadLine();
+                    if (s.Contains("int bank_spacing="))
                     {
                         bank_spacing = elem_params.get_int(s, "int bank_spacing=");
                     }
@@ -154,7 +151,7 @@ public class DropTarget : pos_element
             meshFilter.mesh = ((MeshFilter)modl.GetComponent("MeshFilter")).mesh;
             modl.transform.parent = base.transform;
             Material material = Global.Materials.AffectMaterial(renderer, color, base.name, 1f, false, this.texture, string.Empty, 2, surftop, 0f, -1);
-            float single = 0f;
+            float targetWidth = 0f;
             // The animated version is looked up under a path built from this target's name and
             // model name.
             ani = GameObject.Find(string.Concat("TABLE/DropTargets/", base.name, "/", base.name, "/", modl_str, "_animated"));
@@ -164,7 +161,7 @@ public class DropTarget : pos_element
                 ani.transform.parent = base.transform;
                 skmr = (SkinnedMeshRenderer)ani.GetComponent("SkinnedMeshRenderer");
                 skmr.material = material;
-                single = skmr.sharedMesh.bounds.size.x;
+                targetWidth = skmr.sharedMesh.bounds.size.x;
                 // Moves the animated mesh down by the model's height so it stays aligned once the
                 // parent is lifted by that height.
                 ani.transform.Translate(new Vector3(0f, -modl.transform.localPosition.y, 0f));
@@ -174,28 +171,27 @@ public class DropTarget : pos_element
             base.gameObject.transform.Rotate(new Vector3(0f, (float)(rotation + 180), 180f));
             // The model clone is no longer needed once its mesh and height have been taken.
             UnityEngine.Object.DestroyImmediate(modl);
-            string str2 = base.name;
+            string baseName = base.name;
             base.gameObject.layer = Utils.assign_layer(surface, true, false, reflected);
             if (ani != null)
             {
                 ani.layer = base.gameObject.layer;
             }
-            GameObject name = base.gameObject;
             // The first target is suffixed "-1" and copies become "-2", "-3" and so on from the
             // unsuffixed name.
-            name.name = name.name + "-1";
+            base.gameObject.name += "-1";
             if (bank_count > 1)
             {
                 for (int j = 2; j < bank_count + 1; j++)
                 {
-                    GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(base.gameObject);
-                    gameObject.name = str2 + "-" + string.Concat(j);
+                    GameObject copy = (GameObject)UnityEngine.Object.Instantiate(base.gameObject);
+                    copy.name = baseName + "-" + string.Concat(j);
                     // Each copy moves left by one spacing plus one target width per step; with
                     // spacing 5 and width 10, target 3 shifts by 30.
-                    gameObject.transform.Translate(new Vector3(-((float)(bank_spacing * (j - 1)) + single * (float)(j - 1)), 0f, 0f));
+                    copy.transform.Translate(new Vector3(-((float)(bank_spacing * (j - 1)) + targetWidth * (float)(j - 1)), 0f, 0f));
                     // Copies are made before the controller is added, so only the first target
                     // gets an FP_DropTarget.
-                    gameObject.transform.parent = base.gameObject.transform.parent;
+                    copy.transform.parent = base.gameObject.transform.parent;
                 }
             }
             if (when_hit_str != string.Empty && GameObject.Find("SOUNDS/" + when_hit_str) != null)

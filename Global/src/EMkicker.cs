@@ -39,9 +39,8 @@ public class EMkicker : pos_element
         string s;
         while (true)
         {
-            string str = reader.ReadLine();
-            s = str;
-            if (str.Contains("tag end"))
+            s = reader.ReadLine();
+            if (s.Contains("tag end"))
             {
                 break;
             }
@@ -119,10 +118,9 @@ public class EMkicker : pos_element
         else
         {
             modl.name = base.name;
-            bool flag = reflected;
             // The model layer allows reflections; the parent object gets a separate layer further
             // down.
-            modl.layer = Utils.assign_layer(surface, true, false, flag);
+            modl.layer = Utils.assign_layer(surface, true, false, reflected);
             MeshFilter component = (MeshFilter)modl.GetComponent("MeshFilter");
             MeshRenderer renderer = (MeshRenderer)modl.GetComponent("MeshRenderer");
             renderer.enabled = true;

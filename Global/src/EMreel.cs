@@ -55,9 +55,9 @@ public class EMreel : pos_element
     /// </summary>
     private GameObject Generate(float rad, float w, int styl, Color color)
     {
-        GameObject gameObject = new GameObject();
-        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
-        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+        GameObject reel = new GameObject();
+        MeshRenderer meshRenderer = reel.AddComponent<MeshRenderer>();
+        MeshFilter meshFilter = reel.AddComponent<MeshFilter>();
         meshRenderer.material = new Material(Resources.Load("Shaders/Managed_TexBack") as Shader);
         meshRenderer.material.renderQueue = 1000;
         meshRenderer.material.mainTexture = Resources.Load("BITMAP/reel" + styl) as Texture2D;
@@ -67,30 +67,30 @@ public class EMreel : pos_element
         // Shows one fifth of the texture height, offset to 0.9 on the V axis.
         meshRenderer.material.mainTextureScale = new Vector2(1f, 0.2f);
         meshRenderer.material.mainTextureOffset = new Vector2(0f, 0.9f);
-        Mesh mesh = null;
-        Mesh mesh1 = null;
+        Mesh outline = null;
+        Mesh extruded = null;
         System.Collections.Generic.List<Vector2> vector2s = new System.Collections.Generic.List<Vector2>();
-        Vector2 vector2 = Vector2.zero;
-        Vector2 vector21 = Vector2.zero;
+        Vector2 centre = Vector2.zero;
+        Vector2 point = Vector2.zero;
         // The arc runs from 288 to 333 degrees in 9 degree steps; the loop adds 288, 297, 306, 315
         // and 324.
-        int num = 288;
-        int num1 = num + 45;
+        int startAngle = 288;
+        int endAngle = startAngle + 45;
         // Both end points are pushed 0.5 right and 0.5 down, closing the arc into a polygon for
         // the triangulator.
-        vector21.x = vector2.x + rad * Mathf.Sin(0.0174532924f * (float)num) + 0.5f;
-        vector21.y = vector2.y + rad * Mathf.Cos(0.0174532924f * (float)num) - 0.5f;
-        vector2s.Add(vector21);
-        for (int i = num; i < num1; i += 9)
+        point.x = centre.x + rad * Mathf.Sin(Mathf.Deg2Rad * (float)startAngle) + 0.5f;
+        point.y = centre.y + rad * Mathf.Cos(Mathf.Deg2Rad * (float)startAngle) - 0.5f;
+        vector2s.Add(point);
+        for (int i = startAngle; i < endAngle; i += 9)
         {
-            vector21.x = vector2.x + rad * Mathf.Sin(0.0174532924f * (float)i);
-            vector21.y = vector2.y + rad * Mathf.Cos(0.0174532924f * (float)i);
-            vector2s.Add(vector21);
+            point.x = centre.x + rad * Mathf.Sin(Mathf.Deg2Rad * (float)i);
+            point.y = centre.y + rad * Mathf.Cos(Mathf.Deg2Rad * (float)i);
+            vector2s.Add(point);
         }
         // Uses 324, the last arc angle the loop produced, not 333.
-        vector21.x = vector2.x + rad * Mathf.Sin(0.0174532924f * (float)(num1 - 9)) + 0.5f;
-        vector21.y = vector2.y + rad * Mathf.Cos(0.0174532924f * (float)(num1 - 9)) - 0.5f;
-        vector2s.Add(vector21);
+        point.x = centre.x + rad * Mathf.Sin(Mathf.Deg2Rad * (float)(endAngle - 9)) + 0.5f;
+        point.y = centre.y + rad * Mathf.Cos(Mathf.Deg2Rad * (float)(endAngle - 9)) - 0.5f;
+        vector2s.Add(point);
         Vector2[] vector2Array = new Vector2[vector2s.Count];
         Vector3[] vector3Array = new Vector3[vector2s.Count];
         for (int j = 0; j < vector2s.Count; j++)
@@ -103,22 +103,22 @@ public class EMreel : pos_element
             vector3Array[j].y = vector2Array[j].y;
             vector3Array[j].x = 0f;
         }
-        mesh = new Mesh();
-        mesh1 = new Mesh();
+        outline = new Mesh();
+        extruded = new Mesh();
         Triangulator triangulator = new Triangulator(vector2Array);
-        mesh.vertices = vector3Array;
-        mesh.triangles = triangulator.Triangulate();
-        Utils.doUVtex(mesh);
+        outline.vertices = vector3Array;
+        outline.triangles = triangulator.Triangulate();
+        Utils.doUVtex(outline);
         Matrix4x4[] matrix4x4Array = new Matrix4x4[2];
         Quaternion quaternion = Quaternion.LookRotation(new Vector3(0f, 0f, 1f), Vector3.up);
-        Matrix4x4 matrix4x4 = gameObject.transform.worldToLocalMatrix;
+        Matrix4x4 matrix4x4 = reel.transform.worldToLocalMatrix;
         matrix4x4Array[0] = matrix4x4 * Matrix4x4.TRS(new Vector3(0f, 0f, 0f), quaternion, Vector3.one);
         matrix4x4Array[1] = matrix4x4 * Matrix4x4.TRS(new Vector3(-w, 0f, 0f), quaternion, Vector3.one);
-        MeshExtrusion.ExtrudeMesh2(mesh, mesh1, matrix4x4Array, false, "reel", false, false, true, true);
-        Utils.rotateUV(mesh1, 270f);
-        MeshExtrusion.smooth(mesh1);
-        meshFilter.mesh = mesh1;
-        return gameObject;
+        MeshExtrusion.ExtrudeMesh2(outline, extruded, matrix4x4Array, false, "reel", false, false, true, true);
+        Utils.rotateUV(extruded, 270f);
+        MeshExtrusion.smooth(extruded);
+        meshFilter.mesh = extruded;
+        return reel;
     }
 
     /// <summary>
@@ -126,34 +126,34 @@ public class EMreel : pos_element
     /// </summary>
     private GameObject GenerateBox(float w, float h)
     {
-        GameObject gameObject = new GameObject();
-        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
-        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+        GameObject box = new GameObject();
+        MeshRenderer meshRenderer = box.AddComponent<MeshRenderer>();
+        MeshFilter meshFilter = box.AddComponent<MeshFilter>();
         meshFilter.mesh = Utils.create_plane((int)w, (int)h, false);
         meshRenderer.material = new Material(Resources.Load("Shaders/Managed_TexBack") as Shader);
         meshRenderer.material.renderQueue = 1000;
         Matrix4x4[] matrix4x4Array = new Matrix4x4[2];
-        Matrix4x4 matrix4x4 = gameObject.transform.worldToLocalMatrix;
+        Matrix4x4 matrix4x4 = box.transform.worldToLocalMatrix;
         Quaternion quaternion = Quaternion.LookRotation(new Vector3(0f, 0f, 1f), Vector3.up);
         matrix4x4Array[0] = matrix4x4 * Matrix4x4.TRS(new Vector3(0f, 0f, 0f), quaternion, Vector3.one);
         matrix4x4Array[1] = matrix4x4 * Matrix4x4.TRS(new Vector3(0f, 0f, -10f), quaternion, Vector3.one);
         // Source and target meshes are the same here, so the plane mesh is replaced by the
         // extruded result.
         MeshExtrusion.ExtrudeMesh2(meshFilter.mesh, meshFilter.mesh, matrix4x4Array, true, "box", false, true, true, true);
-        return gameObject;
+        return box;
     }
 
     private GameObject GenerateFacePlate(float w, float h, Color color)
     {
-        GameObject gameObject = new GameObject();
-        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
-        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+        GameObject plate = new GameObject();
+        MeshRenderer meshRenderer = plate.AddComponent<MeshRenderer>();
+        MeshFilter meshFilter = plate.AddComponent<MeshFilter>();
         meshFilter.mesh = Utils.create_plane((int)w, (int)h, false);
         meshRenderer.material = new Material(Resources.Load("Shaders/Managed_TexBack") as Shader);
         // Render queue 3000 draws the face plate after the queue 1000 reel and box materials.
         meshRenderer.material.renderQueue = 3000;
         meshRenderer.material.color = color;
-        return gameObject;
+        return plate;
     }
 
     /// <summary>
@@ -161,12 +161,12 @@ public class EMreel : pos_element
     /// </summary>
     private GameObject GenerateMask(float w, float h)
     {
-        GameObject gameObject = new GameObject();
-        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
-        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+        GameObject mask = new GameObject();
+        MeshRenderer meshRenderer = mask.AddComponent<MeshRenderer>();
+        MeshFilter meshFilter = mask.AddComponent<MeshFilter>();
         meshFilter.mesh = Utils.create_plane((int)w, (int)h, false);
         meshRenderer.material = new Material(Resources.Load("Shaders/ColorMask0") as Shader);
-        return gameObject;
+        return mask;
     }
 
     private void Start()
@@ -177,9 +177,8 @@ public class EMreel : pos_element
         string s;
         while (true)
         {
-            string str = reader.ReadLine();
-            s = str;
-            if (str.Contains("tag end"))
+            s = reader.ReadLine();
+            if (s.Contains("tag end"))
             {
                 break;
             }
@@ -267,41 +266,41 @@ public class EMreel : pos_element
         // The radius is the height divided by the golden ratio conjugate of about 0.618, so a
         // height of 20 gives about 32.4.
         radius = (float)height / ((Mathf.Sqrt(5f) - 1f) / 2f);
-        GameObject gameObject = GenerateBox((float)width, (float)height);
-        GameObject gameObject1 = Generate(radius, (float)width, style, unlit_color);
-        GameObject gameObject2 = GenerateMask((float)width, (float)height);
+        GameObject boxTemplate = GenerateBox((float)width, (float)height);
+        GameObject reelTemplate = Generate(radius, (float)width, style, unlit_color);
+        GameObject maskTemplate = GenerateMask((float)width, (float)height);
         // Face plate width covers all reels, the gaps between them and a border on each side; 3
         // reels of 20 with spacing 4 and border 5 give 78.
-        int num = nbreels * width + face_spacing * 2 + spacing * (nbreels - 1);
-        int num1 = height + face_spacing * 2;
-        GameObject gameObject3 = GenerateFacePlate((float)num, (float)height + (float)face_spacing * 2f, face_color);
-        gameObject3.name = "faceplate";
-        gameObject3.transform.parent = base.transform;
+        int plateWidth = nbreels * width + face_spacing * 2 + spacing * (nbreels - 1);
+        int plateHeight = height + face_spacing * 2;
+        GameObject facePlate = GenerateFacePlate((float)plateWidth, (float)height + (float)face_spacing * 2f, face_color);
+        facePlate.name = "faceplate";
+        facePlate.transform.parent = base.transform;
         // Offsets the plate by its full width and height so its far corner sits at this object's
         // origin.
-        gameObject3.transform.localPosition = new Vector3((float)(-num), (float)(-num1), 0.2f);
+        facePlate.transform.localPosition = new Vector3((float)(-plateWidth), (float)(-plateHeight), 0.2f);
         for (int i = 0; i < nbreels; i++)
         {
-            GameObject gameObject4 = (GameObject)UnityEngine.Object.Instantiate(gameObject1);
-            gameObject4.transform.parent = gameObject3.transform;
+            GameObject reel = (GameObject)UnityEngine.Object.Instantiate(reelTemplate);
+            reel.transform.parent = facePlate.transform;
             // Reels start past the border and step by width plus spacing; they are set back by
             // radius plus 5 so only part of each arc shows.
-            gameObject4.transform.localPosition = new Vector3((float)(face_spacing + i * width + i * spacing), (float)face_spacing + (float)height / 2f, -radius - 5f);
-            gameObject4.transform.Rotate(new Vector3(324f, 180f, 0f));
-            gameObject4.name = i.ToString();
-            GameObject gameObject5 = (GameObject)UnityEngine.Object.Instantiate(gameObject2);
-            gameObject5.transform.parent = gameObject3.transform;
-            gameObject5.transform.localPosition = new Vector3((float)(face_spacing + i * width + i * spacing), (float)face_spacing, 1f);
-            gameObject5.name = "mask" + string.Concat(i);
-            GameObject gameObject6 = (GameObject)UnityEngine.Object.Instantiate(gameObject);
-            gameObject6.transform.parent = gameObject3.transform;
-            gameObject6.transform.localPosition = new Vector3((float)(face_spacing + i * width + i * spacing), (float)face_spacing, 1f);
-            gameObject6.name = "box" + string.Concat(i);
+            reel.transform.localPosition = new Vector3((float)(face_spacing + i * width + i * spacing), (float)face_spacing + (float)height / 2f, -radius - 5f);
+            reel.transform.Rotate(new Vector3(324f, 180f, 0f));
+            reel.name = i.ToString();
+            GameObject mask = (GameObject)UnityEngine.Object.Instantiate(maskTemplate);
+            mask.transform.parent = facePlate.transform;
+            mask.transform.localPosition = new Vector3((float)(face_spacing + i * width + i * spacing), (float)face_spacing, 1f);
+            mask.name = "mask" + string.Concat(i);
+            GameObject box = (GameObject)UnityEngine.Object.Instantiate(boxTemplate);
+            box.transform.parent = facePlate.transform;
+            box.transform.localPosition = new Vector3((float)(face_spacing + i * width + i * spacing), (float)face_spacing, 1f);
+            box.name = "box" + string.Concat(i);
         }
         // The templates are removed once every reel has its own clones.
-        UnityEngine.Object.Destroy(gameObject1);
-        UnityEngine.Object.Destroy(gameObject2);
-        UnityEngine.Object.Destroy(gameObject);
+        UnityEngine.Object.Destroy(reelTemplate);
+        UnityEngine.Object.Destroy(maskTemplate);
+        UnityEngine.Object.Destroy(boxTemplate);
         if (onTranslite)
         {
             transform.parent = GameObject.Find("TABLE/TRANSLITE/EMreels").transform;

@@ -64,10 +64,9 @@ public class Flipper : pos_element
 
             if (l.Contains("int elasticity="))
             {
-                int ela = elem_params.get_int(l, "int elasticity=");
                 // The raw elasticity integer is converted by Utils.set_elasticity, and the result
                 // becomes the bounciness of every collider.
-                elasticity = Utils.set_elasticity(ela);
+                elasticity = Utils.set_elasticity(elem_params.get_int(l, "int elasticity="));
             }
 
             if (l.Contains("color color=0x00"))

@@ -155,12 +155,12 @@ public class Kicker : pos_element
                 MeshFilter mh = (MeshFilter)ms.GetComponent("MeshFilter");
                 hol = new List<Vector2>();
                 //testing holes algorithm
-                HE_Mesh tmp = new HE_Mesh();
+                HE_Mesh maskEdges = new HE_Mesh();
                 // The 0.001 value is the tolerance for merging vertices, so that a closed outline
                 // can be found.
-                tmp.ConstructFromMesh(mh.mesh, 0.001f);
+                maskEdges.ConstructFromMesh(mh.mesh, 0.001f);
 
-                List<List<HE_Edge>> edge_cycles = tmp.ExtractBorders();
+                List<List<HE_Edge>> edge_cycles = maskEdges.ExtractBorders();
                 if (edge_cycles.Count > 0)
                 {
                     // Only the first border loop is used; it is rotated by 180 minus rotation to
@@ -168,7 +168,7 @@ public class Kicker : pos_element
                     Quaternion qRot = Quaternion.Euler(0, (180 - rotation), 0);
                     for (int i = 0; i < edge_cycles[0].Count; i++)
                     {
-                        Vector3 v3 = tmp._vertices[edge_cycles[0][i].v0].pos;
+                        Vector3 v3 = maskEdges._vertices[edge_cycles[0][i].v0].pos;
                         v3 = qRot * v3;// rotate around 0,0,0 i dont like rotation around 0,0,0
                         hol.Add(new Vector2(pos.x + v3.x, pos.y + v3.z));
                     }
@@ -220,7 +220,7 @@ public class Kicker : pos_element
                         Boolean exist = false;
                         for (int cur = 0; cur < sfholes.Count; cur++)
                         {
-                            if ((string)sfholes[cur] == surface)
+                            if (sfholes[cur] == surface)
                             {
                                 exist = true;
                             }

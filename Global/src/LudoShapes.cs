@@ -68,7 +68,7 @@ public static class LudoShapes
             if (_line.Contains("special_value="))
             {
                 string val = _line.Replace("special_value=", string.Empty).Trim();
-                FPM_Special_Value fpmval = (FPM_Special_Value)root.AddComponent<FPM_Special_Value>();
+                FPM_Special_Value fpmval = root.AddComponent<FPM_Special_Value>();
                 fpmval.Special_Value = float.Parse(val);
             }
             // Each material is cloned from the Resources asset so the template owns its own copy.
@@ -104,7 +104,7 @@ public static class LudoShapes
             // well.
             if (_line.Contains("per_polygon_collision=1"))
             {
-                MeshCollider mc = (MeshCollider)collider.AddComponent<MeshCollider>();
+                MeshCollider mc = collider.AddComponent<MeshCollider>();
                 mc.material = matphys;
                 mc.sharedMesh = root.GetComponent<MeshFilter>().sharedMesh;
             }
@@ -126,12 +126,12 @@ public static class LudoShapes
                         SphereCollider sphere = null;
                         GameObject collidersphere=null;
                         if(i==1)
-                            sphere = (SphereCollider)collider.AddComponent<SphereCollider>();
+                            sphere = collider.AddComponent<SphereCollider>();
                         else
                         {
                             collidersphere = new GameObject("sphere" + i);
                             collidersphere.layer = Utils.assign_layer(string.Empty, false, false, false);
-                            sphere = (SphereCollider)collidersphere.AddComponent<SphereCollider>();
+                            sphere = collidersphere.AddComponent<SphereCollider>();
                             collidersphere.AddComponent<ChildCollider>();
                             collidersphere.transform.parent = collider.transform;
                         }
@@ -173,13 +173,13 @@ public static class LudoShapes
                         BoxCollider box = null;
                         GameObject collidersbox=null;
                         if(i==1)
-                            box = (BoxCollider)collider.AddComponent<BoxCollider>();
+                            box = collider.AddComponent<BoxCollider>();
                         else
                         {
                             collidersbox = new GameObject("box" + i);
                             collidersbox.layer = Utils.assign_layer(string.Empty, false, false, false);
                             collidersbox.AddComponent<ChildCollider>();
-                            box = (BoxCollider)collidersbox.AddComponent<BoxCollider>();
+                            box = collidersbox.AddComponent<BoxCollider>();
                             collidersbox.transform.parent = collider.transform;
                         }
                         box.material = matphys;
@@ -230,14 +230,14 @@ public static class LudoShapes
                         MeshCollider meshCollider = null;
                         GameObject colliderh=null;
                         if(i==1)
-                            meshCollider = (MeshCollider)collider.AddComponent<MeshCollider>();
+                            meshCollider = collider.AddComponent<MeshCollider>();
                         else
                         {
                             colliderh = new GameObject((vertical?"vcyl":"hcyl") + i);
                             colliderh.layer = Utils.assign_layer(string.Empty, false, false, false);
                             colliderh.AddComponent<ChildCollider>();
                             colliderh.transform.parent = collider.transform;
-                            meshCollider = (MeshCollider)colliderh.AddComponent<MeshCollider>();
+                            meshCollider = colliderh.AddComponent<MeshCollider>();
                         }
 
                         _line = txtfpm.ReadLine();
@@ -279,14 +279,14 @@ public static class LudoShapes
                         MeshCollider flip_mc = null;
                         GameObject flipcollider=null; 
                         if(i==1)
-                            flip_mc=(MeshCollider)collider.AddComponent<MeshCollider>();
+                            flip_mc=collider.AddComponent<MeshCollider>();
                         else
                         {
                             flipcollider = new GameObject("flipper" + i);
                             flipcollider.layer = Utils.assign_layer(string.Empty, false, false, false);
                             flipcollider.AddComponent<ChildCollider>();
                             flipcollider.transform.parent = collider.transform;
-                            flip_mc = (MeshCollider)flipcollider.AddComponent<MeshCollider>();
+                            flip_mc = flipcollider.AddComponent<MeshCollider>();
                         }
 
                         _line = txtfpm.ReadLine();
@@ -349,7 +349,7 @@ public static class LudoShapes
             SphereCollider sph = GameObject.Find("SHAPES/" + model).GetComponent<SphereCollider>();
             if (sph != null)
             {
-                SphereCollider fsph = (SphereCollider)obj.AddComponent<SphereCollider>();
+                SphereCollider fsph = obj.AddComponent<SphereCollider>();
                 fsph.material = sph.material;
                 fsph.center = sph.center;
                 fsph.radius = sph.radius;
@@ -360,7 +360,7 @@ public static class LudoShapes
                 BoxCollider box = GameObject.Find("SHAPES/" + model).GetComponent<BoxCollider>();
                 if (box != null)
                 {
-                    BoxCollider bbox = (BoxCollider)obj.AddComponent<BoxCollider>();
+                    BoxCollider bbox = obj.AddComponent<BoxCollider>();
                     bbox.material = box.material;
                     bbox.center = box.center;
                     bbox.size = box.size;
@@ -368,14 +368,14 @@ public static class LudoShapes
                 }
                 else
                 {
-                    MeshCollider mesh = GameObject.Find("SHAPES/" + model).GetComponent<MeshCollider>();
-                    if (mesh != null)
+                    MeshCollider meshCol = GameObject.Find("SHAPES/" + model).GetComponent<MeshCollider>();
+                    if (meshCol != null)
                     {
-                        MeshCollider fmesh = (MeshCollider)obj.AddComponent<MeshCollider>();
-                        fmesh.material = mesh.material;
-                        fmesh.sharedMesh = mesh.sharedMesh;
-                        fmesh.convex = mesh.convex;
-                        fmesh.isTrigger = mesh.isTrigger;
+                        MeshCollider fmesh = obj.AddComponent<MeshCollider>();
+                        fmesh.material = meshCol.material;
+                        fmesh.sharedMesh = meshCol.sharedMesh;
+                        fmesh.convex = meshCol.convex;
+                        fmesh.isTrigger = meshCol.isTrigger;
                     }
                 }
             }
@@ -425,23 +425,23 @@ public static class LudoShapes
             verts2d.Add(c);
         }
         Vector2[] verts = new Vector2[verts2d.Count];
-        Vector3[] normals = new Vector3[verts2d.Count];
+        Vector3[] positions = new Vector3[verts2d.Count];
         // Outline x becomes world z and outline y world x, each offset by the position, and every
-        // point starts at y - height. normals holds these vertex positions in the same order as
+        // point starts at y - height. positions holds these vertex positions in the same order as
         // verts, so the triangle indices from Triangulator apply to both.
         for (int i = 0; i < verts2d.Count; i++)
         {
             verts[i].x = verts2d[i].x;
             verts[i].y = verts2d[i].y;
-            normals[i].z = verts[i].x + z;
-            normals[i].y = -height + y;
-            normals[i].x = verts[i].y + x;
+            positions[i].z = verts[i].x + z;
+            positions[i].y = -height + y;
+            positions[i].x = verts[i].y + x;
 
         }
         mMesh = new Mesh();
         renderMesh = new Mesh();
         Triangulator tr = new Triangulator(verts);
-        mMesh.vertices = normals;
+        mMesh.vertices = positions;
         mMesh.triangles = tr.Triangulate();
         mMesh.RecalculateBounds();
         mMesh.RecalculateNormals();
@@ -479,30 +479,30 @@ public static class LudoShapes
             verts2d.Add(c);
         }
         Vector2[] verts = new Vector2[verts2d.Count];
-        Vector3[] normals = new Vector3[verts2d.Count];
+        Vector3[] positions = new Vector3[verts2d.Count];
         for (int i = 0; i < verts2d.Count; i++)
         {
             verts[i].x = verts2d[i].x;
             verts[i].y = verts2d[i].y;
             if(vertical)
-                normals[i].z = verts[i].x - z;
+                positions[i].z = verts[i].x - z;
             else
-                normals[i].x = verts[i].x - x;
+                positions[i].x = verts[i].x - x;
             if(vertical)
-                normals[i].y = -y - length;
+                positions[i].y = -y - length;
             else
-                normals[i].z = -z - length;
+                positions[i].z = -z - length;
             
             if(vertical)
-                normals[i].x = verts[i].y - x;
+                positions[i].x = verts[i].y - x;
             else
-                normals[i].y = verts[i].y - y;
+                positions[i].y = verts[i].y - y;
 
         }
         mMesh = new Mesh();
         renderMesh = new Mesh();
         Triangulator tr = new Triangulator(verts);
-        mMesh.vertices = normals;
+        mMesh.vertices = positions;
         mMesh.triangles = tr.Triangulate();
         mMesh.RecalculateBounds();
         mMesh.RecalculateNormals();

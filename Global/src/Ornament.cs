@@ -117,7 +117,7 @@ public class Ornament : pos_element
 
             if(modl.transform.childCount > 0)
             {
-                this.mask = (GameObject) modl.transform.GetChild(0).gameObject;            
+                this.mask = modl.transform.GetChild(0).gameObject;            
             }
 
             // A first child of the model is treated as a mask, which forces offset to zero and

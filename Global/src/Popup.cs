@@ -72,7 +72,7 @@ public class Popup : pos_element {
 			SetPivot Pivot = new SetPivot(filter.mesh, 0, 1, 0, false);
 			modl.transform.parent = this.transform;
 			position(0);	
-			Material mat_pegs= Global.Materials.AffectMaterial(gameObject.renderer, color, this.name, crystal ? 0.8f : 1f, sm, sm ? string.Empty : texture, sm ? texture : string.Empty, 2, this.surftop, 0, -1);
+			Material mat= Global.Materials.AffectMaterial(gameObject.renderer, color, this.name, crystal ? 0.8f : 1f, sm, sm ? string.Empty : texture, sm ? texture : string.Empty, 2, this.surftop, 0, -1);
 			// The path assumes this object already sits under TABLE/Popups and the clone keeps its
 			// default "(Clone)" name; otherwise no animated part is found.
 			ani = GameObject.Find("TABLE/Popups/" + this.name + "/" + modl_str + "(Clone)/" + modl_str + "_animated");
@@ -80,7 +80,7 @@ public class Popup : pos_element {
 			{
 				SkinnedMeshRenderer ani_render= (SkinnedMeshRenderer)ani.GetComponent("SkinnedMeshRenderer");
 				// The animated mesh shares the pop-up's material so both look the same.
-				ani_render.material= mat_pegs;
+				ani_render.material= mat;
 				ani.name= this.name+ "_animated";
 				if(ani_render.sharedMesh!= null)
 				{

@@ -280,7 +280,7 @@ public class Ramp : MonoBehaviour
 			transform.Translate(new Vector3(0f,surftop,0f));
 		}
 
-        gameObject.layer = (int)Utils.assign_layer(pf, true, false, reflected); 
+        gameObject.layer = Utils.assign_layer(pf, true, false, reflected); 
 
 		MeshCollider _collider = gameObject.AddComponent<MeshCollider>();
 		_collider.material = (PhysicMaterial)Instantiate(Resources.Load("PhysicMaterials/Metal") as PhysicMaterial);

@@ -117,7 +117,7 @@ public class RampModel : pos_element
         // uses 3000.
         Global.Materials.AffectMaterial(_renderer, color, name, transparency == 0 ? 1 : transparency / 6f, sm, sm ? string.Empty : texture, sm ? texture : string.Empty, 2, surftop, 0.5f, transparency == 6 ? -1 : 3000);
 
-        gameObject.layer = (int)Utils.assign_layer(pf, true, false, reflected);
+        gameObject.layer = Utils.assign_layer(pf, true, false, reflected);
        
 		LudoShapes.AffectLudoShapes(gameObject, modl_str);
 

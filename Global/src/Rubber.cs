@@ -90,7 +90,7 @@ public class Rubber : pos_element
 		}
 
 		// The layer is chosen from the surface name, while ramps use the playfield field.
-		gameObject.layer = (int)Utils.assign_layer(surface, true, false, reflected);
+		gameObject.layer = Utils.assign_layer(surface, true, false, reflected);
 		
 		MeshFilter _filter = gameObject.AddComponent<MeshFilter>();
 		MeshRenderer _renderer = gameObject.AddComponent<MeshRenderer>();
@@ -104,14 +104,14 @@ public class Rubber : pos_element
 		
 		Vector3 BasePoint = Vector3.zero;
 		//Creating the ball extrusion path for extrude meshes
-		float step = radius;
+		float circleRadius = radius;
 		// Steps of 30 degrees up to 360 give 13 points. The last one repeats the first, which
 		// closes the ring path.
 		for(float alpha = 0.0f ; alpha < 380 ; alpha += 30f)
 		{
 			Dragpoint newpt = new Dragpoint(0,0,0);
-			newpt.xPosition = BasePoint.x + step * Mathf.Sin(Mathf.Deg2Rad * alpha);
-			newpt.yPosition = BasePoint.y + step * Mathf.Cos(Mathf.Deg2Rad * alpha);
+			newpt.xPosition = BasePoint.x + circleRadius * Mathf.Sin(Mathf.Deg2Rad * alpha);
+			newpt.yPosition = BasePoint.y + circleRadius * Mathf.Cos(Mathf.Deg2Rad * alpha);
 			newpt.smooth = true;
 			lesdragpts.Add(newpt);
 		}
@@ -123,14 +123,14 @@ public class Rubber : pos_element
 		List<Vector2> points = new List<Vector2>();
 
 		BasePoint = Vector3.zero;
-		step = 3f;// le point le plus profond pour utiliser cela sur les flippers 3f;
+		circleRadius = 3f;// le point le plus profond pour utiliser cela sur les flippers 3f;
 		// A 3-unit cross-section with points at 0..360 every 40 degrees gives 10 points, the last
 		// one duplicating the first.
 		for(float alpha = 0.0f ; alpha < 380f ; alpha +=40)
 		{
 			Dragpoint newpt = new Dragpoint(0,0,0);
-			newpt.xPosition = BasePoint.x + step * Mathf.Sin(Mathf.Deg2Rad * alpha);
-			newpt.yPosition = BasePoint.y + step * Mathf.Cos(Mathf.Deg2Rad * alpha);
+			newpt.xPosition = BasePoint.x + circleRadius * Mathf.Sin(Mathf.Deg2Rad * alpha);
+			newpt.yPosition = BasePoint.y + circleRadius * Mathf.Cos(Mathf.Deg2Rad * alpha);
 			points.Add(new Vector2(newpt.xPosition, newpt.yPosition));
 		}
 

@@ -60,56 +60,56 @@ public class SRubber : MonoBehaviour
         this.name = reader.ReadLine().Replace("wstring name=", string.Empty).Trim();
         this.gameObject.name = this.name;
         this.gameObject.transform.parent = this.transform;
-        string text1 = reader.ReadLine();
-        for (; !text1.Contains("chunklist shape_point"); text1 = reader.ReadLine())
+        string line = reader.ReadLine();
+        for (; !line.Contains("chunklist shape_point"); line = reader.ReadLine())
         {
-            if (text1.Contains("color color=0x00"))
-                this.color = elem_params.get_color(text1, "color color=0x00");
-            if (text1.Contains("string surface="))
-                this.surface = elem_params.get_string(text1, "string surface=");
-            if (text1.Contains("int strength="))
-                this.strength = elem_params.get_int(text1, "int strength=");
-            if (text1.Contains("int reflects_off_playfield="))
-                this.reflected = elem_params.get_boolean(text1, "int reflects_off_playfield=");
-            if (text1.Contains("int elasticity="))
+            if (line.Contains("color color=0x00"))
+                this.color = elem_params.get_color(line, "color color=0x00");
+            if (line.Contains("string surface="))
+                this.surface = elem_params.get_string(line, "string surface=");
+            if (line.Contains("int strength="))
+                this.strength = elem_params.get_int(line, "int strength=");
+            if (line.Contains("int reflects_off_playfield="))
+                this.reflected = elem_params.get_boolean(line, "int reflects_off_playfield=");
+            if (line.Contains("int elasticity="))
             {
-                this.elast = elem_params.get_int(text1, "int elasticity=");
+                this.elast = elem_params.get_int(line, "int elasticity=");
                 this.elasticity = Utils.set_elasticity(this.elast);
             }
-            if (text1.Contains("int offset="))
-                this.offset = elem_params.get_int(text1, "int offset=");
-            if (text1.Contains("string sound_slingshot="))
-                this.slingsoundstr = elem_params.get_string(text1, "string sound_slingshot=");
+            if (line.Contains("int offset="))
+                this.offset = elem_params.get_int(line, "int offset=");
+            if (line.Contains("string sound_slingshot="))
+                this.slingsoundstr = elem_params.get_string(line, "string sound_slingshot=");
         }
 
         int pointIndex = 0;
         this.drag = new List<Dragpoint>();
 
-        // The loop condition tests text1 but the body reads into text2, so text1 stays on the
+        // The loop condition tests line but the body reads into pointLine, so line stays on the
         // chunklist line and only an exception or running out of input ends this loop.
-        for (; !text1.Contains("end"); text1 = reader.ReadLine())
+        for (; !line.Contains("end"); line = reader.ReadLine())
         {
             // Each point block is read as a position line, a smooth line, a slingshot line and a
             // single_leaf line, in that fixed order; anything else is skipped up to the block's
             // "end".
-            string text2 = reader.ReadLine();
+            string pointLine = reader.ReadLine();
 
-            if (text2.Contains("vector2d position= ["))
+            if (pointLine.Contains("vector2d position= ["))
             {
-                string text3 = text2.Replace("vector2d position= [", string.Empty).Replace("]", string.Empty);
+                string coords = pointLine.Replace("vector2d position= [", string.Empty).Replace("]", string.Empty);
                 string xPosition_string = string.Empty;
                 string yPosition_string = string.Empty;
 
                 int i = 1;
                 // Starts at index 1 to skip the character after the stripped "[", and collects up
                 // to the comma; a position with no comma indexes past the end and throws.
-                for (; text3.ToCharArray()[i] != ','; ++i)
-                    xPosition_string += text3.ToCharArray()[i];
+                for (; coords.ToCharArray()[i] != ','; ++i)
+                    xPosition_string += coords.ToCharArray()[i];
 
                 ++i;
 
-                for (; i < text3.Length; ++i)
-                    yPosition_string += text3.ToCharArray()[i];
+                for (; i < coords.Length; ++i)
+                    yPosition_string += coords.ToCharArray()[i];
                 
                 xPosition_string.Trim();
                 yPosition_string.Trim();
@@ -119,19 +119,18 @@ public class SRubber : MonoBehaviour
                 float xPosition = float.Parse(xPosition_string, CultureInfo.InvariantCulture);
                 float yPosition = float.Parse(yPosition_string, CultureInfo.InvariantCulture);
 
-                double zPosition = 0;
-                this.drag.Add(new Dragpoint(false, xPosition, yPosition, (float)zPosition, false, false, false, false, false, false, 0));
+                this.drag.Add(new Dragpoint(false, xPosition, yPosition, 0.0f, false, false, false, false, false, false, 0));
 
-                text2 = reader.ReadLine();
+                pointLine = reader.ReadLine();
 
-                if (text2.Contains("int smooth="))
-                    this.drag[pointIndex].smooth = elem_params.get_boolean(text2, "int smooth=");
+                if (pointLine.Contains("int smooth="))
+                    this.drag[pointIndex].smooth = elem_params.get_boolean(pointLine, "int smooth=");
 
-                text2 = reader.ReadLine();
+                pointLine = reader.ReadLine();
 
                 // Any slingshot line other than "int slingshot=0", including a missing one, marks
                 // the point as the slingshot; a slingshot point is always forced sharp.
-                if (text2.Contains("int slingshot=0"))
+                if (pointLine.Contains("int slingshot=0"))
                 {
                     this.drag[pointIndex].sligshot = false;
                 }
@@ -143,13 +142,13 @@ public class SRubber : MonoBehaviour
                     this.slingpoint = pointIndex;
                 }
 
-                text2 = reader.ReadLine();
-                bool flag = false;
+                pointLine = reader.ReadLine();
+                bool isLeaf = false;
 
-                if (text2.Contains("int single_leaf="))
-                    flag = elem_params.get_boolean(text2, "int single_leaf=");
+                if (pointLine.Contains("int single_leaf="))
+                    isLeaf = elem_params.get_boolean(pointLine, "int single_leaf=");
 
-                if (flag)
+                if (isLeaf)
                 {
                     this.drag[pointIndex].isleaf = true;
                     this.drag[pointIndex].original_pt_number = pointIndex;
@@ -160,7 +159,7 @@ public class SRubber : MonoBehaviour
                     this.drag[pointIndex].original_pt_number = -1;
                 }
 
-                for (; !text2.Contains("end"); text2 = reader.ReadLine()) { }
+                for (; !pointLine.Contains("end"); pointLine = reader.ReadLine()) { }
 
                 ++pointIndex;
             }
@@ -173,16 +172,15 @@ public class SRubber : MonoBehaviour
         if (this.slingpoint > -1)
         {
             this.has_slingshot = true;
-            int osp = this.slingpoint;
 
             if (this.slingpoint == 0)
-                this.shift_points(ref this.drag, osp);
+                this.shift_points(ref this.drag, this.slingpoint);
         }
 
         // The spline adds interpolated points, so point indices change; the slingshot index is
         // found again below from the compiled list.
         this.drag = Splines.CompileSurf(this.drag);
-        GameObject gameObject = (GameObject)null;
+        GameObject slingMarker = null;
 
         for (int index2 = 0; index2 < this.drag.Count; index2++)
         {
@@ -191,9 +189,9 @@ public class SRubber : MonoBehaviour
                 this.slingpoint = index2;
                 // A temporary sphere marks the slingshot position; it is read later for the joint
                 // and hammer placement, then destroyed.
-                gameObject = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-                gameObject.transform.position = new Vector3(this.drag[index2].xPosition, this.drag[index2].yPosition, 0.0f);
-                gameObject.transform.parent = this.gameObject.transform;
+                slingMarker = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+                slingMarker.transform.position = new Vector3(this.drag[index2].xPosition, this.drag[index2].yPosition, 0.0f);
+                slingMarker.transform.parent = this.gameObject.transform;
             }
         }
 
@@ -221,116 +219,116 @@ public class SRubber : MonoBehaviour
             }
         }
 
-        List<Vector3> path1 = new List<Vector3>();
+        List<Vector3> points = new List<Vector3>();
         for (int index2 = 0; index2 < this.drag.Count; index2++)
         {
-            path1.Add(new Vector3(this.drag[index2].xPosition, this.drag[index2].yPosition, 0.0f));
+            points.Add(new Vector3(this.drag[index2].xPosition, this.drag[index2].yPosition, 0.0f));
         }
 
         List<Vector2> polygon = new List<Vector2>();
-        Vector2 vector2_1 = Vector2.zero;
-        Vector2 vector2_2 = Vector2.zero;
+        Vector2 center = Vector2.zero;
+        Vector2 point = Vector2.zero;
         // Ring cross-section: points every 40 degrees from 0 to 360 inclusive, so the first and
         // last coincide and the loop closes; with radius 3 that is 10 points.
         for (float index2 = 0.0f; index2 < 380.0; index2 += 40f)
         {
-            vector2_2.x = (float)((double)vector2_1.x + (double)this.radius * (double)Mathf.Sin((float)Math.PI / 180f * index2));
-            vector2_2.y = (float)((double)vector2_1.y + (double)this.radius * (double)Mathf.Cos((float)Math.PI / 180f * index2));
-            polygon.Add(vector2_2);
+            point.x = (float)((double)center.x + (double)this.radius * (double)Mathf.Sin((float)Math.PI / 180f * index2));
+            point.y = (float)((double)center.y + (double)this.radius * (double)Mathf.Cos((float)Math.PI / 180f * index2));
+            polygon.Add(point);
         }
 
         this.circ = Utils.CreateMesh2Extrude(polygon.ToArray(), false, false, null);
         Utils.doUVtex2(this.circ);
 
         Mesh mesh = new Mesh();
-        Quaternion quaternion = new Quaternion();
-        List<Matrix4x4> path2 = new List<Matrix4x4>();
-        Quaternion to = new Quaternion();
+        Quaternion slingFrameRotation = new Quaternion();
+        List<Matrix4x4> frames = new List<Matrix4x4>();
+        Quaternion prevRotation = new Quaternion();
         Matrix4x4 worldToLocalMatrix1 = this.transform.worldToLocalMatrix;
-        Vector3 vector3_1 = Vector3.zero;
+        Vector3 firstDirection = Vector3.zero;
 
         for
         (
             int index1 = 0;
-            index1 < path1.Count;
+            index1 < points.Count;
             ++index1
         )
         {
-            Vector3 vector3_2 = Vector3.zero;
-            Quaternion quaternion1 = Quaternion.identity;
+            Vector3 direction = Vector3.zero;
+            Quaternion rotation = Quaternion.identity;
 
             // The first frame faces along the average of the outgoing and incoming edges, since
             // the ring is closed.
             if (index1 == 0)
             {
-                // Needs at least two path points, otherwise path1[index1 + 1] is out of range.
-                vector3_2 = (path1[index1] - path1[index1 + 1]) + (path1[path1.Count - 1] - path1[index1]);
-                vector3_1 = vector3_2;
-                quaternion1 = Quaternion.LookRotation(vector3_2, Vector3.forward);
-                to = quaternion1;
-                path2.Add(worldToLocalMatrix1 * Matrix4x4.TRS(path1[index1], quaternion1, Vector3.one));
+                // Needs at least two path points, otherwise points[index1 + 1] is out of range.
+                direction = (points[index1] - points[index1 + 1]) + (points[points.Count - 1] - points[index1]);
+                firstDirection = direction;
+                rotation = Quaternion.LookRotation(direction, Vector3.forward);
+                prevRotation = rotation;
+                frames.Add(worldToLocalMatrix1 * Matrix4x4.TRS(points[index1], rotation, Vector3.one));
             }
-            else if (index1 < path1.Count - 1)
+            else if (index1 < points.Count - 1)
             {
-                vector3_2 = path1[index1] - path1[index1 + 1];
-                quaternion1 = Quaternion.LookRotation(vector3_2, Vector3.forward);
+                direction = points[index1] - points[index1 + 1];
+                rotation = Quaternion.LookRotation(direction, Vector3.forward);
                 // Middle frames are half-way slerps from the previous frame, smoothing turns at
                 // sharp corners.
-                quaternion1 = Quaternion.Slerp(to, quaternion1, 0.5f);
-                to = quaternion1;
-                path2.Add(worldToLocalMatrix1 * Matrix4x4.TRS(path1[index1], quaternion1, Vector3.one));
+                rotation = Quaternion.Slerp(prevRotation, rotation, 0.5f);
+                prevRotation = rotation;
+                frames.Add(worldToLocalMatrix1 * Matrix4x4.TRS(points[index1], rotation, Vector3.one));
             }
             else
             {
-                vector3_2 = path1[index1 - 1] - path1[index1];
-                quaternion1 = Quaternion.LookRotation(vector3_2, Vector3.forward);
-                path2.Add(worldToLocalMatrix1 * Matrix4x4.TRS(path1[index1], quaternion1, Vector3.one));
+                direction = points[index1 - 1] - points[index1];
+                rotation = Quaternion.LookRotation(direction, Vector3.forward);
+                frames.Add(worldToLocalMatrix1 * Matrix4x4.TRS(points[index1], rotation, Vector3.one));
                 // One extra frame back at the first point, oriented like the first one, closes the
-                // extrusion; path2 therefore has one entry more than path1.
-                vector3_2 = vector3_1;
-                quaternion1 = Quaternion.LookRotation(vector3_2, Vector3.forward);
-                path2.Add(worldToLocalMatrix1 * Matrix4x4.TRS(path1[0], quaternion1, Vector3.one));
+                // extrusion; frames therefore has one entry more than points.
+                direction = firstDirection;
+                rotation = Quaternion.LookRotation(direction, Vector3.forward);
+                frames.Add(worldToLocalMatrix1 * Matrix4x4.TRS(points[0], rotation, Vector3.one));
             }
 
             if (this.drag[index1].isleaf)
-                this.create_single_leaf(this.drag[index1].original_pt_number, new Vector3(this.drag[index1].xPosition, this.drag[index1].yPosition, this.drag[index1].zPosition), quaternion1);
+                this.create_single_leaf(this.drag[index1].original_pt_number, new Vector3(this.drag[index1].xPosition, this.drag[index1].yPosition, this.drag[index1].zPosition), rotation);
 
             if (index1 == this.slingpoint)
-                quaternion = quaternion1;
+                slingFrameRotation = rotation;
         }
 
         // The returned pair bounds the vertex range produced around the slingshot point; the
         // vertices strictly between them are skinned to the joint.
-        int[] numArray = MeshExtrusion.ExtrudeMesh(this.circ, mesh, path2.ToArray(), false, false, this.slingpoint, this.gameObject.name);
+        int[] slingRange = MeshExtrusion.ExtrudeMesh(this.circ, mesh, frames.ToArray(), false, false, this.slingpoint, this.gameObject.name);
         MeshExtrusion.smooth(mesh);
         TangentSolver.Solve(mesh);
 
         float height = 0.0f;
-        GameObject gameObject1 = (GameObject)null;
+        GameObject surfaceObj = null;
 
         // Base height is the top of the named surface, falling back to a wall of the same name,
         // and 0 if neither exists.
         if (this.surface != string.Empty)
         {
-            gameObject1 = GameObject.Find("TABLE/Surfaces/" + this.surface);
+            surfaceObj = GameObject.Find("TABLE/Surfaces/" + this.surface);
 
-            if (gameObject1 != null)
+            if (surfaceObj != null)
             {
-                height = gameObject1.transform.position.z + ((Surface)gameObject1.GetComponent("Surface")).topheight;
+                height = surfaceObj.transform.position.z + ((Surface)surfaceObj.GetComponent("Surface")).topheight;
             }
             else
             {
-                if (gameObject1 == (GameObject)null)
-                    gameObject1 = GameObject.Find("TABLE/Walls/" + this.surface);
+                if (surfaceObj == null)
+                    surfaceObj = GameObject.Find("TABLE/Walls/" + this.surface);
 
-                if (gameObject1 != (GameObject)null)
-                    height = gameObject1.transform.position.z + ((Wall)gameObject1.GetComponent("Wall")).topheight;
+                if (surfaceObj != null)
+                    height = surfaceObj.transform.position.z + ((Wall)surfaceObj.GetComponent("Wall")).topheight;
             }
         }
 
         // The physics material is instantiated so each rubber's bounciness can be set without
         // changing the shared asset.
-        this.pmat = (PhysicMaterial)UnityEngine.Object.Instantiate((UnityEngine.Object)(Resources.Load("PhysicMaterials/Rubber") as PhysicMaterial));
+        this.pmat = (PhysicMaterial)UnityEngine.Object.Instantiate(Resources.Load("PhysicMaterials/Rubber") as PhysicMaterial);
 
         MeshCollider meshCollider = this.gameObject.AddComponent<MeshCollider>();
         meshCollider.material = pmat;
@@ -347,7 +345,7 @@ public class SRubber : MonoBehaviour
             // range, bone 0 (the pivot) everywhere else.
             for (int index = 0; index < mesh.vertexCount; ++index)
             {
-                if (index > numArray[0] && index < numArray[1])
+                if (index > slingRange[0] && index < slingRange[1])
                 {
                     this.weights[index].boneIndex0 = 1;
                     this.weights[index].weight0 = 1f;
@@ -360,28 +358,28 @@ public class SRubber : MonoBehaviour
             }
 
             mesh.boneWeights = this.weights;
-            Vector2 vector2 = (Vector2)(path1[this.slingpoints[0]] - path1[this.slingpoints[2]]);
-            Vector3 vector3_2 = new Vector3(vector2.x, vector2.y, 0.0f);
-            Quaternion slingRotation = Quaternion.LookRotation(vector3_2, Vector3.forward);
-            Transform[] transformArray = new Transform[2];
-            Matrix4x4[] matrix4x4Array = new Matrix4x4[2];
-            transformArray[0] = new GameObject("pivot").transform;
-            transformArray[0].parent = this.transform;
-            transformArray[0].localRotation = quaternion;
-            transformArray[0].localPosition = Vector3.zero;
+            Vector2 vector2 = (Vector2)(points[this.slingpoints[0]] - points[this.slingpoints[2]]);
+            Vector3 direction = new Vector3(vector2.x, vector2.y, 0.0f);
+            Quaternion slingRotation = Quaternion.LookRotation(direction, Vector3.forward);
+            Transform[] bones = new Transform[2];
+            Matrix4x4[] bindposes = new Matrix4x4[2];
+            bones[0] = new GameObject("pivot").transform;
+            bones[0].parent = this.transform;
+            bones[0].localRotation = slingFrameRotation;
+            bones[0].localPosition = Vector3.zero;
             // Bind poses must be computed while the bones are still in their rest positions,
             // before the joint is reparented to the animated hammer.
-            matrix4x4Array[0] = transformArray[0].worldToLocalMatrix * this.transform.localToWorldMatrix;
-            transformArray[1] = new GameObject("joint").transform;
-            transformArray[1].parent = this.transform;
+            bindposes[0] = bones[0].worldToLocalMatrix * this.transform.localToWorldMatrix;
+            bones[1] = new GameObject("joint").transform;
+            bones[1].parent = this.transform;
             // The sphere's world position is used as a local position, which holds only while this
             // object sits at the origin.
-            transformArray[1].localPosition = gameObject.transform.position;
-            transformArray[1].LookAt(path1[this.slingpoints[2]], Vector3.back);
-            transformArray[1].Rotate(0.0f, 90f, 0.0f);
-            matrix4x4Array[1] = transformArray[1].worldToLocalMatrix * this.transform.localToWorldMatrix;
-            mesh.bindposes = matrix4x4Array;
-            UnityEngine.Object.Destroy((UnityEngine.Object)gameObject);
+            bones[1].localPosition = slingMarker.transform.position;
+            bones[1].LookAt(points[this.slingpoints[2]], Vector3.back);
+            bones[1].Rotate(0.0f, 90f, 0.0f);
+            bindposes[1] = bones[1].worldToLocalMatrix * this.transform.localToWorldMatrix;
+            mesh.bindposes = bindposes;
+            UnityEngine.Object.Destroy(slingMarker);
             this.slingshot = new GameObject("slingshot");
             MeshFilter meshFilter = this.slingshot.AddComponent<MeshFilter>();
             MeshRenderer meshRenderer = this.slingshot.AddComponent<MeshRenderer>();
@@ -391,9 +389,9 @@ public class SRubber : MonoBehaviour
             msModel.creation(Application.dataPath + "/../libs/MODELS/slinghammer.fpm.grab/slinghammer.ms3d", "sling", this.slingshot);
 
             meshFilter.sharedMesh = msModel.mesh;
-            UnityEngine.Object.Destroy((UnityEngine.Object)msModel);
-            this.slingshot.transform.position = gameObject.transform.position;
-            this.slingshot.transform.LookAt(path1[this.slingpoints[2]], Vector3.back);
+            UnityEngine.Object.Destroy(msModel);
+            this.slingshot.transform.position = slingMarker.transform.position;
+            this.slingshot.transform.LookAt(points[this.slingpoints[2]], Vector3.back);
             this.slingshot.transform.Rotate(0.0f, 90f, 0.0f);
             this.slingshot.transform.Translate(0.0f, 6f, 7f);
             this.slingshot.layer = Utils.assign_layer(this.surface, true, false, this.reflected);
@@ -401,17 +399,17 @@ public class SRubber : MonoBehaviour
             ((SkinnedMeshRenderer)this.slingshot.transform.GetChild(0).gameObject.GetComponent("SkinnedMeshRenderer")).material = meshRenderer.material;
             // Parenting the joint under the hammer's animated child makes the rubber section
             // follow the kick animation.
-            transformArray[1].parent = this.slingshot.transform.GetChild(0).transform.GetChild(0).transform;
-            skinnedMeshRenderer.bones = transformArray;
+            bones[1].parent = this.slingshot.transform.GetChild(0).transform.GetChild(0).transform;
+            skinnedMeshRenderer.bones = bones;
             skinnedMeshRenderer.sharedMesh = mesh;
 
             Global.Materials.AffectMaterial(skinnedMeshRenderer.renderer, this.color, string.Empty, 1.0f, false, string.Empty, string.Empty, 2, height + 1f, 0.3f, -1);
 
             this.before = new GameObject("before");
-            this.before.transform.position = path1[this.slingpoints[0]];
+            this.before.transform.position = points[this.slingpoints[0]];
             this.before.transform.parent = this.gameObject.transform;
             this.beforebase = new GameObject("beforebase");
-            this.beforebase.transform.parent = transformArray[1];
+            this.beforebase.transform.parent = bones[1];
             this.beforebase.transform.localPosition = Vector3.zero;
             // Trigger capsules run from the joint to each neighbouring point; each is as long as
             // that distance and its centre is half way along local Z, which LookAt then aims at
@@ -421,35 +419,35 @@ public class SRubber : MonoBehaviour
             capsuleCollider1.isTrigger = true;
             capsuleCollider1.radius = this.radius * 2f;
             capsuleCollider1.direction = 2;
-            capsuleCollider1.height = Vector3.Distance(this.before.transform.position, transformArray[1].transform.position);
-            capsuleCollider1.center = new Vector3(0.0f, 0.0f, Vector3.Distance(this.before.transform.position, transformArray[1].transform.position) / 2f);
+            capsuleCollider1.height = Vector3.Distance(this.before.transform.position, bones[1].transform.position);
+            capsuleCollider1.center = new Vector3(0.0f, 0.0f, Vector3.Distance(this.before.transform.position, bones[1].transform.position) / 2f);
             this.beforebase.transform.LookAt(this.before.transform.position);
             this.beforebase.layer = Utils.assign_layer(this.surface, false, false, false);
 
             this.after = new GameObject("after");
-            this.after.transform.position = path1[this.slingpoints[2]];
+            this.after.transform.position = points[this.slingpoints[2]];
             this.after.transform.parent = this.gameObject.transform;
             this.afterbase = new GameObject("afterbase");
-            this.afterbase.transform.parent = transformArray[1];
+            this.afterbase.transform.parent = bones[1];
             this.afterbase.transform.localPosition = Vector3.zero;
             CapsuleCollider capsuleCollider2 = this.afterbase.AddComponent<CapsuleCollider>();
             capsuleCollider2.material = pmat;
             capsuleCollider2.isTrigger = true;
             capsuleCollider2.radius = this.radius * 2f;
             capsuleCollider2.direction = 2;
-            capsuleCollider2.height = Vector3.Distance(this.after.transform.position, transformArray[1].transform.position);
-            capsuleCollider2.center = new Vector3(0.0f, 0.0f, Vector3.Distance(this.after.transform.position, transformArray[1].transform.position) / 2f);
+            capsuleCollider2.height = Vector3.Distance(this.after.transform.position, bones[1].transform.position);
+            capsuleCollider2.center = new Vector3(0.0f, 0.0f, Vector3.Distance(this.after.transform.position, bones[1].transform.position) / 2f);
             this.afterbase.transform.LookAt(this.after.transform.position);
             this.afterbase.layer = Utils.assign_layer(this.surface, false, false, false);
 
-            CapsuleCollider capsuleCollider3 = transformArray[1].gameObject.AddComponent<CapsuleCollider>();
+            CapsuleCollider capsuleCollider3 = bones[1].gameObject.AddComponent<CapsuleCollider>();
             capsuleCollider3.material = pmat;
             capsuleCollider3.isTrigger = true;
             capsuleCollider3.radius = this.radius * 2f;
             capsuleCollider3.direction = 0;
             capsuleCollider3.height = 16f;
             // Lowers the hammer's parent by 5 along its own Z after setup.
-            transformArray[1].parent.transform.parent.gameObject.transform.Translate(new Vector3(0.0f, 0.0f, -5f));
+            bones[1].parent.transform.parent.gameObject.transform.Translate(new Vector3(0.0f, 0.0f, -5f));
             // Leaves the hammer animation at its rest pose at load.
             this.sling();
         }
@@ -467,22 +465,22 @@ public class SRubber : MonoBehaviour
 
         if (this.slingsoundstr != string.Empty)
         {
-            GameObject gameObject2 = GameObject.Find("SOUNDS/" + this.slingsoundstr);
+            GameObject soundObj = GameObject.Find("SOUNDS/" + this.slingsoundstr);
 
-            if (gameObject2 != (GameObject)null)
-                this.SlingSound = (AudioSource)gameObject2.GetComponent("AudioSource");
+            if (soundObj != null)
+                this.SlingSound = (AudioSource)soundObj.GetComponent("AudioSource");
             else
                 Utils.U3DP_Debug(Utils.DebugType.Log, "Sound not found: " + this.slingsoundstr, 10);
         }
 
         // before, after, beforebase and afterbase stay null when there is no slingshot.
-        FP_SRubber component = (FP_SRubber)this.gameObject.AddComponent<FP_SRubber>();
-        component.SlingshotSound = this.SlingSound;
-        component.Strength = this.strength;
-        component.before = this.before;
-        component.after = this.after;
-        component.beforebase = this.beforebase;
-        component.afterbase = this.afterbase;
+        FP_SRubber fp = this.gameObject.AddComponent<FP_SRubber>();
+        fp.SlingshotSound = this.SlingSound;
+        fp.Strength = this.strength;
+        fp.before = this.before;
+        fp.after = this.after;
+        fp.beforebase = this.beforebase;
+        fp.afterbase = this.afterbase;
     }
 
     /// <summary>
@@ -526,20 +524,20 @@ public class SRubber : MonoBehaviour
     /// </summary>
     private void create_single_leaf(int numpoint, Vector3 position, Quaternion rotation)
     {
-        GameObject gameObject = new GameObject("leaf" + (object)(numpoint + 1));
-        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
-        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
-        gameObject.transform.position = position;
-        gameObject.transform.rotation = rotation;
-        gameObject.transform.Rotate(new Vector3(0.0f, 90f, 180f));
-        gameObject.transform.Translate(new Vector3(0.0f, 0.0f, 5f));
-        gameObject.transform.parent = this.transform;
+        GameObject leaf = new GameObject("leaf" + (numpoint + 1));
+        MeshFilter meshFilter = leaf.AddComponent<MeshFilter>();
+        MeshRenderer meshRenderer = leaf.AddComponent<MeshRenderer>();
+        leaf.transform.position = position;
+        leaf.transform.rotation = rotation;
+        leaf.transform.Rotate(new Vector3(0.0f, 90f, 180f));
+        leaf.transform.Translate(new Vector3(0.0f, 0.0f, 5f));
+        leaf.transform.parent = this.transform;
 
-        msModel msModel = gameObject.AddComponent<msModel>();
-        msModel.creation(Application.dataPath + "/../libs/MODELS/singleleaf.fpm.grab/singleleaf.ms3d", "sleaf" + (object)(numpoint + 1), gameObject);
+        msModel msModel = leaf.AddComponent<msModel>();
+        msModel.creation(Application.dataPath + "/../libs/MODELS/singleleaf.fpm.grab/singleleaf.ms3d", "sleaf" + (numpoint + 1), leaf);
 
         meshFilter.sharedMesh = msModel.mesh;
-        UnityEngine.Object.Destroy((UnityEngine.Object)msModel);
+        UnityEngine.Object.Destroy(msModel);
 
         // Unused Set Pivot object
         SetPivot setPivot = new SetPivot(meshFilter.mesh, 0.0f, -0.5f, 0.0f, false);
@@ -548,7 +546,7 @@ public class SRubber : MonoBehaviour
 
         // The trigger box is sized and offset in the leaf's local space after its rotation and the
         // 5-unit push.
-        BoxCollider boxCollider = gameObject.AddComponent<BoxCollider>();
+        BoxCollider boxCollider = leaf.AddComponent<BoxCollider>();
         boxCollider.isTrigger = true;
         boxCollider.center = new Vector3(1.5f, 9.25f, -5f);
         boxCollider.size = new Vector3(6.5f, 37f, 10f);

@@ -19,7 +19,7 @@ public class STA : Overlay
         this.transform.Translate(new Vector3((float)this.w, (float)this.h, -2f), this.transform);
 
         // A low render queue draws this before ordinary geometry.
-        if ((Object)this.renderer != (Object)null)
+        if (this.renderer != null)
             this.renderer.material.renderQueue = 1000;
 
         if (this.onTranslite)

@@ -84,41 +84,41 @@ public class Segment : pos_element
                 this.onTranslite = true;
         }
 
-        GameObject gameObject1 = this.GenerateDigit((float)this.width, (float)this.height);
+        GameObject digitTemplate = this.GenerateDigit((float)this.width, (float)this.height);
         // Plate width is the digits plus a border on each side plus the gaps between digits; 4
         // digits of 64, border 5 and spacing 2 gives 4*64+10+6 = 272.
         int w = this.nbdigits * this.width + this.face_spacing * 2 + this.spacing * (this.nbdigits - 1);
         int h = this.height + this.face_spacing * 2;
-        GameObject gameObject2 = this.GenerateFacePlate(w, h, Color.black);
-        gameObject2.name = "faceplate";
-        gameObject2.transform.parent = this.transform;
-        gameObject2.transform.localPosition = new Vector3((float)-w, (float)-h, 0.2f);
+        GameObject facePlate = this.GenerateFacePlate(w, h, Color.black);
+        facePlate.name = "faceplate";
+        facePlate.transform.parent = this.transform;
+        facePlate.transform.localPosition = new Vector3((float)-w, (float)-h, 0.2f);
 
         for (int index = 0; index < this.nbdigits; ++index)
         {
-            GameObject original = (GameObject)UnityEngine.Object.Instantiate((Object)gameObject1);
-            original.transform.parent = gameObject2.transform;
+            GameObject digit = (GameObject)UnityEngine.Object.Instantiate(digitTemplate);
+            digit.transform.parent = facePlate.transform;
             // Digit 0 is the rightmost; each digit is offset by one extra width because the
             // 180-degree turn below flips it back over its origin.
-            original.transform.localPosition = new Vector3((float)(this.face_spacing + (this.nbdigits - index - 1) * this.width + (this.nbdigits - index - 1) * this.spacing + this.width), (float)this.face_spacing, 0.5f);
-            original.transform.Rotate(new Vector3(0.0f, 180f, 0.0f));
-            original.name = index.ToString();
+            digit.transform.localPosition = new Vector3((float)(this.face_spacing + (this.nbdigits - index - 1) * this.width + (this.nbdigits - index - 1) * this.spacing + this.width), (float)this.face_spacing, 0.5f);
+            digit.transform.Rotate(new Vector3(0.0f, 180f, 0.0f));
+            digit.name = index.ToString();
 
             // Each digit holds 18 hidden child planes named "0" to "17", presumably one per
             // displayable glyph state.
             for (int number = 2; number < 20; ++number)
             {
-                GameObject gameObject3 = (GameObject)UnityEngine.Object.Instantiate((Object)gameObject1);
-                gameObject3.name = (number - 2).ToString();
-                gameObject3.transform.parent = original.transform;
-                gameObject3.transform.localPosition = Vector3.zero;
-                gameObject3.transform.localRotation = Quaternion.identity;
-                gameObject3.renderer.enabled = false;
+                GameObject glyph = (GameObject)UnityEngine.Object.Instantiate(digitTemplate);
+                glyph.name = (number - 2).ToString();
+                glyph.transform.parent = digit.transform;
+                glyph.transform.localPosition = Vector3.zero;
+                glyph.transform.localRotation = Quaternion.identity;
+                glyph.renderer.enabled = false;
             }
         }
 
         // The template only served as a clone source and is removed once cloned.
-        UnityEngine.Object.Destroy((Object)gameObject1);
+        UnityEngine.Object.Destroy(digitTemplate);
 
         if (this.onTranslite)
         {
@@ -135,42 +135,42 @@ public class Segment : pos_element
             this.transform.localPosition = new Vector3(-this.pos.x, this.surftop + 0.5f, this.pos.y);
         }
 
-        FP_Segment component = (FP_Segment)this.gameObject.AddComponent<FP_Segment>();
-        component.alignment = this.alignment;
-        component.boredom_delay = this.boredom_delay;
-        component.fast_blink_speed = this.fast_blink_speed;
-        component.lit_color = this.lit_color;
-        component.nbdigits = this.nbdigits;
-        component.slow_blink_speed = this.slow_blink_speed;
-        component.style = this.style;
-        component.update_interval = this.update_interval;
+        FP_Segment fp = this.gameObject.AddComponent<FP_Segment>();
+        fp.alignment = this.alignment;
+        fp.boredom_delay = this.boredom_delay;
+        fp.fast_blink_speed = this.fast_blink_speed;
+        fp.lit_color = this.lit_color;
+        fp.nbdigits = this.nbdigits;
+        fp.slow_blink_speed = this.slow_blink_speed;
+        fp.style = this.style;
+        fp.update_interval = this.update_interval;
 
         // On machine type 4 the backbox digits are removed after setup.
         if (Globals.machine_type == 4 && this.onTranslite)
-            UnityEngine.Object.Destroy((Object)this.gameObject);
+            UnityEngine.Object.Destroy(this.gameObject);
     }
 
     private GameObject GenerateDigit(float w, float h)
     {
-        GameObject gameObject = new GameObject();
-        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
-        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+        GameObject go = new GameObject();
+        MeshRenderer meshRenderer = go.AddComponent<MeshRenderer>();
+        MeshFilter meshFilter = go.AddComponent<MeshFilter>();
         meshFilter.mesh = Utils.create_plane((int)w, (int)h, false);
         // The digit planes get the backing material that BxDigit.Create gives them again, so that
         // no renderer of the table is left without a material when the materials are saved.
         meshRenderer.material = new Material(Resources.Load("Shaders/Managed_TexBack") as Shader);
-        return gameObject;
+        return go;
     }
 
     private GameObject GenerateFacePlate(float w, float h, Color color)
     {
-        GameObject gameObject = new GameObject();
-        MeshRenderer meshRenderer = gameObject.AddComponent<MeshRenderer>();
-        MeshFilter meshFilter = gameObject.AddComponent<MeshFilter>();
+        GameObject go = new GameObject();
+        MeshRenderer meshRenderer = go.AddComponent<MeshRenderer>();
+        MeshFilter meshFilter = go.AddComponent<MeshFilter>();
         meshFilter.mesh = Utils.create_plane((int)w, (int)h, false);
         meshRenderer.material = new Material(Resources.Load("Shaders/Managed_TexBack") as Shader);
         meshRenderer.material.renderQueue = 3000;
         meshRenderer.material.color = color;
-        return gameObject;
+        return go;
     }
 }

@@ -61,10 +61,10 @@ public class SpinDisk : pos_element
         }
         
         // A missing model is only logged and the disk gets no physics or behaviour.
-        if (GameObject.Find("MODELS/" + this.modl_str) != (Object)null)
-            this.modl = (GameObject)UnityEngine.Object.Instantiate((Object)GameObject.Find("MODELS/" + this.modl_str));
+        if (GameObject.Find("MODELS/" + this.modl_str) != null)
+            this.modl = (GameObject)UnityEngine.Object.Instantiate(GameObject.Find("MODELS/" + this.modl_str));
 
-        if ((Object)this.modl == (Object)null)
+        if (this.modl == null)
         {
             Utils.U3DP_Debug(Utils.DebugType.Log, this.modl_str + " est null", 10);
         }
@@ -89,7 +89,7 @@ public class SpinDisk : pos_element
             this.rigidbody.mass = 10f;
             // Hinge around the model's up axis; motor and spring are enabled here and their values
             // are left to FP_SpinDisk.
-            HingeJoint hingeJoint = (HingeJoint)this.modl.AddComponent<HingeJoint>();
+            HingeJoint hingeJoint = this.modl.AddComponent<HingeJoint>();
             hingeJoint.connectedBody = this.rigidbody;
             hingeJoint.axis = Vector3.up;
             hingeJoint.anchor = Vector3.zero;
@@ -98,9 +98,9 @@ public class SpinDisk : pos_element
             // Assumes the hinge added a Rigidbody to the model, which adding a HingeJoint does in
             // Unity.
             this.modl.rigidbody.mass = 10f;
-            FP_SpinDisk component1 = (FP_SpinDisk)this.gameObject.AddComponent<FP_SpinDisk>();
-            component1.Damping = this.damping;
-            component1.MotorPower = this.motor_power;
+            FP_SpinDisk fp = this.gameObject.AddComponent<FP_SpinDisk>();
+            fp.Damping = this.damping;
+            fp.MotorPower = this.motor_power;
         }
     }
 }

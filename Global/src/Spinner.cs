@@ -71,7 +71,7 @@ public class Spinner : pos_element
             rigidbody.useGravity = false;
             rigidbody.isKinematic = true;
             rigidbody.mass = 10;
-            HingeJoint j = modl.AddComponent<HingeJoint>() as HingeJoint;
+            HingeJoint j = modl.AddComponent<HingeJoint>();
             j.connectedBody = rigidbody;
             j.anchor = Vector3.zero;
 			// The spring constant is fixed at 5; only the damper comes from the table data.

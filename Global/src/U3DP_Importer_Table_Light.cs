@@ -226,11 +226,11 @@ public class Lamp : pos_element
             return;
 		}
 
-		MeshFilter mesh = base.gameObject.AddComponent<MeshFilter>();
+		MeshFilter mf = base.gameObject.AddComponent<MeshFilter>();
 	    MeshRenderer render = base.gameObject.AddComponent<MeshRenderer>();
 
-		mesh.mesh = new Mesh();
-		Mesh lightmeshTop = mesh.mesh;
+		mf.mesh = new Mesh();
+		Mesh lightmeshTop = mf.mesh;
 		lightmeshTop.name = base.gameObject.name;
 		lightmeshTop.Clear();
 
@@ -271,12 +271,12 @@ public class Lamp : pos_element
 
 		// The two extrusion frames sit at depth 0 and -3 in the lamp's local space, which sets the
 		// thickness of the extruded lens.
-		Matrix4x4[] lights = new Matrix4x4[2];
+		Matrix4x4[] frames = new Matrix4x4[2];
 		Matrix4x4 m = base.transform.worldToLocalMatrix;
 		Quaternion rotation = Quaternion.LookRotation(new Vector3(0,0,1), Vector3.up);
 
-		lights[0] = m*Matrix4x4.TRS(new Vector3(0.0f ,0.0f, 0), rotation, Vector3.one);
-		lights[1] = m*Matrix4x4.TRS(new Vector3(0.0f ,0.0f,-3), rotation, Vector3.one);
+		frames[0] = m*Matrix4x4.TRS(new Vector3(0.0f ,0.0f, 0), rotation, Vector3.one);
+		frames[1] = m*Matrix4x4.TRS(new Vector3(0.0f ,0.0f,-3), rotation, Vector3.one);
 
         bool fancyLights = Globals.fancyTableLights;
         // Only an ARGB32 lens texture is used as-is; a missing texture or any other format goes
@@ -310,7 +310,7 @@ public class Lamp : pos_element
 	        maskmesh.mesh.Clear();
 	        // The mask is extruded from the flat top mesh before ExtrudeMesh2 below turns that
 	        // mesh into the lamp body, so this call must stay first.
-	        MeshExtrusion.ExtrudeMesh(lightmeshTop, maskmesh.mesh, lights, true, true, -1, "mask");  // Launch the extrusion
+	        MeshExtrusion.ExtrudeMesh(lightmeshTop, maskmesh.mesh, frames, true, true, -1, "mask");  // Launch the extrusion
 	        mask.transform.parent = base.gameObject.transform;
 	        mask.transform.localPosition = new Vector3(0,0,0);			
 	        mask.renderer.material = new Material(Resources.Load("Shaders/ColorMask0") as Shader);
@@ -322,7 +322,7 @@ public class Lamp : pos_element
 	        dmesh.mesh = new Mesh();
 	        dmesh.mesh.name = base.gameObject.name;
 	        dmesh.mesh.Clear();
-	        MeshExtrusion.ExtrudeMesh(lightmeshTop, dmesh.mesh, lights, true, true, -1, "decal");  // Launch the extrusion
+	        MeshExtrusion.ExtrudeMesh(lightmeshTop, dmesh.mesh, frames, true, true, -1, "decal");  // Launch the extrusion
 	        decal.transform.parent = base.gameObject.transform;
 	        // The decal sits 0.1 units deeper than the mask so the two surfaces do not overlap at
 	        // the same depth.
@@ -332,23 +332,23 @@ public class Lamp : pos_element
 	        {
 	            string shader = "ColorCutoutTest-Glossy";
 
-	            Material m_Data = new Material( Resources.Load("Shaders/" + shader) as Shader);
+	            Material mat = new Material( Resources.Load("Shaders/" + shader) as Shader);
 	            if(tex != null)
 		        {
-	                m_Data.mainTexture = tex;
+	                mat.mainTexture = tex;
 				}
 	            else
 	            {
-	                m_Data.mainTexture = Resources.Load("BITMAP/254b") as Texture2D;
+	                mat.mainTexture = Resources.Load("BITMAP/254b") as Texture2D;
 	            }
-	            m_Data.SetFloat("_Cutoff", 0.7f );
-	            m_Data.SetColor("_Color",new Color(lit.r, lit.g, lit.b, 0.5f));
-	            m_Data.SetColor("_Emission",	new Color(0.1f,0.1f,0.1f,1));
-	            m_Data.name = this.name;
+	            mat.SetFloat("_Cutoff", 0.7f );
+	            mat.SetColor("_Color",new Color(lit.r, lit.g, lit.b, 0.5f));
+	            mat.SetColor("_Emission",	new Color(0.1f,0.1f,0.1f,1));
+	            mat.name = this.name;
 	            // A render queue of 3000 draws the decal with the transparent objects, after the
 	            // opaque table.
-	            m_Data.renderQueue = 3000;
-	            decal.renderer.material = m_Data;
+	            mat.renderQueue = 3000;
+	            decal.renderer.material = mat;
 	            // Without a cookie cut the cutout decal stays hidden, and only the body material
 	            // shows the lamp colour.
 	            if(!cookie) decal.renderer.enabled = false;
@@ -361,26 +361,26 @@ public class Lamp : pos_element
 	        // The UVs are reset to the lamp's own texture space because the cookie mapping above
 	        // was only needed for the decal extrusions.
 	        Utils.doUVtex(lightmeshTop);
-	        MeshExtrusion.ExtrudeMesh2(lightmeshTop, lightmeshTop, lights, false, base.gameObject.name, false, true, true, true);
+	        MeshExtrusion.ExtrudeMesh2(lightmeshTop, lightmeshTop, frames, false, base.gameObject.name, false, true, true, true);
 	        Global.Materials.AffectMaterial(base.gameObject.renderer,new Color(lit.r, lit.g, lit.b, 0.5f),this.name,0.95f,false,"254b",string.Empty,2,0, 1.0f, 1000);		
         }
 		else
         {
-            MeshExtrusion.ExtrudeMesh(lightmeshTop, lightmeshTop, lights, true, true, -1, base.gameObject.name);  // Launch the extrusion
-		    Material m_Data = new Material( Resources.Load("Shaders/Illumin-Diffuse") as Shader);
+            MeshExtrusion.ExtrudeMesh(lightmeshTop, lightmeshTop, frames, true, true, -1, base.gameObject.name);  // Launch the extrusion
+		    Material mat = new Material( Resources.Load("Shaders/Illumin-Diffuse") as Shader);
 	    
             if(tex != null)
 	        {
-	            m_Data.mainTexture = tex;
+	            mat.mainTexture = tex;
 	        }
 	        else
 	        {
-	            m_Data.mainTexture = Resources.Load("BITMAP/254b") as Texture2D;
+	            mat.mainTexture = Resources.Load("BITMAP/254b") as Texture2D;
 	        }
-			m_Data.SetColor("_Color",new Color(lit.r, lit.g, lit.b, 0.5f));
-			m_Data.SetColor("_Emission",	new Color(0.1f,0.1f,0.1f,1));
+			mat.SetColor("_Color",new Color(lit.r, lit.g, lit.b, 0.5f));
+			mat.SetColor("_Emission",	new Color(0.1f,0.1f,0.1f,1));
 		
-            base.gameObject.renderer.material = m_Data;
+            base.gameObject.renderer.material = mat;
 
 	        GameObject go = (GameObject)GameObject.Instantiate(GameObject.Find("Shop/Halo"));
 			lit.a = 0.75f;
@@ -490,8 +490,8 @@ public class LaneGuide : pos_element
         }
         else
         {
-            MeshFilter mesh = base.gameObject.AddComponent<MeshFilter>();
-            mesh.mesh = ((MeshFilter)modl.GetComponent("MeshFilter")).mesh;
+            MeshFilter mf = base.gameObject.AddComponent<MeshFilter>();
+            mf.mesh = ((MeshFilter)modl.GetComponent("MeshFilter")).mesh;
             base.gameObject.AddComponent<MeshRenderer>();
 
             base.gameObject.layer = Utils.assign_layer(surface, true, false, reflected);
@@ -504,7 +504,7 @@ public class LaneGuide : pos_element
             // orientation into table space.
             base.gameObject.transform.Rotate(new Vector3(0, rotation + 180, 180));
 
-            Material m_Data = null;
+            Material mat = null;
 
             if (crystal)
             {
@@ -592,9 +592,9 @@ public class LeafTarget : pos_element
         }
         else
         {
-            MeshFilter mesh = base.gameObject.AddComponent<MeshFilter>();	
-			MeshRenderer mesh2 = base.gameObject.AddComponent<MeshRenderer>();
-            mesh.mesh = ((MeshFilter)modl.GetComponent("MeshFilter")).mesh;
+            MeshFilter mf = base.gameObject.AddComponent<MeshFilter>();	
+			MeshRenderer mr = base.gameObject.AddComponent<MeshRenderer>();
+            mf.mesh = ((MeshFilter)modl.GetComponent("MeshFilter")).mesh;
      
 					 
 			// The model's first child is moved under this object before the copy is destroyed, so
@@ -605,7 +605,7 @@ public class LeafTarget : pos_element
 
             base.gameObject.layer = Utils.assign_layer(surface, true, false, reflected);
 			
-			Material m_Data = Global.Materials.AffectMaterial(base.gameObject.renderer,color,base.name,1,false,texture,string.Empty,2,surftop,0.1f, -1);
+			Material mat = Global.Materials.AffectMaterial(base.gameObject.renderer,color,base.name,1,false,texture,string.Empty,2,surftop,0.1f, -1);
 			// The animated part is looked up by its path under this target, so it only resolves
 			// after the child was moved here and while the name matches.
 			ani = GameObject.Find("TABLE/LeafTargets/"+base.name+"/"+modl_str+"_animated");
@@ -614,7 +614,7 @@ public class LeafTarget : pos_element
 			{
 				ani.layer = Utils.assign_layer(surface, true, false, reflected);
 				skmr = (SkinnedMeshRenderer)ani.renderer;
-				skmr.material = m_Data;
+				skmr.material = mat;
 				LudoShapes.AffectLudoShapes(ani,modl_str);
 				ani.transform.localPosition = new Vector3(0,0,0);
 				ani.name = name+"_animated";
@@ -640,8 +640,8 @@ public class LeafTarget : pos_element
                 Utils.U3DP_Debug(Utils.DebugType.Warning,"Sound '" + sndhitstr + "' not found for object '" + base.gameObject.name,5);
             }
 
-            FP_LeafTarget ran = base.gameObject.AddComponent<FP_LeafTarget>();
-            ran.WhenHit = srchit;
+            FP_LeafTarget fp = base.gameObject.AddComponent<FP_LeafTarget>();
+            fp.WhenHit = srchit;
         }
     }
 }
@@ -826,8 +826,8 @@ public class ModelRubber : pos_element
 		}
 		else
 		{
-		   MeshFilter mesh = base.gameObject.AddComponent<MeshFilter>();
-		   mesh.mesh = ((MeshFilter)modl.GetComponent("MeshFilter")).mesh;
+		   MeshFilter mf = base.gameObject.AddComponent<MeshFilter>();
+		   mf.mesh = ((MeshFilter)modl.GetComponent("MeshFilter")).mesh;
 		   base.gameObject.AddComponent<MeshRenderer>();
   
            base.gameObject.layer = Utils.assign_layer(surface, true, false, reflected);
@@ -837,19 +837,19 @@ public class ModelRubber : pos_element
 	        // The colliders come from the shapes AffectLudoShapes has just added, so this lookup
 	        // must follow it.
 	        colliders = base.gameObject.GetComponentsInChildren<Collider>();
-	        foreach(Collider kd in colliders)
+	        foreach(Collider col in colliders)
 	        {     
                // Each collider gets its own copy of the rubber material so that changing its
                // bounciness does not alter the shared asset.
-               kd.material = (PhysicMaterial)UnityEngine.Object.Instantiate(Resources.Load("PhysicMaterials/Rubber") as PhysicMaterial);
-  	           kd.material.bounciness=elasticity;
+               col.material = (PhysicMaterial)UnityEngine.Object.Instantiate(Resources.Load("PhysicMaterials/Rubber") as PhysicMaterial);
+  	           col.material.bounciness=elasticity;
 	        } 		
 		
 		   position(modl.transform.localPosition.y);
   
            base.gameObject.transform.Rotate(new Vector3(0,rotation+180,180));
 	   
-  		   Material m_Data = Global.Materials.AffectMaterial(base.gameObject.renderer,color,base.name,1,false,texture,string.Empty,2,surftop,0.5f, -1);
+  		   Material mat = Global.Materials.AffectMaterial(base.gameObject.renderer,color,base.name,1,false,texture,string.Empty,2,surftop,0.5f, -1);
 		  	   
            Destroy(modl);			
         }

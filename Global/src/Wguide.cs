@@ -150,15 +150,15 @@ public class Wguide : MonoBehaviour
 
         // Moule du fil
         var res_primary = new List<Vector3>(); // Resulting spline list
-        var aa = Vector3.zero;
+        var center = Vector3.zero;
         var p4 = new Dragpoint(0, 0, 0);
-        var ww = w / 2f;
+        var radius = w / 2f;
         // Nine points, one every 40 degrees, give the wire's round cross-section of radius w/2;
         // for w = 6 the radius is 3.
         for (float an = 0; an < 360; an += 40)
         {
-            p4.xPosition = aa.x + ww * Mathf.Sin(Mathf.Deg2Rad * an);
-            p4.yPosition = aa.y + ww * Mathf.Cos(Mathf.Deg2Rad * an);
+            p4.xPosition = center.x + radius * Mathf.Sin(Mathf.Deg2Rad * an);
+            p4.yPosition = center.y + radius * Mathf.Cos(Mathf.Deg2Rad * an);
             res_primary.Add(p4.ToVector3());
         }
         var vcircle2d = new Vector2[res_primary.Count];
@@ -177,20 +177,20 @@ public class Wguide : MonoBehaviour
         var wir_m = Utils.extrude_wire(this.gameObject, ref dec_dbt, ref dec_fin, vcircle2d, vcircle3d, dragpointz, false);
 
         // Debut du fil
-        var anim_m = new Mesh();
-        var res_anim = new List<Vector3>();  // Resulting spline list
-        ww = w / 2f;
+        var capMesh = new Mesh();
+        var capProfile = new List<Vector3>();  // Resulting spline list
+        radius = w / 2f;
         // The first cap point lies h below the circle, so the cap reaches down to the base.
-        res_anim.Add(new Vector3(-ww, -h, 0));
-        aa = Vector3.zero;
+        capProfile.Add(new Vector3(-radius, -h, 0));
+        center = Vector3.zero;
         p4 = new Dragpoint(0, 0, 0);
-        // Eleven points from 90 down to -10 degrees; with the point above, res_anim holds 12
+        // Eleven points from 90 down to -10 degrees; with the point above, capProfile holds 12
         // points and the i + 1 lookups stay in range.
         for (float an = 90; an >= -10; an -= 10)
         {
-            p4.xPosition = aa.x - ww * Mathf.Sin(Mathf.Deg2Rad * an);
-            p4.yPosition = aa.y + ww * Mathf.Cos(Mathf.Deg2Rad * an);
-            res_anim.Add(p4.ToVector3());
+            p4.xPosition = center.x - radius * Mathf.Sin(Mathf.Deg2Rad * an);
+            p4.yPosition = center.y + radius * Mathf.Cos(Mathf.Deg2Rad * an);
+            capProfile.Add(p4.ToVector3());
         }
         var hmesh = new Mesh();
         // The same circle is filled as a flat face and then swept along the cap arc.
@@ -203,7 +203,7 @@ public class Wguide : MonoBehaviour
 
         var wmat = new List<Matrix4x4>();
         var decal = new Quaternion();
-        for (int i = 0; i < res_anim.Count; i++)
+        for (int i = 0; i < capProfile.Count; i++)
         {
             //Step 7: Make Cross section align with the spline, and move it to the particular spline point.
             Matrix4x4 trsMatrix = transform.worldToLocalMatrix;
@@ -211,14 +211,14 @@ public class Wguide : MonoBehaviour
             //We don't want rotations for the first point. We just want to keep it going in the same direction without twisting.
             if (i == 0)
             {
-                var sub = res_anim[i] - (res_anim[i + 1]);
+                var sub = capProfile[i] - (capProfile[i + 1]);
                 Quaternion MyRotation = Quaternion.LookRotation(sub, Vector3.forward);
                 decal = MyRotation;
-                wmat.Add(trsMatrix * Matrix4x4.TRS(res_anim[i], MyRotation, Vector3.one));
+                wmat.Add(trsMatrix * Matrix4x4.TRS(capProfile[i], MyRotation, Vector3.one));
             }
-            else if (i < res_anim.Count - 1)
+            else if (i < capProfile.Count - 1)
             {
-                var sub = res_anim[i] - (res_anim[i + 1]);
+                var sub = capProfile[i] - (capProfile[i + 1]);
                 Quaternion MyRotation = Quaternion.LookRotation(sub, Vector3.forward);
                 // Rotations that turn more than 20 degrees from the previous one are halved, which
                 // keeps the sweep from twisting.
@@ -227,20 +227,20 @@ public class Wguide : MonoBehaviour
                     MyRotation = Quaternion.Slerp(decal, MyRotation, 0.5f);
                 }
                 decal = MyRotation;
-                wmat.Add(trsMatrix * Matrix4x4.TRS(res_anim[i], MyRotation, Vector3.one));
+                wmat.Add(trsMatrix * Matrix4x4.TRS(capProfile[i], MyRotation, Vector3.one));
             }
             else
             {
                 //from this point the datapoints ar no more reliable, so we set the rotation to the previous one. 
-                var sub = res_anim[i - 1] - (res_anim[i]);
+                var sub = capProfile[i - 1] - (capProfile[i]);
                 Quaternion MyRotation = Quaternion.LookRotation(sub, Vector3.forward);
-                wmat.Add(trsMatrix * Matrix4x4.TRS(res_anim[i], MyRotation, Vector3.one));
+                wmat.Add(trsMatrix * Matrix4x4.TRS(capProfile[i], MyRotation, Vector3.one));
             }
         }
-        MeshExtrusion.ExtrudeMesh(hmesh, anim_m, wmat.ToArray(), true, false, -1, gameObject.name);
-        MeshExtrusion.smooth(anim_m);
+        MeshExtrusion.ExtrudeMesh(hmesh, capMesh, wmat.ToArray(), true, false, -1, gameObject.name);
+        MeshExtrusion.smooth(capMesh);
 
-        mfd.mesh = anim_m;
+        mfd.mesh = capMesh;
         // The end cap is a copy of the start cap, so both share one mesh and are told apart only
         // by position and a ±90 degree turn.
         fin = (GameObject)Instantiate(debu);
@@ -314,8 +314,8 @@ public class Wguide : MonoBehaviour
         mf = (MeshFilter)gameObject.GetComponent("MeshFilter");
         mf.mesh.name = gameObject.name;
         mf.mesh.RecalculateBounds();
-        var tomet22 = gameObject.AddComponent<FP_Wguide>();
-        tomet22.MarkAsOrnemental = ornemental;
+        var fp = gameObject.AddComponent<FP_Wguide>();
+        fp.MarkAsOrnemental = ornemental;
         if (co != null)
         {
             Destroy(co);

@@ -100,39 +100,39 @@ public class Wramp : MonoBehaviour {
 				float y = float.Parse(n2);
 				float z = 0;
 				
-				Dragpoint ezanus = new Dragpoint();
-				ezanus.xPosition = x;
-				ezanus.yPosition = y;
+				Dragpoint point = new Dragpoint();
+				point.xPosition = x;
+				point.yPosition = y;
 				// Every point starts flat. Heights only exist after smooth_points_ramp, so nothing
 				// may read zPosition before that call.
-				ezanus.zPosition = z; //recalculated after
+				point.zPosition = z; //recalculated after
 				
 				s = reader.ReadLine();
 				// Flags are read until the point's own "tag end". A flag missing from the block
 				// stays at its default.
 				while (!s.Contains("tag end")) {
 					if (s.Contains("int smooth="))
-						ezanus.smooth = elem_params.get_boolean(s, "int smooth=");
+						point.smooth = elem_params.get_boolean(s, "int smooth=");
 					if (s.Contains("int left_guide="))
-						ezanus.left_guide = elem_params.get_boolean(s, "int left_guide=");
+						point.left_guide = elem_params.get_boolean(s, "int left_guide=");
 					if (s.Contains("int left_upper_guide="))
-						ezanus.left_upper_guide = elem_params.get_boolean(s, "int left_upper_guide=");
+						point.left_upper_guide = elem_params.get_boolean(s, "int left_upper_guide=");
 					if (s.Contains("int right_guide="))
-						ezanus.right_guide = elem_params.get_boolean(s, "int right_guide=");
+						point.right_guide = elem_params.get_boolean(s, "int right_guide=");
 					if (s.Contains("int right_upper_guide="))
-						ezanus.right_upper_guide = elem_params.get_boolean(s, "int right_upper_guide=");
+						point.right_upper_guide = elem_params.get_boolean(s, "int right_upper_guide=");
 
 					if (s.Contains("int top_wire="))
-						ezanus.top_guide = elem_params.get_boolean(s, "int top_wire=");
+						point.top_guide = elem_params.get_boolean(s, "int top_wire=");
 					if (s.Contains("int mark_as_ramp_end_point=")) {
-						ezanus.end_point = elem_params.get_boolean(s, "int mark_as_ramp_end_point=");
+						point.end_point = elem_params.get_boolean(s, "int mark_as_ramp_end_point=");
 					}
 					if (s.Contains("int ring_type=")) {
-						ezanus.ringtype = elem_params.get_int(s, "int ring_type=");
+						point.ringtype = elem_params.get_int(s, "int ring_type=");
 					}
 					s = reader.ReadLine();
 				}
-				redragpoint.Add(ezanus);
+				redragpoint.Add(point);
 			}
 			s = reader.ReadLine();
 		}
@@ -451,8 +451,8 @@ public class Wramp : MonoBehaviour {
 					DestroyImmediate(end.GetComponent<BoxCollider>());
 				if (end.GetComponent<SphereCollider>() != null)
 					DestroyImmediate(end.GetComponent<SphereCollider>());
-				MeshCollider phstart = end.AddComponent<MeshCollider>();
-				phstart.material = (PhysicMaterial)Instantiate(Resources.Load("PhysicMaterials/Metal") as PhysicMaterial);
+				MeshCollider phend = end.AddComponent<MeshCollider>();
+				phend.material = (PhysicMaterial)Instantiate(Resources.Load("PhysicMaterials/Metal") as PhysicMaterial);
 			} else {
 				Utils.U3DP_Debug(Utils.DebugType.Log, modlE + " est null", 10);
             }

@@ -118,11 +118,11 @@ namespace Table_Outliner_3D {
                     // Reads the digits that follow the key, stopping at the next space or at the
                     // end of the line.
                     key = key.Replace("int transparency=", string.Empty).Trim();
-                    string temptif = string.Empty;
+                    string digits = string.Empty;
                     for(int indc = 0; indc < key.Length && key.ToCharArray()[indc] != ' '; indc++) {
-                        temptif += key.ToCharArray()[indc];
+                        digits += key.ToCharArray()[indc];
                     }
-                    transparency = int.Parse(temptif.Trim());
+                    transparency = int.Parse(digits.Trim());
                 }
                 if(key.Contains("int render_object=0")) {
                     this.render = false;
@@ -175,10 +175,10 @@ namespace Table_Outliner_3D {
             this.wallTOP.name = this.name + "_TOP";
             wallTOP.transform.parent = this.transform;
             //récupération des objets
-            mf = (MeshFilter)gameObject.AddComponent<MeshFilter>();
-            mr = (MeshRenderer)gameObject.AddComponent<MeshRenderer>();
-            mfTOP = (MeshFilter)wallTOP.AddComponent<MeshFilter>();
-            mrTOP = (MeshRenderer)wallTOP.AddComponent<MeshRenderer>();
+            mf = gameObject.AddComponent<MeshFilter>();
+            mr = gameObject.AddComponent<MeshRenderer>();
+            mfTOP = wallTOP.AddComponent<MeshFilter>();
+            mrTOP = wallTOP.AddComponent<MeshRenderer>();
             mf.mesh = new Mesh();
             mf.mesh.name = name;
 
@@ -265,7 +265,7 @@ namespace Table_Outliner_3D {
                 igg++;
             }
             /* Début code Unity */
-            Matrix4x4[] tall = new Matrix4x4[myarray_inputs.Count];
+            Matrix4x4[] frames = new Matrix4x4[myarray_inputs.Count];
 
             Quaternion q = new Quaternion();
 
@@ -273,14 +273,14 @@ namespace Table_Outliner_3D {
             // degrees from the previous frame is halved, which softens sharp corners. The last
             // point reuses the direction of its final segment.
             for(int i = 0; i < myarray_inputs.Count; i++) {
-                Matrix4x4 now = transform.worldToLocalMatrix;
+                Matrix4x4 worldToLocal = transform.worldToLocalMatrix;
 
                 if(i == 0) {
 
                     Vector3 direction = myarray_inputs[0] - myarray_inputs[1];
                     Quaternion rotation = Quaternion.LookRotation(direction, Vector3.forward);
                     q = rotation;
-                    tall[i] = now * Matrix4x4.TRS(myarray_inputs[i], rotation, Vector3.one);
+                    frames[i] = worldToLocal * Matrix4x4.TRS(myarray_inputs[i], rotation, Vector3.one);
 
                 } else if(i != myarray_inputs.Count - 1) {
 
@@ -290,55 +290,55 @@ namespace Table_Outliner_3D {
                         rotation = Quaternion.Slerp(q, rotation, 0.5f);
                     }
                     q = rotation;
-                    tall[i] = now * Matrix4x4.TRS(myarray_inputs[i], rotation, Vector3.one);
+                    frames[i] = worldToLocal * Matrix4x4.TRS(myarray_inputs[i], rotation, Vector3.one);
 
                 } else {
 
                     Vector3 direction = myarray_inputs[i - 1] - myarray_inputs[i];
                     Quaternion rotation = Quaternion.LookRotation(direction, Vector3.forward);
-                    tall[i] = now * Matrix4x4.TRS(myarray_inputs[i], rotation, Vector3.one);
+                    frames[i] = worldToLocal * Matrix4x4.TRS(myarray_inputs[i], rotation, Vector3.one);
 
                 }
             }
             Mesh mesh = new Mesh();
 
-            Vector3[] vertices = new Vector3[tall.Length * 2];
-            Vector2[] uv = new Vector2[tall.Length * 2];
-            float[] u = new float[tall.Length * 2];
-            int[] triangles = new int[(tall.Length - 1) * 2 * 3];
+            Vector3[] vertices = new Vector3[frames.Length * 2];
+            Vector2[] uv = new Vector2[frames.Length * 2];
+            float[] u = new float[frames.Length * 2];
+            int[] triangles = new int[(frames.Length - 1) * 2 * 3];
 
             // Cumulative length along the outline, scaled to 0..1 for U. A path of zero total
             // length divides by zero.
-            float[] distance = new float[tall.Length];
+            float[] distance = new float[frames.Length];
             distance[0] = 0;
             for(int i = 1; i < distance.Length; i++) {
-                distance[i] = distance[i - 1] + (tall[i].MultiplyPoint(new Vector3(0, 0, 0)) - tall[i - 1].MultiplyPoint(new Vector3(0, 0, 0))).magnitude;
+                distance[i] = distance[i - 1] + (frames[i].MultiplyPoint(new Vector3(0, 0, 0)) - frames[i - 1].MultiplyPoint(new Vector3(0, 0, 0))).magnitude;
             }
             for(int i = 0; i < distance.Length; i++) {
                 distance[i] /= distance[distance.Length - 1];
             }
-            for(int i = 0; i < tall.Length; i++) {
-                Matrix4x4 c = tall[i];
+            for(int i = 0; i < frames.Length; i++) {
+                Matrix4x4 c = frames[i];
                 float uvcoord = distance[i];
                 // The vertices on the left side run forward and those on the right are stored in
                 // reverse, so i and 2n-1-i are the two edges of the same station.
                 vertices[i] = c.MultiplyPoint(new Vector3(-width / 2, 0, 0));
-                vertices[tall.Length * 2 - 1 - i] = c.MultiplyPoint(new Vector3(width / 2, 0, 0));
+                vertices[frames.Length * 2 - 1 - i] = c.MultiplyPoint(new Vector3(width / 2, 0, 0));
                 u[i] = uvcoord;
-                u[tall.Length * 2 - 1 - i] = uvcoord;
+                u[frames.Length * 2 - 1 - i] = uvcoord;
                 uv[i] = new Vector2(uvcoord, 0);
-                uv[tall.Length * 2 - 1 - i] = new Vector2(uvcoord, 0);
+                uv[frames.Length * 2 - 1 - i] = new Vector2(uvcoord, 0);
             }
             cpt = 0;
             // Two triangles for each segment between station i and station i+1, for 6*(n-1)
             // indices in total.
-            for(int i = 0; i < tall.Length - 1; i++) {
+            for(int i = 0; i < frames.Length - 1; i++) {
                 triangles[cpt++] = i;
                 triangles[cpt++] = i + 1;
-                triangles[cpt++] = tall.Length * 2 - 1 - i;
+                triangles[cpt++] = frames.Length * 2 - 1 - i;
                 triangles[cpt++] = i + 1;
-                triangles[cpt++] = tall.Length * 2 - 2 - i;
-                triangles[cpt++] = tall.Length * 2 - 1 - i;
+                triangles[cpt++] = frames.Length * 2 - 2 - i;
+                triangles[cpt++] = frames.Length * 2 - 1 - i;
             }
 
             mesh.vertices = vertices;
@@ -355,10 +355,10 @@ namespace Table_Outliner_3D {
             // The flat strip is extruded from z 0 to topheight, which gives the wall's height.
             t_matrices[1] = now2 * Matrix4x4.TRS(new Vector3(0, 0, topheight), rotation2, Vector3.one);
 
-            Mesh to = new Mesh();
-            MeshExtrusion.ExtrudeMesh2(mesh, to, t_matrices, false, gameObject.name, false, false, true, false);
-            MeshExtrusion.smooth(to);
-            mf.mesh = to;
+            Mesh sideMesh = new Mesh();
+            MeshExtrusion.ExtrudeMesh2(mesh, sideMesh, t_matrices, false, gameObject.name, false, false, true, false);
+            MeshExtrusion.smooth(sideMesh);
+            mf.mesh = sideMesh;
             mf.mesh.name = this.name;
             TangentSolver.Solve(mf.mesh);
 
@@ -388,7 +388,7 @@ namespace Table_Outliner_3D {
             mf.mesh.name = gameObject.name;
 
             if(pactive == true) {
-                MeshCollider MC = (MeshCollider)gameObject.AddComponent<MeshCollider>();
+                MeshCollider MC = gameObject.AddComponent<MeshCollider>();
                 Utils.AppliquePhysique(MC, pmtype);
             }
             if(render) {

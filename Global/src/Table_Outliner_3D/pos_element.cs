@@ -164,7 +164,7 @@ namespace Table_Outliner_3D {
             if(sndhitstr != string.Empty) {
                 GameObject matching_sound = GameObject.Find("SOUNDS/" + sndhitstr);
                 if(matching_sound != null)
-                    srchit = (AudioSource)matching_sound.GetComponent<AudioSource>();
+                    srchit = matching_sound.GetComponent<AudioSource>();
                 else
                     Utils.U3DP_Debug(Utils.DebugType.Warning, "Could not find sound : " + sndhitstr + " for GameObject : " + this.gameObject.name, 5);
             }
@@ -235,9 +235,9 @@ namespace Table_Outliner_3D {
             }
 
             if(this.modl != null) {
-                MeshFilter mesh = (MeshFilter)this.gameObject.AddComponent<MeshFilter>();
-                MeshRenderer mr = (MeshRenderer)this.gameObject.AddComponent<MeshRenderer>();
-                mesh.mesh = ((MeshFilter)this.modl.GetComponent("MeshFilter")).mesh;
+                MeshFilter mf = this.gameObject.AddComponent<MeshFilter>();
+                MeshRenderer mr = this.gameObject.AddComponent<MeshRenderer>();
+                mf.mesh = ((MeshFilter)this.modl.GetComponent("MeshFilter")).mesh;
                 this.gameObject.layer = Utils.assign_layer(surface, true, false, reflected);
                 /* Affecte LudoShapes en priorité avec correspondance intitulé des modèles 3ds */
                 LudoShapes.AffectLudoShapes(this.gameObject, this.modl_str);
@@ -259,9 +259,9 @@ namespace Table_Outliner_3D {
                 // With sphere mapping on, the texture goes into the sphere-map slot and the plain
                 // texture slot is left empty, and the reverse when it is off.
                 Global.Materials.AffectMaterial(this.gameObject.renderer, this.color, this.name, 1, sm, sm ? string.Empty : texture, sm ? texture : string.Empty, 2, surftop, 0.2f, -1);
-                FP_VariTarget var = this.gameObject.AddComponent<FP_VariTarget>();
-                var.Tension = this.tension;
-                var.SwitchCount = this.switch_count;
+                FP_VariTarget fp = this.gameObject.AddComponent<FP_VariTarget>();
+                fp.Tension = this.tension;
+                fp.SwitchCount = this.switch_count;
             } else {
                 Utils.U3DP_Debug(Utils.DebugType.Log, this.modl_str + " est null", 10);
             }
