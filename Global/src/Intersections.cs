@@ -16,7 +16,7 @@ public class Intersections {
 		Vector3 u = v1 - v0;
 		Vector3 v = v2 - v0;
 		Vector3 n = Vector3.Cross(u,v);
-		float tmp = Vector3.Dot(n,rayDir);
+		float denom = Vector3.Dot(n,rayDir);
 		// The ray runs parallel to the plane. Because the test is an exact zero comparison, nearly
 		// parallel rays still go ahead with a very large t.
 		if(Vector3.Dot(n,rayDir) == 0)
@@ -24,7 +24,7 @@ public class Intersections {
 	        return false;
 		
 		float d = -Vector3.Dot(n,v0);
-		float t = - (Vector3.Dot(n,rayOrig) + d) / tmp;
+		float t = - (Vector3.Dot(n,rayOrig) + d) / denom;
 		distance = t;
 		
 		//Intersection

@@ -13,11 +13,11 @@ public class MainMenu : QtUiBuilder
     BxWindowsManager.DockUp(m_window, 55);
     // Explorer, curves editor, memory monitor and slot explorer need editor mode exactly 1; the
     // physics tuner shows for any positive mode.
-    m_visible["explorerButton"] = (Globals.g_EditorMode == 1);
-    m_visible["curvesEditorButton"] = (Globals.g_EditorMode == 1);
-    m_visible["memoryMonitorButton"] = (Globals.g_EditorMode == 1);
-    m_visible["physicsTunerButton"] = (Globals.g_EditorMode > 0);
-    m_visible["slotExplorerButton"] = Globals.g_EditorMode == 1;
+    m_visible["explorerButton"] = (Globals.g_EditorMode == (int)Globals.EditorMode.E_EDITOR_MODE_DEV);
+    m_visible["curvesEditorButton"] = (Globals.g_EditorMode == (int)Globals.EditorMode.E_EDITOR_MODE_DEV);
+    m_visible["memoryMonitorButton"] = (Globals.g_EditorMode == (int)Globals.EditorMode.E_EDITOR_MODE_DEV);
+    m_visible["physicsTunerButton"] = (Globals.g_EditorMode > (int)Globals.EditorMode.E_EDITOR_MODE_OFF);
+    m_visible["slotExplorerButton"] = Globals.g_EditorMode == (int)Globals.EditorMode.E_EDITOR_MODE_DEV;
 	}
 
   // widgetname contains a string of the name of the concerned "button".
@@ -48,7 +48,7 @@ public class MainMenu : QtUiBuilder
     {
       Utils.QuitApplication();
     } 
-    else if (Globals.g_EditorMode == 1)
+    else if (Globals.g_EditorMode == (int)Globals.EditorMode.E_EDITOR_MODE_DEV)
     {
       if (name == "explorerButton") 
       {
@@ -70,7 +70,7 @@ public class MainMenu : QtUiBuilder
     
     // Tested separately from the chain above so the physics tuner also works in editor modes other
     // than 1.
-    if ((Globals.g_EditorMode > 0) && (name == "physicsTunerButton")) 
+    if ((Globals.g_EditorMode > (int)Globals.EditorMode.E_EDITOR_MODE_OFF) && (name == "physicsTunerButton")) 
     {
       TogglePhysicsTuner();
     }

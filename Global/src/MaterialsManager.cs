@@ -502,12 +502,12 @@ public class MaterialsManager : MonoBehaviour
             writer.WriteStartElement("Materials");
             foreach (KeyValuePair<string, MaterialsManager.MaterialParams> item in mats)
             {
-                int mat = int.Parse(item.Key.Substring(item.Key.LastIndexOf("_") + 1));
-                string obj = item.Key.Remove(item.Key.LastIndexOf("_"));
+                int matNum = int.Parse(item.Key.Substring(item.Key.LastIndexOf("_") + 1));
+                string objPath = item.Key.Remove(item.Key.LastIndexOf("_"));
                 // managed is recomputed here from the "PU3D/Managed" shader name only, and this
                 // also changes the stored parameter.
                 item.Value.managed = item.Value.shaderName.Contains("PU3D/Managed");
-                item.Value.Write(writer, obj, mat);
+                item.Value.Write(writer, objPath, matNum);
             }
             writer.WriteEndElement();
             writer.Close();

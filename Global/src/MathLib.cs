@@ -39,8 +39,7 @@ public static class MathLib
         float y = cy*sp*cr + sy*cp*sr;
         float z = sr*cp*cy - cr*sp*sy;
         float w = cy*cp*cr + sy*sp*sr;
-        Quaternion q = new Quaternion(x, y, z, -w);
-        return q;
+        return new Quaternion(x, y, z, -w);
     }
 
     /// <summary>

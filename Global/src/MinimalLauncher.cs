@@ -118,11 +118,10 @@ public class MinimalLauncher : MonoBehaviour
         m_selected = m_lastLaunched;
 
         //  Read all pathes and extract the table names
-        string tp = PlayerPrefs.GetString("Last Tables", String.Empty);
         // Entries are separated by '|', and each entry may carry extra fields after '#'; only the
         // part before the first '#' is used. An empty preference gives one empty entry, which the
         // checks below skip.
-        string[] fields = tp.Split('|');
+        string[] fields = PlayerPrefs.GetString("Last Tables", String.Empty).Split('|');
         m_last.Clear();
 
         foreach (string vpath in fields)
@@ -605,7 +604,7 @@ public class MinimalLauncher : MonoBehaviour
     {
         GUILayout.BeginArea(area);
         GUILayout.BeginHorizontal();
-        if (GUILayout.Button(FileBrowser.s_defaultFolderIcon, GUILayout.Width(40f), GUILayout.Height(40f)))
+        if (GUILayout.Button(FileBrowser.s_defaultFolderIcon, GUILayout.Width(c_itemHeight), GUILayout.Height(c_itemHeight)))
         {
             if (m_fbWindow != null && m_fb != null)
             {

@@ -85,7 +85,7 @@ public class Player : MonoBehaviour
 		lightdot = Resources.Load("BITMAP/dotlight") as Texture;
 
 		Globals.app_name = Application.loadedLevelName;
-		Globals.g_EditorMode = 0;
+		Globals.g_EditorMode = (int)Globals.EditorMode.E_EDITOR_MODE_OFF;
 	    Globals.g_minimalLauncherMode = 0;
 
 		// If both launcher flags are given, the last one wins.
@@ -93,7 +93,7 @@ public class Player : MonoBehaviour
 		{
 			if(commandLineArgs[k].Equals("/editor"))
 			{
-				Globals.g_EditorMode = 1;
+				Globals.g_EditorMode = (int)Globals.EditorMode.E_EDITOR_MODE_DEV;
 			}
             else if (commandLineArgs[k].Equals("/minimalLauncher"))
             {
@@ -280,23 +280,23 @@ public class Player : MonoBehaviour
 	private void LaunchExtractor(bool opendialog, bool bad, string fpath)
 	{ 		
 
-		ProcessStartInfo Start = new ProcessStartInfo();
-		Start.CreateNoWindow = false;
-		Start.UseShellExecute = true;
+		ProcessStartInfo startInfo = new ProcessStartInfo();
+		startInfo.CreateNoWindow = false;
+		startInfo.UseShellExecute = true;
 		
-		Start.FileName = "extractor.exe";
-		Start.WindowStyle = ProcessWindowStyle.Normal;
+		startInfo.FileName = "extractor.exe";
+		startInfo.WindowStyle = ProcessWindowStyle.Normal;
 		if (opendialog)
-			Start.Arguments = "-select";
+			startInfo.Arguments = "-select";
 		else
-			Start.Arguments = "-fpt "+fpath;
+			startInfo.Arguments = "-fpt "+fpath;
 		// -badfile overrides the -select or -fpt argument chosen above.
 		if (bad)
-			Start.Arguments = "-badfile " + fpath;
+			startInfo.Arguments = "-badfile " + fpath;
 		string bpath = Application.dataPath + "/../tmp/" ;
 		try { 
 			// Blocks the main thread until the extractor exits.
-			using (Process exeProcess = Process.Start(Start))
+			using (Process exeProcess = Process.Start(startInfo))
 			{
 				exeProcess.WaitForExit();
 				if (bad)

@@ -180,7 +180,7 @@ public class PlayerOptions : QtUiBuilder
     /// <summary>
     /// Button pressed callback.
     /// </summary>
-    /// <param name="name">ButtonTopScape name</param>
+    /// <param name="name">Qt widget name</param>
     public override void ButtonPressed(string name)
     {
         base.ButtonPressed(name);
@@ -197,7 +197,7 @@ public class PlayerOptions : QtUiBuilder
     /// <summary>
     /// CheckBox changed callback.
     /// </summary>
-    /// <param name="name">TopScape name</param>
+    /// <param name="name">Qt widget name</param>
     /// <param name="b">state</param>
     public override void CheckBoxChanged(string name, bool b)
     {
@@ -296,7 +296,7 @@ public class PlayerOptions : QtUiBuilder
     /// <summary>
     /// Slider changed callback.
     /// </summary>
-    /// <param name="name">TopScape name</param>
+    /// <param name="name">Qt widget name</param>
     /// <param name="v">new value</param>
     public override void SliderChanged(string name, float v)
     {
@@ -331,7 +331,7 @@ public class PlayerOptions : QtUiBuilder
     /// <summary>
     /// Text Changed callback.
     /// </summary>
-    /// <param name="name">TopScape name</param>
+    /// <param name="name">Qt widget name</param>
     /// <param name="t">current text</param>
     public override void TextChanged(string name, string t)
     {
@@ -341,7 +341,7 @@ public class PlayerOptions : QtUiBuilder
     /// <summary>
     /// ComboBox changed callback.
     /// </summary>
-    /// <param name="name">TopScape name</param>
+    /// <param name="name">Qt widget name</param>
     /// <param name="selected">selected index</param>
     public override void ComboBoxChanged(string name, int selected)
     {

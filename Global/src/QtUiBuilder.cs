@@ -39,7 +39,7 @@ public class QtUiBuilder : MonoBehaviour
     public  GUIStyle                                comboStyle = new GUIStyle();
     private string                                  m_selectingCB = string.Empty;
     private string                                  title = string.Empty;
-    private XElement                                cure;
+    private XElement                                m_lastElement;
     private bool                                    m_scrollAreaChild = false;
     private bool                                    m_groupBoxChild = false;
     private int                                     gbLevel = 0;
@@ -87,16 +87,14 @@ public class QtUiBuilder : MonoBehaviour
         float x = float.Parse(temp[0]);
         float y = float.Parse(temp[1]);
         float z = float.Parse(temp[2]);
-        Vector3 rValue = new Vector3(x, y, z);
-        return rValue;
+        return new Vector3(x, y, z);
     }
 
 	protected void SavetoDisk()
     {
-		string rFilePath = m_ConfigPath; 
 		XmlWriterSettings settings = new XmlWriterSettings();
 		settings.Indent = true;
-		using (XmlWriter writer = XmlWriter.Create(rFilePath, settings))
+		using (XmlWriter writer = XmlWriter.Create(m_ConfigPath, settings))
         {
             writer.WriteStartDocument();
             writer.WriteStartElement("Options");
@@ -187,8 +185,7 @@ public class QtUiBuilder : MonoBehaviour
     /// </summary>
     public void LoadFromDisk()
     {
-        string rFilePath = m_ConfigPath; 
-        using (XmlReader reader = XmlReader.Create("file://" + rFilePath))
+        using (XmlReader reader = XmlReader.Create("file://" + m_ConfigPath))
         {
             while (reader.Read())
             {
@@ -660,11 +657,11 @@ public class QtUiBuilder : MonoBehaviour
     }
     protected void ParseColorPicker(XElement e, string path = "")
     {
-        Color light = Color.gray;
+        Color defaultColor = Color.gray;
         string name = GetAttribute(e, "name");
         if (!m_colors.ContainsKey(name))
         {
-            m_colors.Add(name, light);
+            m_colors.Add(name, defaultColor);
         }
         Color before = m_colors[name];
         if (!m_enabled.ContainsKey(name))
@@ -966,7 +963,7 @@ public class QtUiBuilder : MonoBehaviour
             GUILayout.EndVertical();
             gbLevel--;
         }
-        cure = e;
+        m_lastElement = e;
     }
     protected void ParseElem(XElement e, string path = "")
     {

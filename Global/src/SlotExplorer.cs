@@ -213,9 +213,9 @@ public class SlotExplorer : MonoBehaviour
                 // rather than clearing the log.
                 log += "Probably Unassigned Lamps: \n";
                 log += "------------------------------------\n";
-                foreach (GameObject mesh in m_unassignedLamps)
+                foreach (GameObject lamp in m_unassignedLamps)
                 {
-                    log += Utils.GetGameObjectPath(mesh) + "\n";
+                    log += Utils.GetGameObjectPath(lamp) + "\n";
                 }
 
                 // Narrows the Table Explorer tree to the same objects so they can be picked and

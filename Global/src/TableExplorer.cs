@@ -230,13 +230,13 @@ public class TableExplorer : MonoBehaviour
         // Rebuilt every frame: selected objects are green, and the hovered object is then set to
         // red so hover wins over selection.
         m_hl.m_highlighted.Clear();
-        foreach (GameObject mesh in m_selected)
+        foreach (GameObject obj in m_selected)
         {
-            if (!m_hl.m_highlighted.ContainsKey(mesh))
+            if (!m_hl.m_highlighted.ContainsKey(obj))
             {
-                m_hl.m_highlighted.Add(mesh, Color.green);
+                m_hl.m_highlighted.Add(obj, Color.green);
             }
-            m_hl.m_highlighted[mesh] = Color.green;
+            m_hl.m_highlighted[obj] = Color.green;
         }
         if (m_hover != null)
         {

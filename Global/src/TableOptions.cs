@@ -80,8 +80,7 @@ public class TableOptions : QtUiBuilder
 			}
 			// ReadElementString consumes the element, so the attributes must be read before this
 			// call.
-			string s = reader.ReadElementString();
-			string[] ss = s.Split(new char[]{','});
+			string[] ss = reader.ReadElementString().Split(new char[]{','});
 			try {
 				// Fewer than four fields or a bad number lands in the catch and leaves the rect
 				// unchanged.
@@ -169,13 +168,13 @@ public class TableOptions : QtUiBuilder
 		base.ColorChanged(name, col);
 
 		if(name == "ambientLightColorPicker") {
-			RenderSettings.ambientLight = (Color)col;
+			RenderSettings.ambientLight = col;
 		}
 		else if(name == "mainLightColorPicker") {
-			SetmainLightColor((Color)col);
+			SetmainLightColor(col);
 		}
 		else if(name == "dmdColorPicker") {
-			SetDMDColor((Color)col);
+			SetDMDColor(col);
 		}
 	}
 
@@ -265,7 +264,7 @@ public class TableOptions : QtUiBuilder
 
 	void SetShadows(bool b) {
 		// change shadows in all tables lights
-		Light[] l = GameObject.Find("TABLE").GetComponentsInChildren<Light>() as Light[];
+		Light[] l = GameObject.Find("TABLE").GetComponentsInChildren<Light>();
 		foreach(Light light in l) {
 			// Directional lights keep their shadow setting; only point and spot lights are
 			// switched.
@@ -278,7 +277,7 @@ public class TableOptions : QtUiBuilder
 	void SetGameroomvisibility(bool b) {
 		try {
 			GameObject o = GameObject.Find("gameroom");
-			Renderer[] rs = o.GetComponentsInChildren<Renderer>() as Renderer[];
+			Renderer[] rs = o.GetComponentsInChildren<Renderer>();
 			foreach(Renderer r in rs) {
 				r.enabled = b;
 			}
@@ -292,7 +291,7 @@ public class TableOptions : QtUiBuilder
 			foreach(UnityEngine.Object o in FindObjectsOfType(typeof(FP_Ornament))) {
 				FP_Ornament fpo = o as FP_Ornament;
 				if(fpo != null && fpo.gameObject != null && fpo.MarkAsOrnemental) {
-					Renderer[] rs = fpo.gameObject.GetComponentsInChildren<Renderer>() as Renderer[];
+					Renderer[] rs = fpo.gameObject.GetComponentsInChildren<Renderer>();
 					foreach(Renderer r in rs) {
 						r.enabled = b;
 					}

@@ -13,7 +13,7 @@ public class TableTreeView : BxTreeView {
 		if(o == null) return null;
 		
 		BxTreeView.Item t = new BxTreeView.Item();
-		t.o = (GameObject)o;
+		t.o = o;
 		t.name = ((GameObject)t.o).name;
 		if(root)
 			m_root = t;

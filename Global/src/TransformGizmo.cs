@@ -338,8 +338,8 @@ public class TransformGizmo : MonoBehaviour {
             {
                 // Scale ratio is the distance from the pivot now over the distance at the click; a
                 // click on the pivot itself makes the divisor zero.
-                float dot = ( scaleTo - m_clickedTranslate ).magnitude / ( m_interactionPoint - m_clickedTranslate ).magnitude;
-                Scale( new Vector3( dot, dot, dot ), true );
+                float ratio = ( scaleTo - m_clickedTranslate ).magnitude / ( m_interactionPoint - m_clickedTranslate ).magnitude;
+                Scale( new Vector3( ratio, ratio, ratio ), true );
             } 
             else if (m_selected.name.Equals("xAxis") || m_selected.name.Equals("yAxis") || m_selected.name.Equals("zAxis"))
             {
@@ -358,18 +358,18 @@ public class TransformGizmo : MonoBehaviour {
                 float projDiff = Vector3.Dot( axis, scaleTo - m_clickedTranslate );
                 scaleTo = m_clickedTranslate + axis * projDiff;
 
-                float dot = ( scaleTo - m_clickedTranslate ).magnitude / ( m_interactionPoint - m_clickedTranslate ).magnitude;
+                float ratio = ( scaleTo - m_clickedTranslate ).magnitude / ( m_interactionPoint - m_clickedTranslate ).magnitude;
                 
                 
                 if (m_selected.name.Equals("xAxis"))
                 {
-                    Scale(new Vector3(dot, 1, 1), true);
+                    Scale(new Vector3(ratio, 1, 1), true);
                 } else if (m_selected.name.Equals("yAxis"))
                 {
-                    Scale(new Vector3(1, dot, 1), true);
+                    Scale(new Vector3(1, ratio, 1), true);
                 } else if (m_selected.name.Equals("zAxis"))
                 {
-                    Scale(new Vector3(1, 1, dot), true);
+                    Scale(new Vector3(1, 1, ratio), true);
                 }
             } 
             else if (m_selected.name.Equals("Sxy") || m_selected.name.Equals("Syz") || m_selected.name.Equals("Sxz") )
@@ -378,16 +378,16 @@ public class TransformGizmo : MonoBehaviour {
                 // doubled rather than removed before the distances are compared.
                 Vector3 projectedScaleTo = scaleTo + (plane.normal * Vector3.Dot( scaleTo - m_clickedTranslate, plane.normal ) );
                 Vector3 projectedInteractTo = m_interactionPoint + ( plane.normal * Vector3.Dot( m_interactionPoint - m_clickedTranslate, plane.normal ) );
-                float dot = ( projectedScaleTo - m_clickedTranslate ).magnitude / ( projectedInteractTo - m_clickedTranslate ).magnitude;
+                float ratio = ( projectedScaleTo - m_clickedTranslate ).magnitude / ( projectedInteractTo - m_clickedTranslate ).magnitude;
                 if (m_selected.name.Equals("Sxy"))
                 {
-                    Scale(new Vector3(dot, dot, 1), true);
+                    Scale(new Vector3(ratio, ratio, 1), true);
                 } else if (m_selected.name.Equals("Syz"))
                 {
-                    Scale(new Vector3(1, dot, dot), true);
+                    Scale(new Vector3(1, ratio, ratio), true);
                 } else if (m_selected.name.Equals("Sxz"))
                 {
-                    Scale(new Vector3(dot, 1, dot), true);
+                    Scale(new Vector3(ratio, 1, ratio), true);
                 }
             }
 

@@ -45,7 +45,7 @@ public static class Utils
     /// </summary>
     public static int assign_layer(string sf_name, bool lighted, bool bloomed, bool reflected)
     {
-        int ret_tmp = -1;
+        int layer = -1;
 
         if (!lighted)
         {
@@ -53,26 +53,26 @@ public static class Utils
             {
                 if (!reflected)
                 {
-                    ret_tmp = 20;
+                    layer = 20;
                 }
                 else
                 {
                     switch (surf_is_pf(sf_name))
                     {
                         case -1:
-                            ret_tmp = 20;
+                            layer = 20;
                             break;
 
                         case 0:
-                            ret_tmp = 8;
+                            layer = 8;
                             break;
 
                         case 1:
-                            ret_tmp = 9;
+                            layer = 9;
                             break;
 
                         case 2:
-                            ret_tmp = 10;
+                            layer = 10;
                             break;
                     }
                 }
@@ -81,26 +81,26 @@ public static class Utils
             {
                 if (!reflected)
                 {
-                    ret_tmp = 21;
+                    layer = 21;
                 }
                 else
                 {
                     switch (surf_is_pf(sf_name))
                     {
                         case -1:
-                            ret_tmp = 21;
+                            layer = 21;
                             break;
 
                         case 0:
-                            ret_tmp = 11;
+                            layer = 11;
                             break;
 
                         case 1:
-                            ret_tmp = 12;
+                            layer = 12;
                             break;
 
                         case 2:
-                            ret_tmp = 13;
+                            layer = 13;
                             break;
                     }
                 }
@@ -112,26 +112,26 @@ public static class Utils
             {
                 if (!reflected)
                 {
-                    ret_tmp = 22;
+                    layer = 22;
                 }
                 else
                 {
                     switch (surf_is_pf(sf_name))
                     {
                         case -1:
-                            ret_tmp = 22;
+                            layer = 22;
                             break;
 
                         case 0:
-                            ret_tmp = 14;
+                            layer = 14;
                             break;
 
                         case 1:
-                            ret_tmp = 15;
+                            layer = 15;
                             break;
 
                         case 2:
-                            ret_tmp = 16;
+                            layer = 16;
                             break;
                     }
                 }
@@ -140,33 +140,33 @@ public static class Utils
             {
                 if (!reflected)
                 {
-                    ret_tmp = 23;
+                    layer = 23;
                 }
                 else
                 {
                     switch (surf_is_pf(sf_name))
                     {
                         case -1:
-                            ret_tmp = 23;
+                            layer = 23;
                             break;
 
                         case 0:
-                            ret_tmp = 17;
+                            layer = 17;
                             break;
 
                         case 1:
-                            ret_tmp = 18;
+                            layer = 18;
                             break;
 
                         case 2:
-                            ret_tmp = 19;
+                            layer = 19;
                             break;
                     }
                 }
             }
         }
 
-        return ret_tmp;
+        return layer;
     }
 
     /// <summary>
@@ -252,59 +252,59 @@ public static class Utils
     public static void rotateUVrefl(Mesh mesh, float yangle, float zangle)
     {
         Vector2 point;
-        Vector2[] vertices = mesh.uv;
+        Vector2[] uvs = mesh.uv;
         Quaternion rotRot = Quaternion.Euler(0, 0, -zangle);
-        for (int i = 0; i < vertices.Length; i++)
+        for (int i = 0; i < uvs.Length; i++)
         {
-            point = vertices[i];
+            point = uvs[i];
             point = rotRot * point;
-            vertices[i] = point;
+            uvs[i] = point;
         }
-        mesh.uv = vertices;
+        mesh.uv = uvs;
     }
 
     public static void rotateUV(Mesh mesh, float zangle)
     {
         Vector2 point;
-        Vector2[] vertices = mesh.uv;
+        Vector2[] uvs = mesh.uv;
         Quaternion rotRot = Quaternion.Euler(0, 0, -zangle);
-        for (int i = 0; i < vertices.Length; i++)
+        for (int i = 0; i < uvs.Length; i++)
         {
-            point = vertices[i];
+            point = uvs[i];
             point = rotRot * point;
-            vertices[i] = point;
+            uvs[i] = point;
         }
-        mesh.uv = vertices;
+        mesh.uv = uvs;
     }
 
     public static void rotateUV2(Mesh mesh, float zangle)
     {
         Vector2 point;
-        Vector2[] vertices = mesh.uv;
+        Vector2[] uvs = mesh.uv;
         Quaternion rotRot = Quaternion.Euler(-zangle, 0, 0);
-        for (int i = 0; i < vertices.Length; i++)
+        for (int i = 0; i < uvs.Length; i++)
         {
-            point = vertices[i];
+            point = uvs[i];
             point = rotRot * point;
-            vertices[i] = point;
+            uvs[i] = point;
         }
-        mesh.uv = vertices;
+        mesh.uv = uvs;
     }
 
     public static void rotateUVdecal(Mesh mesh, float angle)
     {
         Vector2 point;
-        Vector2[] vertices = mesh.uv;
+        Vector2[] uvs = mesh.uv;
         // The Y-axis part of this rotation also moves 2D points, because the z of a Vector2 is 0,
         // which scales u by cos(2·angle).
         Quaternion rotRot = Quaternion.Euler(0, angle * 2, angle);
-        for (int i = 0; i < vertices.Length; i++)
+        for (int i = 0; i < uvs.Length; i++)
         {
-            point = vertices[i];
+            point = uvs[i];
             point = rotRot * point;
-            vertices[i] = point;
+            uvs[i] = point;
         }
-        mesh.uv = vertices;
+        mesh.uv = uvs;
     }
 
     /// <summary>
@@ -1181,13 +1181,11 @@ public static class Utils
     /// </summary>
     public static Vector3 raysIntersection2D(Vector3 p, Vector3 q, Vector3 r, Vector3 s)
     {
-        Vector3 result;
         float A = -r.y * (p.x - q.x) + r.x * (p.y - q.y);
         float B = -s.x * r.y + r.x * s.y;
         float D = s.x * (p.y - q.y) - s.y * (p.x - q.x);
         float C = -s.x * r.y + r.x * s.y; float t = D / C;
-        result = p + (r * t);
-        return result;
+        return p + (r * t);
     }
 
     /// <summary>
@@ -1402,8 +1400,7 @@ public static class Utils
         Vector3[] wireline2 = Extrude2DLine(line, thickness);
         if (u == null)
         {
-            float[] u2 = GetAutoUFromLine(wireline2);
-            MeshExtruded2DLine(wireline2, outMesh, u2);
+            MeshExtruded2DLine(wireline2, outMesh, GetAutoUFromLine(wireline2));
         }
         else
         {
@@ -1676,49 +1673,49 @@ public static class Utils
         int is_surf = is_surf_or_wall(parent);
         if (!ontranslite)
         {
-            string tmp_fold;
+            string folder;
             if (parent == string.Empty)
             {
-                tmp_fold = "TABLE/Playfield";
+                folder = "TABLE/Playfield";
             }
             else
             {
                 if (is_surf == 0)
                 {
-                    tmp_fold = "TABLE/Surfaces";
+                    folder = "TABLE/Surfaces";
                 }
                 else
                 {
-                    tmp_fold = "TABLE/Walls";
+                    folder = "TABLE/Walls";
                 }
             }
 
             if ((parent != string.Empty) & (GameObject.Find("TABLE/Surfaces/" + parent) == null) & (GameObject.Find("TABLE/Walls/" + parent) == null))
             {
                 parent = string.Empty;
-                tmp_fold = "TABLE/Playfield";
+                folder = "TABLE/Playfield";
             }
 
             // get proper folder based on parent table element type (surf / wall)
             GameObject obj;
             if (parent == string.Empty)
             {
-                obj = GameObject.Find(tmp_fold + "/" + child_elem_type + "s");
+                obj = GameObject.Find(folder + "/" + child_elem_type + "s");
             }
             else
             {
-                obj = GameObject.Find(tmp_fold + "/" + parent + "/" + child_elem_type + "s");
+                obj = GameObject.Find(folder + "/" + parent + "/" + child_elem_type + "s");
             }
             if (obj == null)
             {
                 obj = new GameObject(child_elem_type + "s");
                 if (parent == string.Empty)
                 {
-                    obj.transform.parent = GameObject.Find(tmp_fold).transform;
+                    obj.transform.parent = GameObject.Find(folder).transform;
                 }
                 else
                 {
-                    obj.transform.parent = GameObject.Find(tmp_fold + "/" + parent).transform;
+                    obj.transform.parent = GameObject.Find(folder + "/" + parent).transform;
                 }
                 obj.transform.position = Vector3.zero;
             }
@@ -1903,7 +1900,7 @@ public static class Utils
     /// <summary>
     /// 63 sets all six StaticFlags bits.
     /// </summary>
-    public static void SetStaticFlags(GameObject o, StaticFlags f = (StaticFlags)63)
+    public static void SetStaticFlags(GameObject o, StaticFlags f = StaticFlags.All)
     {
     }
 
