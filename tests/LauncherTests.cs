@@ -6,7 +6,7 @@ using static Tests.PlayerRun;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 7: the minimal launcher (/minimalLauncher). The code's default bindings drive it: LeftShift and
+	/// The minimal launcher (/minimalLauncher). The code's default bindings drive it: LeftShift and
 	/// RightShift are the flipper actions, Alpha1 is start, Escape is ShowMainMenu.
 	/// </summary>
 	public class LauncherTests
@@ -21,7 +21,7 @@ namespace Tests
 		static string Table(PlayerRun run, string relative)
 		{
 			run.Write(relative, "");
-			return run.Path2(relative);
+			return run.AppPath(relative);
 		}
 
 		static void Thumb(PlayerRun run, string table, string base64)
@@ -37,7 +37,7 @@ namespace Tests
 				"</pref><pref name=\"Last Launched\" type=\"string\">" + launched + "</pref></PlayerPrefs>");
 		}
 
-		static string PrefsFile(PlayerRun run) => File.ReadAllText(run.Path2("PlayerPrefs.xml"));
+		static string PrefsFile(PlayerRun run) => File.ReadAllText(run.AppPath("PlayerPrefs.xml"));
 
 		[Fact]
 		public void RecentTablesAreListedWithThumbnailsFlippersSelectAndStartLaunches()

@@ -7,7 +7,7 @@ using static Tests.PlayerRun;
 namespace Tests
 {
 	/// <summary>
-	/// Issue 14: table sounds, element sounds, default sounds and music, on the sample table imported with
+	/// Table sounds, element sounds, default sounds and music, on the sample table imported with
 	/// the sound dump and table script of tests/data/sound (the script draws what the audio sources hold).
 	/// </summary>
 	public class SoundTests
@@ -35,8 +35,8 @@ namespace Tests
 
 		static void Copy(string name, string to, PlayerRun run)
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(run.Path2(to)));
-			File.Copy(Path.Combine(s_data, name), run.Path2(to), true);
+			Directory.CreateDirectory(Path.GetDirectoryName(run.AppPath(to)));
+			File.Copy(Path.Combine(s_data, name), run.AppPath(to), true);
 		}
 
 		static string[] Press(string key, int after = 0)
