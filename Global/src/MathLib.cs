@@ -116,9 +116,9 @@ public static class MathLib
     }
 
     /// <summary>
-    /// Spherical interpolation in which t=0 gives p and t=1 gives q.
+    /// Spherical interpolation in which t=0 gives p and t=1 gives q; the result is written to qt.
     /// </summary>
-    public static void QuaternionSlerp(Quaternion p, Quaternion q, float t, Quaternion qt)
+    public static void QuaternionSlerp(Quaternion p, Quaternion q, float t, ref Quaternion qt)
     {
         int i;
         float quatDifference = 0;
