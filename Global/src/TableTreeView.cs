@@ -32,12 +32,11 @@ public class TableTreeView : BxTreeView {
 		// add colliders
 		if(o.collider != null) {
 			Component[] cs = o.GetComponents<Collider>();
-			// One child is added per collider, but every item refers to o.collider and its
-			// material name, so several colliders show identical entries.
+			// One child is added per collider, with that collider and its material name.
 			foreach(Component c in cs) {
 				BxTreeView.Item tm = new BxTreeView.Item();
-				tm.o = o.collider;
-				tm.name = "Physics " + o.collider.material.name;
+				tm.o = c;
+				tm.name = "Physics " + ((Collider)c).material.name;
 				tm.parent = t;
 				t.children.Add(tm);
 			}
