@@ -107,7 +107,7 @@ namespace Tests
 			{
 				string args = Install(run);
 				string output = run.Run(args, Explore("base", Do("click base", "set 45 -200", "set 50 90", "click Scale", "set 53 2")
-					.Concat(Do("click Undo")).Concat(Do("click Redo")).Concat(Do("click Undo", "set 47 400", "click Save Modified Transforms")).ToArray()));
+					.Concat(Do("click Undo")).Concat(Do("click Redo")).Concat(Do("click Undo", "set 46 -", "set 47 400", "click Save Modified Transforms")).ToArray()));
 				List<string> s = Screens(output);
 				Assert.Equal(5, s.Count);
 				Assert.Contains("41. Box \"Transform Editor (1)\"", s[1]);
@@ -122,6 +122,7 @@ namespace Tests
 				Assert.Contains(Z + "\"400\"", s[4]);
 				string saved = File.ReadAllText(run.AppPath(Trafos));
 				Assert.Contains("<transform path=\"/TABLE/Playfield/Bumpers/Bumper1/base\">", saved);
+				// The lone minus in Y, which does not parse, left Y where it was.
 				Assert.Contains("<position>-250,-52.2642", saved);
 				Assert.Contains(",400</position>", saved);
 				Assert.Contains("<localScale>1,1,1</localScale>", saved);

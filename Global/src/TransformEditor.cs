@@ -63,15 +63,16 @@ public class TransformEditor : MonoBehaviour {
 
 	}
 	
-	float FloatBox(string was, out string after) {
+	float FloatBox(string was, out string after, float current) {
 		float ret = 0;
 		// The box is tinted red when the text from last frame does not parse.
 		GUI.color = float.TryParse(was, out ret) ? Color.white : Color.red;
 		after = GUILayout.TextField(was, GUILayout.Width(80));
 		GUI.color = Color.white;
-		if(float.TryParse(after, out ret)) {
+		if(!float.TryParse(after, out ret)) {
+			// An unparsable entry keeps the current value, so it counts as no change.
+			ret = current;
 		}
-		// An unparsable entry yields 0, which counts as a change and moves that component to 0.
 		return ret;
 	}
 
@@ -94,25 +95,25 @@ public class TransformEditor : MonoBehaviour {
 		GUILayout.Label("Translation");
 		GUILayout.BeginHorizontal();
 		Vector3 t = new Vector3();
-		t.x = FloatBox(ts[0],		out ts[0]);
-		t.y = FloatBox(ts[1],		out ts[1]);
-		t.z = FloatBox(ts[2],		out ts[2]);
+		t.x = FloatBox(ts[0],		out ts[0], m_o.transform.position.x);
+		t.y = FloatBox(ts[1],		out ts[1], m_o.transform.position.y);
+		t.z = FloatBox(ts[2],		out ts[2], m_o.transform.position.z);
 		GUILayout.EndHorizontal();
 
 		GUILayout.Label("Rotation");
 		GUILayout.BeginHorizontal();
 		Vector3 r = new Vector3();
-		r.x = FloatBox(rs[0],		out rs[0]);
-		r.y = FloatBox(rs[1],		out rs[1]);
-		r.z = FloatBox(rs[2],		out rs[2]);
+		r.x = FloatBox(rs[0],		out rs[0], m_o.transform.rotation.eulerAngles.x);
+		r.y = FloatBox(rs[1],		out rs[1], m_o.transform.rotation.eulerAngles.y);
+		r.z = FloatBox(rs[2],		out rs[2], m_o.transform.rotation.eulerAngles.z);
 		GUILayout.EndHorizontal();
 
 		GUILayout.Label("Scale");
 		GUILayout.BeginHorizontal();
 		Vector3 s = new Vector3();
-		s.x = FloatBox(ss[0],		out ss[0]);
-		s.y = FloatBox(ss[1],		out ss[1]);
-		s.z = FloatBox(ss[2],		out ss[2]);
+		s.x = FloatBox(ss[0],		out ss[0], m_o.transform.localScale.x);
+		s.y = FloatBox(ss[1],		out ss[1], m_o.transform.localScale.y);
+		s.z = FloatBox(ss[2],		out ss[2], m_o.transform.localScale.z);
 		GUILayout.EndHorizontal();
 
 		GUILayout.Box("Gizmo");
