@@ -166,6 +166,15 @@ namespace Tests
 				// Plunger: pulled back while Return is held, thrown forward past rest on release.
 				"action Plunger True, rod at (0.0, 0.0, 0.0)", "action Plunger False, rod at (0.0, -1.9, -17.9)",
 				"action BallLaunch False, rod at (0.0, 2.1, 19.9)");
+			// A cup kicker (type 1) has no path to animate: the new ball leaves at once, with the same kick.
+			using (var r = new PlayerRun())
+			{
+				string fpt = r.InstallTable("play1", Sample);
+				File.WriteAllText(r.AppPath("tmp/table.txt"), File.ReadAllText(r.AppPath("tmp/table.txt"))
+					.Replace("name=Kicker1\n", "name=Kicker1\n\t\tint type=1 (0x00000001)\n"));
+				string output = r.Run("\"" + fpt + "\" /verbose 10", AfterImport(Key("Alpha1"), "touch TABLE/Playfield/Triggers/Trigger1", "wait 2"));
+				InOrder(output, "Script: solenoid 1 True", "Eject ball", "Script: switch 20 True (GetSwitch True), ball velocity (0.0, 522.6, -4972.6)");
+			}
 		}
 
 		[Fact]

@@ -122,10 +122,15 @@ public class BxKicker : BxSolenoid
                         cleanup.Add(b);
                     }
                     break;
-                // Cup balls are never added to cleanup, so they stay in m_balls with t growing
-                // until something else removes them.
-                case 1: // Cup type, nothing to animate
-
+                case 1: // Cup type, nothing to animate: the ball is kicked out along the kicker's forward axis at once
+                    b.b.rigidbody.rotation = m_modl.transform.rotation;
+                    b.b.rigidbody.isKinematic = false;
+                    b.b.collider.enabled = true;
+                    b.b.rigidbody.velocity = Vector3.zero;
+                    b.b.rigidbody.AddRelativeForce(new Vector3(0, 0, 1)
+                        * Global.Physics.g_OrientedKickerForceMultiplier * Global.Physics.g_GeneralForceMultiplier
+                        * (m_strength - 1) * b.b.rigidbody.mass);
+                    cleanup.Add(b);
                     break;
                 case 2: // Vertical kicker (pop up eject)
                     if (t < 1.0f)
