@@ -587,9 +587,11 @@ public class BxTableManager : BxBehaviour
 		if (go == null) {
 			Utils.U3DP_Debug(Utils.DebugType.Warning, "Lamp \"" + name + "\" Not Found...", 5);
 			// A missing lamp is still recorded with status 1 so ScanUnassignedLamps and other
-			// tools can list it.
+			// tools can list it; a repeated name keeps its first record.
 			la.status =1;
-			m_assignedLamps.Add(name, la);
+			if (!m_assignedLamps.ContainsKey(name)) {
+				m_assignedLamps.Add(name, la);
+			}
 			return null;
 		}
 		
@@ -780,7 +782,9 @@ public class BxTableManager : BxBehaviour
 			go = GameObject.Find(name);
 		}
 		if (go == null) {
-			m_assignedLamps.Add(name, la);
+			if (!m_assignedLamps.ContainsKey(name)) {
+				m_assignedLamps.Add(name, la);
+			}
 			Utils.U3DP_Debug(Utils.DebugType.Warning, "GI \"" + name + "\" Not Found...", 5);
 			return null;
 		}

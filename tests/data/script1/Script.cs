@@ -59,6 +59,10 @@ public class SampleTable : BxTableManager
 
 		m_lamp = AddLamp(s_lamp, lampTrigger);
 		AddGI(s_gi, giPlayfield);
+		// A lamp that the table lacks, named twice and as a GI: its name is listed once and the setup goes on.
+		AddLamp("NoLamp", lampTrigger);
+		AddLamp("NoLamp", lampTrigger);
+		AddGI("NoLamp", giPlayfield);
 
 		m_kickerCoil = (BxKicker)AddSolenoid(s_kicker, solKicker, "BxKicker");
 		AddSolenoid(s_drop, solDrop, "BxDropTargetSolenoid");
