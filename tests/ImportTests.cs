@@ -123,6 +123,24 @@ namespace Tests
 		}
 
 		/// <summary>
+		/// Under a culture with a decimal comma, the guide's points are still read with the dump's decimal point: a
+		/// table script reports the guide's bounds.
+		/// </summary>
+		[Fact]
+		public void GuidePointsReadTheDumpsDecimalPointInACommaCulture()
+		{
+			using (var r = new PlayerRun { Locale = "de_DE.UTF-8" })
+			{
+				string fpt = r.InstallTable("table2", "using UnityEngine;\npublic class Script { public void Init() {\n"
+					+ "\tDebug.Log(\"probe guide \" + GameObject.Find(\"TABLE/Playfield/Wguides/Guide1\").GetComponent<MeshFilter>().mesh.bounds); } }\n");
+				File.WriteAllText(r.AppPath("tmp/table.txt"), File.ReadAllText(r.AppPath("tmp/table.txt"))
+					.Replace("position= [30,300]", "position= [30.5,300.5]").Replace("position= [30,400]", "position= [30.5,400.5]"));
+				string output = r.Run("\"" + fpt + "\" /verbose 10", "wait 180", "quit");
+				Assert.Contains("probe guide Center: (35.3, 400.3, 11.5), Extents: (6.3, 102.7, 11.5)", output);
+			}
+		}
+
+		/// <summary>
 		/// Wall B stands on wall A (listed after it) on surface S (top 30, five corners), C on a base that does not
 		/// exist; kicker K1 is on the playfield, K2 on S and K3 on the three-corner surface U; an unknown type code is
 		/// skipped. A table script reports the heights and the triangle counts of the cut playfield and of S's and

@@ -12,6 +12,9 @@ namespace Tests
 
 		public readonly string App;
 
+		/// <summary>The locale that Player.exe runs in (LC_ALL, which sets Mono's culture); the test process's when null.</summary>
+		public string Locale;
+
 		public PlayerRun()
 		{
 			App = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
@@ -49,6 +52,8 @@ namespace Tests
 				WorkingDirectory = App,
 			};
 			psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+			if (Locale != null)
+				psi.EnvironmentVariables["LC_ALL"] = Locale;
 			using (Process p = Process.Start(psi))
 			{
 				var err = p.StandardError.ReadToEndAsync();

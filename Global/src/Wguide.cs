@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -122,10 +123,9 @@ public class Wguide : MonoBehaviour
                 x.Trim();
                 y.Trim();
 
-                // float.Parse uses the current culture, so a comma decimal separator would change
-                // how these values read.
-                float pointx = float.Parse(x);
-                float pointy = float.Parse(y);
+                // The dump writes a dot decimal separator, whatever the culture.
+                float pointx = float.Parse(x, CultureInfo.InvariantCulture);
+                float pointy = float.Parse(y, CultureInfo.InvariantCulture);
                 float pointz = 0f;
 
                 var draggy = new Dragpoint();
